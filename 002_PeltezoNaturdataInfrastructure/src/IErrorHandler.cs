@@ -1,0 +1,7 @@
+namespace Peltezo.Naturdata.Infrastructure
+{
+    public interface IErrorHandler
+    {
+        void ShowErrorWindow(string title, string errorMessage);
+    }
+}

@@ -1,0 +1,10 @@
+namespace Peltezo.Naturdata.Client.Helpers.FuzzyStrings
+{
+    internal enum LcsDirection
+    {
+        None = 0,
+        North,
+        West,
+        NorthWest,
+    }
+}

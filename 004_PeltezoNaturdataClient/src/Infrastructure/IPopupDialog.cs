@@ -1,0 +1,9 @@
+using System;
+
+namespace Peltezo.Naturdata.Client.Infrastructure
+{
+    public interface IPopupDialog
+    {
+        Guid InstanceId { get; }
+    }
+}

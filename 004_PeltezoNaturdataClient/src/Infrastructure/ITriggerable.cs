@@ -1,0 +1,9 @@
+namespace Peltezo.Naturdata.Client.Infrastructure
+{
+    public interface ITriggerable
+    {
+        int Identifier { get; }
+
+        int SelectedValue { get; }
+    }
+}

@@ -1,0 +1,4 @@
+namespace Peltezo.Naturdata.Client.ViewModels
+{
+    public delegate void InvokeDelegate();
+}

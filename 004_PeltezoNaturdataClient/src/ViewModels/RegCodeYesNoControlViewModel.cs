@@ -1,0 +1,133 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
+using Peltezo.Naturdata.Client.Infrastructure;
+using Peltezo.Naturdata.Domain;
+using Peltezo.Naturdata.Domain.Metadata;
+
+namespace Peltezo.Naturdata.Client.ViewModels
+{
+    public class RegCodeYesNoControlViewModel : RegControlViewModelBase, ITriggerable
+    {
+        private IEnumerable<CodeStructure> _innerCodes;
+        private readonly ICodeListRepository _repository;
+        private readonly VbvTriggerManager _triggerManager;
+        private ObservableCollection<CodeStructure> _codes;
+        public int CodeList { get; set; }
+
+        public RegCodeYesNoControlViewModel(ICodeListRepository repository, VbvTriggerManager triggerManager)
+        {
+            if (repository == null)
+                throw new ArgumentNullException("repository");
+
+            if (triggerManager == null)
+                throw new ArgumentNullException("triggerManager");
+
+            _repository = repository;
+            _triggerManager = triggerManager;
+        }
+
+        public ObservableCollection<CodeStructure> Codes
+        {
+            get { return _codes ?? (_codes = new ObservableCollection<CodeStructure>(InnerCodes)); }
+        }
+
+        private IEnumerable<CodeStructure> InnerCodes
+        {
+            get
+            {
+                if (_innerCodes == null)
+                {
+                    if (CodeList != 0)
+                        _innerCodes = new ObservableCollection<CodeStructure>(_repository.GetByCodeListId(CodeList));
+                    else
+                        _innerCodes = _repository.GetAll();
+                }
+
+                return _innerCodes;
+            }
+        }
+
+        public CodeStructure SelectedCode { get; set; }
+
+        private bool _isChecked;
+        public bool IsChecked
+        {
+            get
+            {
+                return _isChecked;
+            }
+            set
+            {
+                _isChecked = value;
+                SelectedCode = value
+                                   ? Codes.First(d =>
+                                                 d.Id == 1001 || d.Id == 4078001)
+                                   : Codes.First(d => d.Id == 1002 || d.Id == 4078002);
+
+                _triggerManager.TriggerIfHasRule(Identifier, SelectedCode.Id, true);
+                RaisePropertyChanged(() => IsChecked);
+            }
+        }
+
+        private int _codeIdentifier = 0;
+
+        public void SetSelectedCode(int codeIdentifier)
+        {
+            _codeIdentifier = codeIdentifier;
+            IsChecked = codeIdentifier == 1001 || codeIdentifier == 4078001;
+        }
+
+        public override RegControlViewModelBase CreateCopyWithoutValue()
+        {
+            var copy = new RegCodeYesNoControlViewModel(_repository, _triggerManager);
+            ApplyCommonValues(copy);
+
+            return copy;
+        }
+
+        public CodeRegStructure SelectedValues
+        {
+            get
+            {
+                SelectedCode = IsChecked
+                                   ? Codes.First(d =>
+                                                 d.Id == 1001 || d.Id == 4078001)
+                                   : Codes.First(d => d.Id == 1002 || d.Id == 4078002);
+                return new CodeRegStructure()
+                           {
+                               RegDefinitionIdentifier = Identifier,
+                               CodeIdentifier = SelectedCode.Id
+                           };
+            }
+        }
+
+        public override void ResetValues()
+        {
+            if (_codeIdentifier > 0 && IsChecked)
+                return;
+
+            _codeIdentifier = 0;
+            IsChecked = DefaultSelectedCode == 1001 || DefaultSelectedCode == 4078001;
+        }
+
+        public override void ApplyDefaultValues()
+        {
+            ResetValues();
+        }
+
+
+
+        public int SelectedValue
+        {
+            get
+            {
+                if (SelectedCode == null)
+                    return 0;
+
+                return SelectedCode.Id;
+            }
+        }
+    }
+}

@@ -1,0 +1,34 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using Peltezo.Naturdata.Client.Helpers;
+using Peltezo.Naturdata.Client.Infrastructure;
+
+namespace Peltezo.Naturdata.Client.Views.UserControls
+{
+    /// <summary>
+    /// Interaction logic for MessageDetailView.xaml
+    /// </summary>
+    public partial class MessageDetailView : UserControl, IPopupDialog
+    {
+        private readonly Guid _instanceId;
+        public MessageDetailView()
+        {
+            InitializeComponent();
+            _instanceId = Guid.NewGuid();
+        }
+        private void Button_Click(object sender, RoutedEventArgs e)
+        {
+            AppWindowHelper.RemovePopupControl(_instanceId);
+        }
+
+        #region IPopupDialog Members
+
+        public Guid InstanceId
+        {
+            get { return _instanceId; }
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,10 @@
+namespace Peltezo.Naturdata.Domain
+{
+    public enum ActivityTreeNodeType
+    {
+        Program,
+        ActivityType,
+        Authority,
+        Year
+    }
+}

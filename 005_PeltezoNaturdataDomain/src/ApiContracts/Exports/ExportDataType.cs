@@ -1,0 +1,9 @@
+namespace Peltezo.Naturdata.Domain.ApiContracts.Exports
+{
+    public enum ExportDataType
+    {
+        Text = 1,
+        Numeric = 2,
+        Date = 3
+    }
+}

@@ -1,0 +1,21 @@
+using System;
+using Peltezo.Naturdata.Domain.Structures;
+
+namespace Peltezo.Naturdata.Domain.Commands
+{
+    public class CreateActivityCommand : CommandBase
+    {
+        public ActivityStructure ActivityStructure { get; private set; }
+
+        public bool FromImport { get; set; }
+
+        public CreateActivityCommand(Guid id, ActivityStructure activityStructure) 
+            : base(id)
+        {
+            if (activityStructure == null)
+                throw new ArgumentNullException("activityStructure");
+
+            this.ActivityStructure = activityStructure;
+        }
+    }
+}

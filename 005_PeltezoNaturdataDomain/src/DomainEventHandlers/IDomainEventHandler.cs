@@ -1,0 +1,7 @@
+namespace Peltezo.Naturdata.Domain.DomainEventHandlers
+{
+    public interface IDomainEventHandler<in T>
+    {
+        void Handle(T domainEvent);
+    }
+}

@@ -1,0 +1,10 @@
+namespace Peltezo.Naturdata.Domain
+{
+    public enum GeomType
+    {
+        None = 0,
+        Shape = 1,
+        Line = 2,
+        Point = 3
+    }
+}

@@ -1,0 +1,7 @@
+namespace Peltezo.Naturdata.Domain
+{
+    public interface IByPropertiesEqualityComparer<in T>
+    {
+        bool ByPropertiesEquals(T x);
+    }
+}

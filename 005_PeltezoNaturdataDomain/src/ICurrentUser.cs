@@ -1,0 +1,7 @@
+namespace Peltezo.Naturdata.Domain
+{
+    public interface ICurrentUser
+    {
+        UserMetadata GetMetadata();
+    }
+}

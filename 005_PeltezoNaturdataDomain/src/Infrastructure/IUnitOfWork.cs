@@ -1,0 +1,14 @@
+using System;
+using System.Transactions;
+
+namespace Peltezo.Naturdata.Domain.Infrastructure
+{
+    public interface IUnitOfWork : IDisposable
+    {
+        void Complete();
+        IUnitOfWork Parent { get; set; }
+        TransactionScopeOption TransactionScopeOption { get; }
+        string LocalTransactionenIdentifier { get; }
+        Guid DistributedTransactionenIdentifier { get; }
+    }
+}

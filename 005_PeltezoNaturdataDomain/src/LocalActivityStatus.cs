@@ -1,0 +1,10 @@
+namespace Peltezo.Naturdata.Domain
+{
+    public enum LocalActivityStatus
+    {
+        Opened,
+        Closed,
+        Committed,
+        CommittedButChangedLocally
+    }
+}

@@ -1,0 +1,8 @@
+namespace Peltezo.Naturdata.Domain
+{
+    public enum MainAreaUsageType
+    {
+        Grouping = 1,
+        Template = 2
+    }
+}

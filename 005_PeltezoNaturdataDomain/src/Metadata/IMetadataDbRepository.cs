@@ -1,0 +1,7 @@
+namespace Peltezo.Naturdata.Domain.Metadata
+{
+    public interface IMetadataDbRepository<T>
+    {
+        void FetchDataFromServer();
+    }
+}

@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace Peltezo.Naturdata.Domain.Metadata
+{
+    public interface IPurposeRepository : IMetadataDbRepository<PurposeStructure>
+    {
+        List<PurposeStructure> GetAll();
+    }
+}

@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+
+namespace Peltezo.Naturdata.Domain.Metadata
+{
+    public interface IStatusRepository : IMetadataDbRepository<StatusStructure>
+    {
+        List<StatusStructure> GetAll();
+        StatusStructure GetBy(int id);
+    }
+}

@@ -1,0 +1,8 @@
+namespace Peltezo.Naturdata.Domain
+{
+    public enum OfflineMapType
+    {
+        Base = 1,
+        Orto = 2
+    }
+}

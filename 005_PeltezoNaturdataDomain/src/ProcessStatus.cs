@@ -1,0 +1,11 @@
+namespace Peltezo.Naturdata.Domain
+{
+    public enum ProcessStatus
+    {
+        None,
+        Running,
+        Succeeded,
+        Failed,
+        Stopped
+    }
+}

@@ -1,0 +1,8 @@
+namespace Peltezo.Naturdata.Domain
+{
+    public enum RegionType
+    {
+        Division = 1,
+        Border = 2
+    }
+}

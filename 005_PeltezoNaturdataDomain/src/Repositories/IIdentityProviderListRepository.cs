@@ -1,0 +1,7 @@
+namespace Peltezo.Naturdata.Domain.Repositories
+{
+    public interface IIdentityProviderListRepository
+    {
+        PartnerorganisationerConfigurationSection Get();
+    }
+}

@@ -1,0 +1,7 @@
+namespace Peltezo.Naturdata.Domain.Services
+{
+    public interface IObjectMapperRegistration
+    {
+        void Register();
+    }
+}

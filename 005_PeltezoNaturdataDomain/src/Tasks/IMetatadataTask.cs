@@ -1,0 +1,8 @@
+namespace Peltezo.Naturdata.Domain.Tasks
+{
+    public interface IMetatadataTask : ITask
+    {
+        ClientMetadata ClientMetadata { get; set; }
+        void UpdateDownloadVerion();
+    }
+}

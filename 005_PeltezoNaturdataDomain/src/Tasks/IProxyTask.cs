@@ -1,0 +1,7 @@
+namespace Peltezo.Naturdata.Domain.Tasks
+{
+    public interface IProxyTask<T, TK> : IMetatadataTask, ITask
+    {
+        string AppliedForRequiredParamter { get; }
+    }
+}

@@ -1,0 +1,53 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Peltezo.Naturdata.Domain.ApiContracts.Metadata;
+using Peltezo.Naturdata.Domain.Metadata;
+using Peltezo.Naturdata.Domain.Tasks;
+using log4net;
+
+namespace Peltezo.Naturdata.NaturDbService13Proxy
+{
+    /// <summary>
+    /// Refreshes the local form definitions; the metadata index repository goes to the base, the
+    /// definition repository is used for the download.
+    /// </summary>
+    public class GetAllFormDefinitionTask : MetatadataTaskBase, IProxyTask<ActivityDefinitionDto, Peltezo.Naturdata.Domain.ActivityDefinitionStructure>
+    {
+        private readonly IActivityDefinitionRepository _repository;
+
+        public GetAllFormDefinitionTask(IActivityDefinitionRepository repository, IClientMetadataRepository metadataRepository, ILog log) : base(metadataRepository, log)
+        {
+            if (null == repository)
+                throw new ArgumentNullException("repository");
+
+            _repository = repository;
+        }
+
+        public override string Title
+        {
+            get { return "Henter formulartyper"; }
+        }
+
+        /// <summary>
+        /// Key naming the metadata area this task serves.
+        /// </summary>
+        public string AppliedForRequiredParamter
+        {
+            get
+            {
+                return "ActivityDefinitions";
+            }
+        }
+
+        /// <summary>
+        /// Download and storage are left to the repository; the empty receipt list means this
+        /// method itself never reports a failure.
+        /// </summary>
+        public override IEnumerable<Domain.ReceiptStructure> DownloadMetadata()
+        {
+            _repository.FetchDataFromServer();
+            return Enumerable.Empty<Domain.ReceiptStructure>();
+        }
+    }
+}

@@ -1,0 +1,53 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Peltezo.Naturdata.Domain.ApiContracts.Metadata;
+using Peltezo.Naturdata.Domain.Metadata;
+using Peltezo.Naturdata.Domain.Tasks;
+using log4net;
+
+namespace Peltezo.Naturdata.NaturDbService13Proxy
+{
+    /// <summary>
+    /// Refreshes the local purpose list; the metadata index repository goes to the base, the
+    /// purpose repository is used for the download.
+    /// </summary>
+    public class GetAllPurposeListTask : MetatadataTaskBase, IProxyTask<PurposeDto, Peltezo.Naturdata.Domain.PurposeStructure>
+    {
+        private readonly IPurposeRepository _repository;
+
+        public override string Title
+        {
+            get { return "Henter  indsamlingsformål"; }
+        }
+
+        /// <summary>
+        /// Key naming the metadata area this task serves.
+        /// </summary>
+        public string AppliedForRequiredParamter
+        {
+            get
+            {
+                return "Purposes";
+            }
+        }
+
+        public GetAllPurposeListTask(IPurposeRepository repository, IClientMetadataRepository metadataRepository, ILog log) : base(metadataRepository, log)
+        {
+            if (null == repository)
+                throw new ArgumentNullException("repository");
+
+            _repository = repository;
+        }
+
+        /// <summary>
+        /// Download and storage are left to the repository; the empty receipt list means this
+        /// method itself never reports a failure.
+        /// </summary>
+        public override IEnumerable<Domain.ReceiptStructure> DownloadMetadata()
+        {
+            _repository.FetchDataFromServer();
+            return Enumerable.Empty<Domain.ReceiptStructure>();
+        }
+    }
+}
