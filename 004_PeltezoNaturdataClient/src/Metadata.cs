@@ -1,6 +1,7 @@
 namespace Peltezo.Naturdata.Client {
     using System.Collections.Generic;
     using System.Linq;
+    using Peltezo.Naturdata.Client.Infrastructure;
     using Peltezo.Naturdata.Domain;
     using Peltezo.Naturdata.Domain.Infrastructure.Interfaces;
     using Peltezo.Naturdata.Domain.Metadata;

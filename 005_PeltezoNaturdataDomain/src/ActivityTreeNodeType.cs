@@ -5,6 +5,7 @@ namespace Peltezo.Naturdata.Domain
         Program,
         ActivityType,
         Authority,
-        Year
+        Year,
+        Root
     }
 }

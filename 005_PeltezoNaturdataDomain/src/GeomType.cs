@@ -5,6 +5,11 @@ namespace Peltezo.Naturdata.Domain
         None = 0,
         Shape = 1,
         Line = 2,
-        Point = 3
+        Point = 3,
+        NONE = None,
+        POLYGON = Shape,
+        Polygon = Shape,
+        LINE = Line,
+        POINT = Point
     }
 }

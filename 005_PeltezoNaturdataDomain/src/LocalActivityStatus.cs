@@ -5,6 +5,10 @@ namespace Peltezo.Naturdata.Domain
         Opened,
         Closed,
         Committed,
-        CommittedButChangedLocally
+        CommittedButChangedLocally,
+        New,
+        Deleted,
+        ReadyForVeryFirstRemoteSave,
+        Changed = CommittedButChangedLocally
     }
 }

@@ -6,6 +6,21 @@ namespace Peltezo.Naturdata.Domain
         Running,
         Succeeded,
         Failed,
-        Stopped
+        Stopped,
+        NotStarted = None,
+        Waiting = None,
+        NotCompleted = None,
+        InProgress = Running,
+        Processing = Running,
+        Completed = Succeeded,
+        Success = Succeeded,
+        Done = Succeeded,
+        Finished = Succeeded,
+        Error = Failed,
+        Fault = Failed,
+        HasError = Failed,
+        Aborted = Stopped,
+        Cancelled = Stopped,
+        SuccessWithWarning
     }
 }

@@ -22,6 +22,12 @@ namespace Peltezo.Naturdata.Domain
         TxtReg = 3,
         ArtReg = 4,
         NatTypReg = 5,
-        StedReg = 6
+        StedReg = 6,
+        Group = 7,
+        Num = NumReg,
+        CodeList = KodeReg,
+        Txt = TxtReg,
+        Species = ArtReg,
+        Naturtype = NatTypReg
     }
 }

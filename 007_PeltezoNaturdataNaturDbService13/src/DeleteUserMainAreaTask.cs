@@ -40,7 +40,7 @@ namespace Peltezo.Naturdata.NaturDbService13Proxy
             }
             else
             {
-                ExecutionResult.AddNewSubResult("Inventører blev succesfuldt slettet");
+                ExecutionResult.AddNewSubResult("Mine steder blev succesfuldt slettet");
             }
             return receipts;
         }

@@ -37,5 +37,13 @@ namespace Peltezo.Naturdata.NaturDbService13Proxy
                 return "Hent eksport fil";
             }
         }
+
+        public override System.Collections.Generic.IEnumerable<ReceiptStructure> ExecuteWSCall()
+        {
+            var result = PostApiData<byte[]>(ApiUrls.ExportGeometry(_format), _searchCriterion.ToSearchRequest());
+            if (result.Success && _taskCompleted != null)
+                _taskCompleted(result.Data);
+            return result.ToReceipts();
+        }
     }
 }

@@ -2,7 +2,6 @@ using Castle.MicroKernel.Registration;
 using Castle.MicroKernel.SubSystems.Configuration;
 using Castle.Windsor;
 using Peltezo.Naturdata.Domain.Metadata;
-using Peltezo.Naturdata.Domain.Staging;
 using Peltezo.Naturdata.Domain.Tasks;
 
 namespace Peltezo.Naturdata.NaturDbService13Proxy

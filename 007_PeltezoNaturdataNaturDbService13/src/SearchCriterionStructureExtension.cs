@@ -1,16 +1,10 @@
 namespace Peltezo.Naturdata.NaturDbService13Proxy
 {
     using System.Collections.Generic;
-    using Auth.Infrastructure.Interfaces;
     using Domain;
     using Domain.ApiContracts.Exports;
     using Domain.ApiContracts;
-    using Client.Infrastructure.SecurityTokenService;
     using Domain.ApiContracts.Observations;
-    using Domain.Infrastructure.Common;
-    using ActivityStatus = Domain.Enums.ActivityStatus;
-    using ActivityType = Domain.Enums.ActivityType;
-    using ApiActivityType = Domain.ActivityType;
 
     /// <summary>
     /// Turns UI search criteria into the service's activity search request.

@@ -97,6 +97,12 @@ app.MapGet("/mail", () => Results.Text(store.Locked(() => store.Mails.ToJsonStri
 app.MapGet("/update/version.txt", () => Results.Text(Update.Version(updateDir)));
 app.MapGet("/update/{file}.zip", (string file) => Results.File(Update.Package(updateDir), "application/zip", file + ".zip"));
 
+// the migration information the client's installer reads (MIGRATION_URL line naming the package)
+app.MapGet("/update/migration.txt", (HttpRequest r) => Results.Text("VERSION=" + Update.Version(updateDir) + "\nMIGRATION_URL=" + r.Scheme + "://" + r.Host + "/update/Peltezo.Naturdata.Client.zip\n"));
+
+// report page of a committed activity (the client opens NatureReportSiteUrl + id in the browser)
+app.MapGet("/report/{id:int}", (int id) => store.Locked(() => Report.Page(store, id)));
+
 // map tiles: every tile is blank
 var blankTile = Tiles.Blank(256);
 app.MapGet("/tiles/{**path}", () => Results.File(blankTile, "image/png"));

@@ -197,3 +197,22 @@ public static class Export
 		return Env.Ok(Convert.ToBase64String(ms.ToArray()));
 	}
 }
+
+public static class Report
+{
+	public static IResult Page(Store s, int id)
+	{
+		if (!s.Activities.TryGetValue(id, out var a)) return Results.NotFound("Aktivitet " + id + " findes ikke");
+		string E(object v) => System.Net.WebUtility.HtmlEncode(v?.ToString() ?? "");
+		var rows = new (string, object)[]
+		{
+			("Aktivitet", id), ("Program", a["ProgramName"]), ("Myndighed", s.NameOf("Authorities", Env.Int(a["AuthorityId"]))),
+			("Start", a["StartDateTime"]), ("Slut", a["EndDateTime"]), ("Status", s.NameOf("Statuses", Env.Int(a["StatusId"]))),
+			("Journalnummer", a["JournalNumber"]), ("Sted", a["Location"]?["Name"]), ("Bemærkning", a["NoteText"]),
+			("Arter", string.Join(", ", Search.Subs(a, "SpeciesRegs").Select(r => s.NameOf("Species", Env.Int(r["SpeciesId"]))).Distinct()))
+		};
+		var html = "<!DOCTYPE html><html><head><meta charset=\"utf-8\"><title>Aktivitet " + id + "</title></head><body><h1>Aktivitet " + id + "</h1><table>"
+			+ string.Concat(rows.Select(r => "<tr><th>" + E(r.Item1) + "</th><td>" + E(r.Item2) + "</td></tr>")) + "</table></body></html>";
+		return Results.Content(html, "text/html; charset=utf-8");
+	}
+}

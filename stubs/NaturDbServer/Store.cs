@@ -13,7 +13,7 @@ public static class Env
 		Results.Json(new JsonObject { ["Success"] = true, ["Data"] = data, ["ReasonCode"] = code, ["ReasonMessage"] = message });
 
 	public static JsonObject Fail(int code, string message) =>
-		new() { ["Success"] = false, ["Data"] = null, ["ReasonCode"] = code, ["ReasonMessage"] = message, ["ErrorMessage"] = message };
+		new() { ["Success"] = false, ["ReasonCode"] = code, ["ReasonMessage"] = message, ["ErrorMessage"] = message };
 
 	public static IResult Failed(int code, string message) => Results.Json(Fail(code, message));
 
@@ -114,8 +114,8 @@ public class Store
 
 	public IResult Upsert(int id, JsonObject req)
 	{
-		JsonObject old = null;
-		if (id > 0 && !Activities.TryGetValue(id, out old)) return Env.Failed(503, "Aktivitet " + id + " findes ikke");
+		// an update of an activity the server no longer has stores it anew (the client resets its server ids first)
+		Activities.TryGetValue(id, out var old);
 		var program = Find("Programs", Env.Int(req["ProgramId"]));
 		if (program == null) return Env.Failed(5, "Ukendt program " + Env.Int(req["ProgramId"]));
 		var a = (JsonObject)req.DeepClone();
@@ -200,7 +200,8 @@ public class Store
 		if (role == null) return Env.Failed(504, "Handling " + actionId + " kan ikke bruges på status " + Env.Int(a["StatusId"]));
 		var status = Find("Statuses", Env.Int(role["ToStatusId"]));
 		a["StatusId"] = Env.Int(role["ToStatusId"]);
-		a["IsAlternative"] = status != null && !string.IsNullOrEmpty(Env.Str(status["AlternativeRule"]));
+		// a status with an AlternativeRule (a field of the activity) shows its AlternativeName when that field is filled
+		a["IsAlternative"] = Env.Str(status?["AlternativeRule"]) is { Length: > 0 } field && !string.IsNullOrEmpty(Env.Str(a[field]));
 		return Env.Ok(id);
 	}
 

@@ -103,12 +103,12 @@ namespace Peltezo.Naturdata.Client.ActionHandlers
                 var downloadActivities = (from activityId in activityIds
                                           select (ITask)new GetActivityByIdentifierTask(activityId,result => {
                                               _activityService.SaveLocallyNewActivity(result);
-                                          },Infrastructure.Logger.Current){
+                                          },Logger.Current){
                                               StopOnFailed = false
                                           }).ToList();
 
                 var scenario = new ManyServiceCallsScenarioImpl("Hent aktivitet online", _requestSecurityToken, downloadActivities);
-                var worker = new Worker(scenario, Infrastructure.Logger.Current) {
+                var worker = new Worker(scenario, Logger.Current) {
                     AutoCloseDialogOnSuccess = true,
                     CloseDialogAfterMilliseconds = 500
                 };

@@ -111,7 +111,7 @@ namespace Peltezo.Naturdata.Client.ActionHandlers
                 }
 
             } else {
-               var vm = _container.Resolve<ActivityDeletionViewModel>(new { activities });
+               var vm = _container.Resolve<ActivityDeletionViewModel>(new { delActs = activities });
                vm.ParentActivityId = _parentActivity.Id;
                AppWindowHelper.AddControlToCurrentActiveContentGrid(new ActivityDeletionView {  DataContext = vm }); 
             }

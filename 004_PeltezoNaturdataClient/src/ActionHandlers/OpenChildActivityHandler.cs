@@ -53,7 +53,7 @@ namespace Peltezo.Naturdata.Client.ActionHandlers
             if (parentProgram == null)
                 throw new MissingMetadataException("Cannot find program for the activity. Id: " + program.ParentId);
 
-            var childViewModel = _container.Resolve<ActivityViewModel>(new { ad = ad, activity = child, program = parentProgram, programTopLevel = program, openByProgramStartupForm = true });
+            var childViewModel = _container.Resolve<ActivityViewModel>(new { activityDefinition = ad, activity = child, program = parentProgram, activityType = program, forceDisableStation = true });
 
             var navigator = _container.Resolve<IView<ActivityViewModel>>();
             navigator.SetContext(childViewModel);

@@ -40,7 +40,7 @@ namespace Peltezo.Naturdata.Client.ActionHandlers
             List<Guid> localChildActivityIds = _childActivities.Where(x => x.LocalChildActivityId != null).Select(x => x.LocalChildActivityId.Value).ToList();
             List<ActivityStructure> children = _readFacade.GetByIds(localChildActivityIds).ToList();
 
-            var set_status = _container.Resolve<ActivitySetStatusViewModel>(new { activityStructures = children });
+            var set_status = _container.Resolve<ActivitySetStatusViewModel>(new { acts = children });
             set_status.ParentActivity = _parentActivity;
 
             var userControl = new ActivitySetStatusView()

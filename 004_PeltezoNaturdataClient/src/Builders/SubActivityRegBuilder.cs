@@ -120,8 +120,8 @@ namespace Peltezo.Naturdata.Client.Builders
             if (model is RegOldSpeciesControlViewModel)
             {
                 ((RegOldSpeciesControlViewModel)model).Area = definition.MultiIndicator
-                    ? SpeciesArea.Intern
-                    : SpeciesArea.Ekstern;    
+                    ? SpeciesArea.Sub
+                    : SpeciesArea.Main;    
             }
             
             return model;

@@ -12,6 +12,7 @@ using System.Linq;
 using Peltezo.Naturdata.Client.Infrastructure;
 using Peltezo.Naturdata.Domain;
 using Peltezo.Naturdata.Domain.ReadModelFacades;
+using Peltezo.Naturdata.MetadataRepository;
 using Microsoft.IdentityModel.Protocols.WSIdentity;
 using System.Windows;
 using System.Windows.Controls;

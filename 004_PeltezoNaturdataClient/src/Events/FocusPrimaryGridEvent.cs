@@ -5,6 +5,7 @@ namespace Peltezo.Naturdata.Client.Events
 {
     using Microsoft.Practices.Prism.Events;
 
+    public class FocusPrimaryGridEventData{}
     public class FocusPrimaryGridEvent : CompositePresentationEvent<FocusPrimaryGridEventData>
     {
     }

@@ -2,7 +2,7 @@
  * Prism event publishing a GeoAPI Coordinate, with a static Current property holding one shared
  * coordinate.
  */
-using GeoAPI.Geometries;
+using NetTopologySuite.Geometries;
 using Microsoft.Practices.Prism.Events;
 
 namespace Peltezo.Naturdata.Client.Events

@@ -11,7 +11,7 @@ using SharpMap.Data.Providers;
 using SharpMap.Layers;
 using SharpMap.Styles;
 
-using GeoAPI.Geometries;
+using NetTopologySuite.Geometries;
 
 using Peltezo.Naturdata.Domain;
 using Peltezo.Naturdata.Client.Infrastructure.Maps;
@@ -97,7 +97,7 @@ namespace Peltezo.Naturdata.Client.Helpers
                 map.Layers.Add(shapeLayer);
 
                 // Clone envelope
-                var envelope = shapeLayer.Envelope.Clone();
+                var envelope = shapeLayer.Envelope.Copy();
                 if (envelope.Width < 50 || envelope.Height < 50)
                 {
                     envelope.ExpandBy(50, 50);

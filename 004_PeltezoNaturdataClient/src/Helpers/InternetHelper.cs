@@ -2,6 +2,7 @@
  * Reports connectivity by trying to open a read stream to a public website; any exception,
  * including a timeout, yields false.
  */
+using System.Configuration;
 using System.Net;
 
 namespace Peltezo.Naturdata.Client.Helpers
@@ -14,7 +15,7 @@ namespace Peltezo.Naturdata.Client.Helpers
 			{
 				using (var webClient = new WebClient())
 				{
-					using (webClient.OpenRead("http://www.google.com"))
+					using (webClient.OpenRead(ConfigurationManager.AppSettings["InternetCheckUrl"] ?? "http://www.google.com"))
 					{
 						return true;
 					}

@@ -4,7 +4,6 @@ using System.Linq;
 using Peltezo.Naturdata.Client.Helpers;
 using Peltezo.Naturdata.Domain;
 using Peltezo.Naturdata.Domain.DomainEvents;
-using Peltezo.Naturdata.Domain.Queries;
 using Microsoft.Practices.Prism.Events;
 using Newtonsoft.Json;
 using Peltezo.Naturdata.Client.Infrastructure.IoC;

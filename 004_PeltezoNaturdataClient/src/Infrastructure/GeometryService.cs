@@ -13,7 +13,7 @@ using NetTopologySuite.IO;
 using NetTopologySuite.Operation.Overlay;
 using OSGeo.OGR;
 using OSGeo.OSR;
-using GeoSharp = GeoAPI.Geometries;
+using GeoSharp = NetTopologySuite.Geometries;
 
 namespace Peltezo.Naturdata.Client.Infrastructure
 {
@@ -138,7 +138,7 @@ namespace Peltezo.Naturdata.Client.Infrastructure
             return RemoveZ(geom);
         }
 
-        private string RemoveZ(GeoSharp.IGeometry geom)
+        private string RemoveZ(GeoSharp.Geometry geom)
         {
             if (geom == null)
             {
@@ -153,7 +153,7 @@ namespace Peltezo.Naturdata.Client.Infrastructure
         {
             var rs = new List<List<GeometryPoint>>();
             var reader = new WKTReader();
-            GeoSharp.IGeometry geom = reader.Read(shapeWkt);
+            GeoSharp.Geometry geom = reader.Read(shapeWkt);
 
             if (geom.OgcGeometryType == GeoSharp.OgcGeometryType.Polygon)
             {
@@ -163,8 +163,8 @@ namespace Peltezo.Naturdata.Client.Infrastructure
             }
             else if (geom.OgcGeometryType == GeoSharp.OgcGeometryType.MultiPolygon)
             {
-                var multiPolygon = geom as GeoSharp.IMultiPolygon;
-                foreach(GeoSharp.IGeometry pol in multiPolygon.Geometries)
+                var multiPolygon = geom as GeoSharp.MultiPolygon;
+                foreach(GeoSharp.Geometry pol in multiPolygon.Geometries)
                 {
                     List<GeometryPoint> polygon = pol.Coordinates.Select(p => new GeometryPoint() { X = p.X, Y = p.Y }).ToList();
                     rs.Add(polygon);
@@ -182,7 +182,7 @@ namespace Peltezo.Naturdata.Client.Infrastructure
                 return string.Empty;
             }
 
-            List<GeoSharp.IGeometry> geoms = new List<GeoSharp.IGeometry>();
+            List<GeoSharp.Geometry> geoms = new List<GeoSharp.Geometry>();
             var reader = new WKTReader();
             foreach (var wkt in shapeWkts)
             {
@@ -201,7 +201,7 @@ namespace Peltezo.Naturdata.Client.Infrastructure
                 return string.Empty;
             }
 
-            List<GeoSharp.IGeometry> geoms = new List<GeoSharp.IGeometry>();
+            List<GeoSharp.Geometry> geoms = new List<GeoSharp.Geometry>();
             var reader = new WKTReader();
             foreach (var wkt in shapeWkts)
             {
@@ -308,16 +308,16 @@ namespace Peltezo.Naturdata.Client.Infrastructure
             if (coordinates.Count == 1)
             {
                 var points = coordinates[0];
-                var coords = points.Select(p => new GeoAPI.Geometries.Coordinate() { X = p.X, Y = p.Y }).ToArray();
+                var coords = points.Select(p => new GeoSharp.Coordinate() { X = p.X, Y = p.Y }).ToArray();
                 var shape = GeometryFactory.Default.CreatePolygon(coords);
                 return shape.AsText();
             }
 
             // Multi-polygon
-            var polyogns = new List<GeoSharp.IPolygon>();
+            var polyogns = new List<GeoSharp.Polygon>();
             foreach(var points in coordinates)
             {
-                var coords = points.Select(p => new GeoAPI.Geometries.Coordinate() { X = p.X, Y = p.Y }).ToArray();
+                var coords = points.Select(p => new GeoSharp.Coordinate() { X = p.X, Y = p.Y }).ToArray();
                 var polygon = GeometryFactory.Default.CreatePolygon(coords);
                 polyogns.Add(polygon);
             }

@@ -13,6 +13,9 @@ namespace Peltezo.Naturdata.Client.Infrastructure {
 
         private string _title;
 
+        public ScenarioImpl(string title, params ITask[] tasks) : this(title, (IEnumerable<ITask>)tasks) {
+        }
+
         public ScenarioImpl(string title, IEnumerable<ITask> tasks) {
             if (tasks == null) {
                 throw new ArgumentNullException("tasks");

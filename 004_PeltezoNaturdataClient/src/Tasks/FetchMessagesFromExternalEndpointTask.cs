@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
+using Peltezo.Naturdata.Client.Events;
 using Peltezo.Naturdata.Client.Helpers;
 using Peltezo.Naturdata.Client.Infrastructure;
 using Peltezo.Naturdata.Domain.Domain;
@@ -54,21 +55,25 @@ namespace Peltezo.Naturdata.Client.Tasks
                 });
                 var ids = messages.Select(x => x.Id).ToList();
                 // Remove all local messages that was removed from the service
-                var messagesToBeRemoved = _repository.Find().Where(x => !ids.Contains(x.Id)).ToList();
+                var messagesToBeRemoved = _repository.GetAllMessages().Where(x => !ids.Contains(x.Id)).ToList();
 
                 foreach (var message in messagesToBeRemoved)
                 {
-                    _repository.Remove(message);
+                    _repository.Delete(message.Id);
                 }
 
                 // Insert all new and update the old ones
-                var unreadCount = _repository.UnreadCount;
+                var unreadCount = _repository.GetAllMessages().Count(x => !x.Read);
                 foreach (var message in messages)
                 {
-                    _repository.AddOrUpdateByUpdatedDate(message);
+                    var old = _repository.GetBy(message.Id);
+                    if (old == null) _repository.Insert(message);
+                    else if (old.UpdatedDate != message.UpdatedDate) _repository.Update(message);
                 }
-                if (_repository.UnreadCount > unreadCount)
-                    _eventAggregator.GetEvent<MessagesUpdatedEvent>().Publish(new MessageUpdatedEventArgs(_repository.UnreadCount - unreadCount));
+                _repository.SaveChange();
+                var newUnreadCount = _repository.GetAllMessages().Count(x => !x.Read);
+                if (newUnreadCount > unreadCount)
+                    _eventAggregator.GetEvent<FetchMessagesDoneEvent>().Publish(newUnreadCount);
             });
         }
     }

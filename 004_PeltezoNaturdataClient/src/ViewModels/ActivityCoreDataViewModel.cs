@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using Peltezo.Naturdata.Client.Builders;
+using Peltezo.Naturdata.Client.General;
 using Peltezo.Naturdata.Client.Infrastructure;
 using Peltezo.Naturdata.Client.Models;
 using Peltezo.Naturdata.Domain;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows.Input;
-using Peltezo.Naturdata.Client.Commands;
 using Peltezo.Naturdata.Client.Events;
 using Peltezo.Naturdata.Client.Helpers;
 using Peltezo.Naturdata.Client.Infrastructure;

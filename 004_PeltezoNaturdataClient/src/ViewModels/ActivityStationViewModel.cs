@@ -8,7 +8,6 @@ using Peltezo.Naturdata.Domain;
 using Peltezo.Naturdata.NaturDbService13Proxy;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.Events;
-using Microsoft.Practices.Prism.Regions;
 using Microsoft.Practices.Prism.ViewModel;
 
 namespace Peltezo.Naturdata.Client.ViewModels

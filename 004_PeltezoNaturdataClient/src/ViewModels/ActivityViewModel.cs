@@ -824,7 +824,7 @@ namespace Peltezo.Naturdata.Client.ViewModels
                     var loc = IsAddMode ? new LocationStructure() : _activity.Location;
                     _locationView = _container.Resolve<LocationViewModel>(new
                     {
-                        location = loc
+                        locationData = loc
                     });
                     _locationView.FromActivityIdentifier = _activity.Identifier;
                     _locationView.ActivityStatusCode = _activity.StatusCode;
@@ -894,8 +894,8 @@ namespace Peltezo.Naturdata.Client.ViewModels
                     {
                         program = _program,
                         documentCount = count,
-                        activityId,
-                        activityIdentifier
+                        localActivityId = activityId,
+                        activityId = activityIdentifier
                     });
                     _documentsView.ActivityLocationViewModel = LocationView;
                     _documentsView.LocationName = name;
@@ -909,8 +909,8 @@ namespace Peltezo.Naturdata.Client.ViewModels
                             {
                                 var viewModel = _container.Resolve<DocumentViewModel>(new
                                 {
-                                    activityType = _activityType,
-                                    document = doc
+                                    program = _activityType,
+                                    documentStructure = doc
                                 });
                                 viewModel.IsEditable = IsEditable;
                                 return viewModel;
@@ -926,7 +926,7 @@ namespace Peltezo.Naturdata.Client.ViewModels
             set
             {
                 _documentsView = value;
-                this.RaisePropertyChanged("DocumentsViewModel");
+                this.RaisePropertyChanged("DocumentsView");
             }
         }
 
@@ -954,7 +954,7 @@ namespace Peltezo.Naturdata.Client.ViewModels
                 {
                     _revisionView = _container.Resolve<ActivityRevisionViewModel>(new
                     {
-                        identifier = _activity.Identifier
+                        activityId = _activity.Identifier
                     });
                 }
 

@@ -21,9 +21,6 @@ namespace Peltezo.Naturdata.Client.ViewModels
     using Peltezo.Naturdata.Client.Views.UserControls;
     using Peltezo.Naturdata.Domain;
     using Peltezo.Naturdata.Domain.CommandBus;
-    using Peltezo.Naturdata.Domain.Commands.CommitCommands;
-    using Peltezo.Naturdata.Domain.Commands.DeleteCommands;
-    using Peltezo.Naturdata.Domain.Commands.UpdateCommands;
     using Peltezo.Naturdata.Domain.Metadata;
     using Peltezo.Naturdata.Domain.Models;
     using Peltezo.Naturdata.Domain.ReadModelFacades;
@@ -36,7 +33,6 @@ namespace Peltezo.Naturdata.Client.ViewModels
     using Microsoft.Practices.Prism.Events;
     using Microsoft.Practices.Prism.ViewModel;
 
-    using NetTopologySuite.Features;
 
     public class ChildActivityViewModel : NotificationObject
     {

@@ -283,7 +283,7 @@ namespace Peltezo.Naturdata.Client.ViewModels
             {
                 if (_locationView == null)
                 {
-                    _locationView = _container.Resolve<LocationViewModel>(new { locationModel = new LocationStructure() });
+                    _locationView = _container.Resolve<LocationViewModel>(new { locationData = new LocationStructure() });
                     if (_activityLocation != null)
                     {
                         _locationView.NeedValidateShape = true;

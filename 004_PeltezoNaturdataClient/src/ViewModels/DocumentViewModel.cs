@@ -12,7 +12,6 @@ using Peltezo.Naturdata.Client.Models;
 using Peltezo.Naturdata.Domain;
 using Peltezo.Naturdata.Domain.CommandBus;
 using Peltezo.Naturdata.Domain.Commands;
-using Peltezo.Naturdata.Domain.Extension;
 using Peltezo.Naturdata.NaturDbService13Proxy;
 using log4net;
 using Microsoft.Practices.Prism.Events;

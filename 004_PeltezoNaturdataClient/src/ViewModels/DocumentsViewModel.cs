@@ -203,7 +203,7 @@ namespace Peltezo.Naturdata.Client.ViewModels
         private void HandleDocumentChangedEvent(DocumentStructure obj)
         {
             DocumentViewModel documentViewModel = DocumentViewModels.FirstOrDefault(x => x.LocalId == obj.Id);
-            DocumentViewModel newDocumentViewModel = IoC.Container.Current.Resolve<DocumentViewModel>(new { program = _program, document = obj });
+            DocumentViewModel newDocumentViewModel = IoC.Container.Current.Resolve<DocumentViewModel>(new { program = _program, documentStructure = obj });
 
             if (documentViewModel != null)
             {

@@ -15,10 +15,6 @@ using System.Windows.Forms.Integration;
 using System.Windows.Input;
 using System.Windows.Media.Imaging;
 using Castle.Windsor;
-using GeoAPI;
-using GeoAPI.CoordinateSystems;
-using GeoAPI.CoordinateSystems.Transformations;
-using GeoAPI.Geometries;
 using log4net;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.Events;
@@ -160,13 +156,13 @@ namespace Peltezo.Naturdata.Client.ViewModels
         private void InitMap()
         {
             _geometryLayer = new VectorLayer(
-                "geometry layer", new GeometryProvider(new List<IPolygon>()))
+                "geometry layer", new GeometryProvider(new List<Polygon>()))
                 {
                     SRID = 25832,                  
                 };
 
             _userMainAreasLayer = new VectorLayer(
-                "user main areas layer", new GeometryProvider(new List<IPolygon>()))
+                "user main areas layer", new GeometryProvider(new List<Polygon>()))
                 {
                     SRID = 25832,
                     Style =
@@ -179,7 +175,7 @@ namespace Peltezo.Naturdata.Client.ViewModels
 
 
             var userMainArea = _locationService.GetRegionByUserAuthorityId();
-            List<IGeometry> userMainAreaGeometry = new List<IGeometry>();
+            List<Geometry> userMainAreaGeometry = new List<Geometry>();
             if (userMainArea != null && !string.IsNullOrEmpty(userMainArea.ShapeWkt))
             {
                 userMainAreaGeometry.Add(GeometryFromWKT.Parse(userMainArea.ShapeWkt));                    
@@ -198,7 +194,7 @@ namespace Peltezo.Naturdata.Client.ViewModels
                     }
                 };
 
-            List<IGeometry> gpsIconGeometry = new List<IGeometry>();
+            List<Geometry> gpsIconGeometry = new List<Geometry>();
             if (GPSLocationUpdatedEvent.Current != null)
             {
                 gpsIconGeometry.Add(new Point(GPSLocationUpdatedEvent.Current));                    
@@ -531,11 +527,11 @@ namespace Peltezo.Naturdata.Client.ViewModels
             OnlineMaxZoom = double.Parse(ConfigurationManager.AppSettings["OnlineMaxZoom"]);
 
             var coordinateSystemServices = new CoordinateSystemServices(
-                new CoordinateSystemFactory(Encoding.ASCII),
+                new CoordinateSystemFactory(),
                 new CoordinateTransformationFactory(),
                 SpatialReference.GetAllReferenceSystems());
             Session.Instance.SetCoordinateSystemServices(coordinateSystemServices);
-            GeometryServiceProvider.Instance = new NtsGeometryServices();
+            NtsGeometryServices.Instance = new NtsGeometryServices();
         }
 
         public bool IsMapVisible
@@ -1179,7 +1175,7 @@ namespace Peltezo.Naturdata.Client.ViewModels
             }
         }
 
-        public IGeometry MapDefinedGeometry
+        public Geometry MapDefinedGeometry
         {
             get
             {
@@ -1245,7 +1241,7 @@ namespace Peltezo.Naturdata.Client.ViewModels
                 RefreshMap();
                 return;
             }
-            var polygonMainAreas = new List<IGeometry> { GeometryFromWKT.Parse(mainArea.ShapeWkt) };
+            var polygonMainAreas = new List<Geometry> { GeometryFromWKT.Parse(mainArea.ShapeWkt) };
             ((GeometryProvider)_userMainAreasLayer.DataSource).Geometries = polygonMainAreas.ToList();
 
             MapExtent = _userMainAreasLayer.Envelope;
@@ -1278,7 +1274,7 @@ namespace Peltezo.Naturdata.Client.ViewModels
 
         public void MoveMapToShapeWkt(string shapeWkt)
         {
-            IGeometry geom = GeometryFromWKT.Parse(shapeWkt);
+            Geometry geom = GeometryFromWKT.Parse(shapeWkt);
             MapExtent = geom.EnvelopeInternal;
         }
 

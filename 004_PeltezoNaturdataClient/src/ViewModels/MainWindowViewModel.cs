@@ -37,6 +37,7 @@ using Peltezo.Naturdata.Domain.Repositories;
 using Peltezo.Naturdata.Domain.Services;
 using Peltezo.Naturdata.Domain.Tasks;
 using Peltezo.Naturdata.NaturDbService13Proxy;
+using ExportActivityTask = Peltezo.Naturdata.Client.Tasks.ExportActivityTask;
 using log4net;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.Events;
@@ -829,10 +830,10 @@ namespace Peltezo.Naturdata.Client.ViewModels
             // add activity to inprogress list, when not saved, a new activity will be created
             var vm = _container.Resolve<ActivityViewModel>((new
             {
-                Metadata = activityDefinition,
-                SelectedActivity = new ActivityStructure(),
-                Program = SelectedProgram,
-                ActivityType = SelectedActivityType
+                activityDefinition = activityDefinition,
+                activity = new ActivityStructure(),
+                program = SelectedProgram,
+                activityType = SelectedActivityType
             }));
 
             var view = _container.Resolve<IView<ActivityViewModel>>();
@@ -907,10 +908,10 @@ namespace Peltezo.Naturdata.Client.ViewModels
 
             var vm = _container.Resolve<ActivityViewModel>((new
             {
-                Metadata = metaData,
-                SelectedActivity = activityStructure,
-                Program = parentProgram,
-                ActivityType = activityType
+                activityDefinition = metaData,
+                activity = activityStructure,
+                program = parentProgram,
+                activityType = activityType
             }));
 
             var view = _container.Resolve<IView<ActivityViewModel>>();
@@ -1029,7 +1030,7 @@ namespace Peltezo.Naturdata.Client.ViewModels
                 var acts = _readFacade.GetByIds(_selectedActivities.Select(x => x.Id)).ToList();
                 var vm = _container.Resolve<ActivityDeletionViewModel>(new
                 {
-                    activityStructures = acts
+                    delActs = acts
                 });
 
                 AppWindowHelper.AddControlToCurrentActiveContentGrid(new ActivityDeletionView { DataContext = vm });
@@ -1049,7 +1050,7 @@ namespace Peltezo.Naturdata.Client.ViewModels
             var acts = _readFacade.GetByIds(_selectedActivities.Select(x => x.Id)).ToList();
             var vm = _container.Resolve<ActivitySetStatusViewModel>(new
             {
-                activityStructures = acts
+                acts = acts
             });
             vm.ParentActivity = _activityService.GetActivityStructureById(SelectedActivity.Id);
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows.Input;
-using Peltezo.Naturdata.Client.Entities;
 using Peltezo.Naturdata.Client.Events;
 using Peltezo.Naturdata.Client.Infrastructure;
 using Microsoft.Practices.Prism.Commands;

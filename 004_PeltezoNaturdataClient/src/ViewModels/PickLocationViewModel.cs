@@ -3,7 +3,7 @@ using System.Collections.ObjectModel;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Input;
-using GeoAPI.Geometries;
+using NetTopologySuite.Geometries;
 using Peltezo.Naturdata.Client.Infrastructure.Maps;
 using Peltezo.Naturdata.Domain;
 using Peltezo.Naturdata.Domain.Metadata;
@@ -30,7 +30,7 @@ namespace Peltezo.Naturdata.Client.ViewModels
         private ICommand _goToLocationCommand;
         private ICommand _onMapMouseClickedCommand;
 
-        private readonly List<IGeometry> _allGeos = new List<IGeometry>();
+        private readonly List<Geometry> _allGeos = new List<Geometry>();
         public ObservableCollection<ILayer> MapLayers { get; } = new ObservableCollection<ILayer>();
 
         public PickLocationViewModel(IOfflineMapAreaRepository offlineRegionRepo, IGeometryService geometryService)
@@ -111,7 +111,7 @@ namespace Peltezo.Naturdata.Client.ViewModels
 
             _selectedAreasLayer = new VectorLayer("Selectd - Blue")
             {
-                DataSource = new GeometryProvider(new List<IGeometry>()),
+                DataSource = new GeometryProvider(new List<Geometry>()),
                 Style =
                 {
                     Outline = new Pen(Color.Blue, 2),

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
-using Peltezo.Naturdata.Client.Common;
 using Peltezo.Naturdata.Client.Events;
 using Peltezo.Naturdata.Client.Infrastructure;
 using Microsoft.Practices.Prism.Events;

@@ -264,7 +264,7 @@ namespace Peltezo.Naturdata.Client.ViewModels
 
                 if (this._selectedArealCode != null)
                 {
-                    this._triggerManager.TriggerIfHasRule(this.Identifier, this._selectedArealCode.Id);
+                    this._triggerManager.TriggerIfHasRule(this.Identifier, this._selectedArealCode.Id, true);
                 }
             }
         }
@@ -318,7 +318,7 @@ namespace Peltezo.Naturdata.Client.ViewModels
 
                 if (this._selectedFrequencyCode != null)
                 {
-                    this._triggerManager.TriggerIfHasRule(this.Identifier, this._selectedFrequencyCode.Id);
+                    this._triggerManager.TriggerIfHasRule(this.Identifier, this._selectedFrequencyCode.Id, true);
                 }
             }
         }

@@ -24,7 +24,6 @@ using Peltezo.Naturdata.Domain.Tasks;
 using Peltezo.Naturdata.NaturDbService13Proxy;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.ViewModel;
-using SearchRequestStructure = Peltezo.Naturdata.NaturDbService13Proxy.SearchRequestStructure;
 
 namespace Peltezo.Naturdata.Client.ViewModels
 {
@@ -316,7 +315,7 @@ namespace Peltezo.Naturdata.Client.ViewModels
             {
                 var exportViewModel =
                      IoC.Container.Current.Resolve<ActivityExportViewModel>(
-                         new { searchActivityViewModel = this });
+                         new { searchActivity = this });
 
                 AppWindowHelper.AddControlToCurrentActiveContentGrid(
                     new ActivityExportView()
@@ -356,7 +355,7 @@ namespace Peltezo.Naturdata.Client.ViewModels
             {
                 var exportViewModel =
                      IoC.Container.Current.Resolve<ActivityExportViewModel>(
-                         new { searchActivityViewModel = this });
+                         new { searchActivity = this });
 
                 AppWindowHelper.AddControlToCurrentActiveContentGrid(
                     new ActivityExportView()
@@ -396,7 +395,7 @@ namespace Peltezo.Naturdata.Client.ViewModels
                 {
                     var exportViewModel =
                          IoC.Container.Current.Resolve<ActivityExportViewModel>(
-                             new { searchActivityViewModel = this });
+                             new { searchActivity = this });
 
                     AppWindowHelper.AddControlToCurrentActiveContentGrid(
                         new ActivityExportView()
@@ -436,7 +435,7 @@ namespace Peltezo.Naturdata.Client.ViewModels
             {
                 var exportViewModel =
                      IoC.Container.Current.Resolve<ActivityExportViewModel>(
-                         new { searchActivityViewModel = this });
+                         new { searchActivity = this });
 
                 AppWindowHelper.AddControlToCurrentActiveContentGrid(
                     new ActivityExportView()
@@ -476,7 +475,7 @@ namespace Peltezo.Naturdata.Client.ViewModels
             {
                 var exportViewModel =
                      IoC.Container.Current.Resolve<ActivityExportViewModel>(
-                         new { searchActivityViewModel = this });
+                         new { searchActivity = this });
 
                 AppWindowHelper.AddControlToCurrentActiveContentGrid(
                     new ActivityExportView() {DataContext = exportViewModel});
@@ -889,8 +888,8 @@ namespace Peltezo.Naturdata.Client.ViewModels
             var openAlTypesViemodel = IoC.Container.Current.Resolve<SelectALTypeViewModel>(
                 new
                 {
-                    selectedIds = SearchActivityCriteria.ALTypeIds ?? new List<int>(),
-                    onSelected = new Action<List<ALTypeItem>>(selectedTypes =>
+                    selectedTypes = SearchActivityCriteria.ALTypeIds ?? new List<int>(),
+                    completed = new Action<List<ALTypeItem>>(selectedTypes =>
                     {
                         SearchActivityCriteria.ALTypeIds = selectedTypes.Select(al => al.Id).ToList();
                         SearchActivityCriteria.SelectedALTypeNames =
@@ -946,7 +945,7 @@ namespace Peltezo.Naturdata.Client.ViewModels
                  new
                  {
                      selectedValues = selectedValues,
-                     refreshAction = (Action)(() =>
+                     completed = (Action)(() =>
                      {
                          SearchActivityCriteria.RefreshUI();
                      })

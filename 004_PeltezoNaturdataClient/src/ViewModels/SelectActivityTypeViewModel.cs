@@ -117,7 +117,7 @@ namespace Peltezo.Naturdata.Client.ViewModels
 			var vm = _container.Resolve<ActivityViewModel>(new
 			{
 				activityDefinition,
-				parentActivity = new ActivityStructure
+				activity = new ActivityStructure
 				{
 					ParentActivity = new ParentActivityStructure
 					{
@@ -128,7 +128,7 @@ namespace Peltezo.Naturdata.Client.ViewModels
 						ProgramName = _parentActivity.ProgramName
 					}
 				},
-				program = rootProgram, activityType = SelectedActivityType, isLocked = true
+				program = rootProgram, activityType = SelectedActivityType, forceDisableStation = true
 			});
 			var activityWindow = _container.Resolve<IView<ActivityViewModel>>();
 			activityWindow.SetContext(vm);

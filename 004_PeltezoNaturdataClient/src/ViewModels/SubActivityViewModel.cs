@@ -93,7 +93,7 @@ namespace Peltezo.Naturdata.Client.ViewModels
             {
                 if (_locationView == null)
                 {
-                    _locationView = IoC.Container.Current.Resolve<LocationViewModel>(new Parameters<LocationStructure>(new LocationStructure()));
+                    _locationView = IoC.Container.Current.Resolve<LocationViewModel>(new TypedArgument<LocationStructure>(new LocationStructure()));
                 }
 
                 _locationView.IsShapeSupported = this.SubActivityDefinition.IsShape;

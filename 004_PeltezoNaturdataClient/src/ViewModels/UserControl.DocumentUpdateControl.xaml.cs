@@ -147,7 +147,7 @@ namespace Peltezo.Naturdata.Client.ViewModels
                         _location = new LocationStructure();
 
                     }
-                    _locationView = _container.Resolve<LocationViewModel>(new Parameters<LocationStructure>(_location));
+                    _locationView = _container.Resolve<LocationViewModel>(new TypedArgument<LocationStructure>(_location));
                     _locationView.IsPointSupported = true;
                     _locationView.GeometryView.UpdateGeometryExtent();
                 }

@@ -53,7 +53,7 @@ namespace Peltezo.Naturdata.Client.Views
             }
             catch (Exception ex)
             {
-                Infrastructure.Logger.Current.Error("RunMigrationProcess: ", ex);
+                Logger.Current.Error("RunMigrationProcess: ", ex);
                 if (MessageBox.Show(this, NetworkProblem, "Fejl", MessageBoxButton.YesNo) == MessageBoxResult.Yes)
                 {
                     RunMigrationProcess();
@@ -95,7 +95,7 @@ namespace Peltezo.Naturdata.Client.Views
                 {
                     if (e.Error != null)
                     {
-                        Infrastructure.Logger.Current.Error("RunUninstallOldVersion: ", e.Error);
+                        Logger.Current.Error("RunUninstallOldVersion: ", e.Error);
                         if (MessageBox.Show(this, NetworkProblem, "Fejl", MessageBoxButton.YesNo) == MessageBoxResult.Yes)
                         {
                             DonwnloadNewInstallVersion(downloadUrl);
@@ -111,7 +111,7 @@ namespace Peltezo.Naturdata.Client.Views
                     }
                     catch (Exception ex)
                     {
-                        Infrastructure.Logger.Current.Error("RunUninstallOldVersion - DeleteMigrationFolder: ", ex);
+                        Logger.Current.Error("RunUninstallOldVersion - DeleteMigrationFolder: ", ex);
                     }
                     SetDialogResult(true);
                 };
@@ -129,7 +129,7 @@ namespace Peltezo.Naturdata.Client.Views
         {
             try
             {
-                Infrastructure.Logger.Current.Info("RunUninstallOldVersion");
+                Logger.Current.Info("RunUninstallOldVersion");
                 using (Process proc = Process.Start(_uninstallOldVersionFilePath))
                 {
                     proc.WaitForExit();
@@ -143,7 +143,7 @@ namespace Peltezo.Naturdata.Client.Views
             }
             catch (Exception ex)
             {
-                Infrastructure.Logger.Current.Error("RunUninstallOldVersion: ", ex);
+                Logger.Current.Error("RunUninstallOldVersion: ", ex);
                 if (File.Exists(_uninstallOldVersionFilePath))
                 {
                     ShowMessage(RequireMigration);
@@ -169,7 +169,7 @@ namespace Peltezo.Naturdata.Client.Views
             }
             catch (Exception ex)
             {
-                Infrastructure.Logger.Current.Error("RunUninstallOldVersion: ", ex);
+                Logger.Current.Error("RunUninstallOldVersion: ", ex);
                 ShowMessage(RequireMigration);
                 RunInstallNewVersion(newIntallVersionFile);
             }

@@ -1,6 +1,5 @@
 using Peltezo.Naturdata.Domain.ApiContracts.Observations;
 using Peltezo.Naturdata.Domain.Mapping;
-using Peltezo.Naturdata.Domain.Structures;
 using Lily.Extensions;
 using System;
 using System.Collections.Generic;

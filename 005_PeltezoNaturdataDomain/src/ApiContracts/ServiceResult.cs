@@ -1,4 +1,3 @@
-using Peltezo.Naturdata.Domain.Structures;
 using System;
 using System.Collections.Generic;
 
@@ -32,7 +31,7 @@ namespace Peltezo.Naturdata.Domain.ApiContracts
 				r.ResultReason = "OK";
 
 			r.ResultCode = ReasonCode;
-			r.ResultReason = ReasonMessage;
+			if(!Success) r.ResultReason = ReasonMessage;
 			r.ResultDetail = ErrorMessage;
 			if (ExecutionTime.HasValue)
 			{

@@ -3,6 +3,7 @@ using Peltezo.Naturdata.Domain.Commands;
 using Peltezo.Naturdata.Domain.Metadata;
 using Peltezo.Naturdata.Domain.Repositories;
 using Peltezo.Naturdata.Domain.Domain;
+using Peltezo.Naturdata.Domain.Domain.Location;
 using System.Linq;
 
 namespace Peltezo.Naturdata.Domain.CommandHandlers

@@ -1,6 +1,7 @@
 using System;
 using Peltezo.Naturdata.Domain.Commands;
 using Peltezo.Naturdata.Domain.Domain;
+using Peltezo.Naturdata.Domain.Domain.Location;
 using Peltezo.Naturdata.Domain.Repositories;
 
 namespace Peltezo.Naturdata.Domain.CommandHandlers
@@ -12,7 +13,7 @@ namespace Peltezo.Naturdata.Domain.CommandHandlers
         public DocumentUpdateCommandHandler(IRepository<Document> repository, IRepository<Location> locationRepository)
         {
             if (repository == null) throw new ArgumentNullException("repository");
-            if (repository == null) throw new ArgumentNullException("locationRepository");
+            if (locationRepository == null) throw new ArgumentNullException("locationRepository");
 
             _repository = repository;
             _locationRepository = locationRepository;

@@ -1,6 +1,7 @@
 using System;
 using Peltezo.Naturdata.Domain.Commands;
 using Peltezo.Naturdata.Domain.Domain;
+using Peltezo.Naturdata.Domain.Domain.Location;
 using Peltezo.Naturdata.Domain.Repositories;
 
 namespace Peltezo.Naturdata.Domain.CommandHandlers

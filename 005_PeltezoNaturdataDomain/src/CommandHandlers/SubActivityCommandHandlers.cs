@@ -4,6 +4,7 @@ using Peltezo.Naturdata.Domain.Commands;
 using Peltezo.Naturdata.Domain.Metadata;
 using Peltezo.Naturdata.Domain.Repositories;
 using Peltezo.Naturdata.Domain.Domain;
+using Peltezo.Naturdata.Domain.Domain.Location;
 using Peltezo.Naturdata.Domain.Exceptions;
 
 namespace Peltezo.Naturdata.Domain.CommandHandlers

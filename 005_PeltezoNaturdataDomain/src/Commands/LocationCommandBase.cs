@@ -1,5 +1,4 @@
 using System;
-using Peltezo.Naturdata.Domain.Structures;
 
 namespace Peltezo.Naturdata.Domain.Commands
 {

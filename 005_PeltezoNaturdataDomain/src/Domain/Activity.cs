@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Peltezo.Naturdata.Domain.Domain.Definition;
 using Peltezo.Naturdata.Domain.Domain.Location;
 using Peltezo.Naturdata.Domain.Exceptions;
 using Peltezo.Naturdata.Domain.Impl;

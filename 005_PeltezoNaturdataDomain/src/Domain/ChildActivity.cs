@@ -28,7 +28,7 @@ namespace Peltezo.Naturdata.Domain.Domain
 
             ActivityId = activity.Identifier;
             LocalActivityId = activity.Id;
-            ChildActivityId = childActivityStructure.ParentActivityId;
+            ChildActivityId = childActivityStructure.ActivityId;
             ProgramId = childActivityStructure.ProgramId;
             StatusId = childActivityStructure.StatusId;
             StartDateTime = childActivityStructure.StartDateTime;

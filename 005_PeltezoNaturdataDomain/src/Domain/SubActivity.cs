@@ -438,12 +438,12 @@ namespace Peltezo.Naturdata.Domain.Domain
         #region Location
 
         //passing null (location) is ok, means activity has no location (location deleted)
-        public void SetLocation(Location location)
+        public void SetLocation(Location.Location location)
         {
             Location = location;
         }
 
-        public Location Location { get; private set; }
+        public Location.Location Location { get; private set; }
 
         public int? LocationIdentifier
         {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Peltezo.Naturdata.Domain.Domain;
+using Peltezo.Naturdata.Domain.Domain.Location;
 using Peltezo.Naturdata.Domain.Metadata;
 
 namespace Peltezo.Naturdata.Domain.Impl

@@ -13,5 +13,9 @@ namespace Peltezo.Naturdata.Domain.Repositories
         Message GetBy(int id);
         IEnumerable<Message> GetAllMessages();
         void SaveChange();
+        IEnumerable<Message> Find();
+        void Remove(Message message);
+        int UnreadCount { get; }
+        void AddOrUpdateByUpdatedDate(Message message);
     }
 }

@@ -21,7 +21,7 @@ namespace Peltezo.Naturdata.Client.Infrastructure.AutoMapperRegistration
         public void Register()
         {
             Mapper.CreateMap<RegDefinitionStructure, RegCodeControlViewModel>()
-                .ConstructUsing(s => _container.Resolve<RegCodeControlViewModel>())
+                .ConstructUsing((RegDefinitionStructure s) => _container.Resolve<RegCodeControlViewModel>())
                       .ForMember(d => d.SelectedCode, 
                              o => o.Ignore())
                       .ForMember(d => d.IsMulti, 
@@ -45,7 +45,7 @@ namespace Peltezo.Naturdata.Client.Infrastructure.AutoMapperRegistration
 
 
             Mapper.CreateMap<RegDefinitionStructure, RegCodeYesNoControlViewModel>()
-                .ConstructUsing(s => _container.Resolve<RegCodeYesNoControlViewModel>())
+                .ConstructUsing((RegDefinitionStructure s) => _container.Resolve<RegCodeYesNoControlViewModel>())
                       .ForMember(d => d.SelectedCode, 
                              o => o.Ignore())
                       .ForMember(d => d.IsMulti, 

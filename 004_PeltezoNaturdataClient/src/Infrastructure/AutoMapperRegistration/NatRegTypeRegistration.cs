@@ -20,7 +20,7 @@ namespace Peltezo.Naturdata.Client.Infrastructure.AutoMapperRegistration
         public void Register()
         {
             Mapper.CreateMap<RegDefinitionStructure, RegNatTypeControlViewModel>()
-                .ConstructUsing(s => new RegNatTypeControlViewModel(_repository))
+                .ConstructUsing((RegDefinitionStructure s) => new RegNatTypeControlViewModel(_repository))
                       .ForMember(d => d.IsMulti, 
                              o => o.MapFrom(s => s.MultiIndicator))
                       .ForMember(d => d.IsRequired, 

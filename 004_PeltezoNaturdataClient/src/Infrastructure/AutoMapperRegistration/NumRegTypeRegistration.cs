@@ -10,7 +10,7 @@ namespace Peltezo.Naturdata.Client.Infrastructure.AutoMapperRegistration
         public void Register()
         {
             Mapper.CreateMap<RegDefinitionStructure, RegNumControlViewModel>()
-                .ConstructUsing(s => new RegNumControlViewModel())
+                .ConstructUsing((RegDefinitionStructure s) => new RegNumControlViewModel())
                       .ForMember(d => d.UnitName, 
                              o => o.MapFrom(s => s.Unit))
                       .ForMember(d => d.IsMulti, 

@@ -168,6 +168,18 @@ namespace Peltezo.Naturdata.Client.Infrastructure.Maps
             ExecuteBulk(sql, tiles);
         }
 
+        /// <summary>
+        /// Get the image of one tile, or null when it is not stored
+        /// </summary>
+        public byte[] GetTileData(int level, int column, int row)
+        {
+            using (var conn = CreateConnection())
+            {
+                conn.Open();
+                return conn.QueryFirstOrDefault<byte[]>("SELECT tile_data FROM tiles WHERE zoom_level = @level AND tile_column = @column AND tile_row = @row", new { level, column, row });
+            }
+        }
+
         public void UpdateTiles(List<TileDataIndex> tiles)
         {
             if (tiles == null || tiles.Count == 0)
@@ -252,11 +264,11 @@ namespace Peltezo.Naturdata.Client.Infrastructure.Maps
             }
 
             sql = "DELETE FROM tiles " + 
-                    "WHERE id NOT IN (SELECT tile_id FROM area_tiles WHERE area_id = @areaId)";
+                    "WHERE id NOT IN (SELECT tile_id FROM area_tiles WHERE tile_id IS NOT NULL)";
             using (var conn = CreateConnection())
             {
                 conn.Open();
-                conn.Execute(sql, new { areaId });
+                conn.Execute(sql);
             }
         }
 

@@ -11,7 +11,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using BruTile;
-using GeoAPI.Geometries;
+using NetTopologySuite.Geometries;
 
 namespace Peltezo.Naturdata.Client.Infrastructure.Maps
 {
@@ -81,7 +81,7 @@ namespace Peltezo.Naturdata.Client.Infrastructure.Maps
         /// <param name="areasGeo">Geometries of the actual non-empty areas</param>
         /// <param name="level">zoom level</param>
         /// <returns></returns>
-        public static IEnumerable<TileInfo> GetTiles(ITileSchema schema, Extent areasExtent, IGeometryCollection areasGeo, string level)
+        public static IEnumerable<TileInfo> GetTiles(ITileSchema schema, Extent areasExtent, GeometryCollection areasGeo, string level)
         {
             // Get only resolutions that are equal or greater than the request.
             // Remember that a higher value for UnitsPerPixel means more zoomed out resolution.
@@ -106,7 +106,7 @@ namespace Peltezo.Naturdata.Client.Infrastructure.Maps
                         continue;
 
                     // convert Extent to geometry to allow geometric operations        
-                    IGeometry tileGeo = MapFactory.ConvertExtentToGeometry(tileInfo.Extent);
+                    Geometry tileGeo = MapFactory.ConvertExtentToGeometry(tileInfo.Extent);
 
                     // Fetch only areas that intersects with the requested area AND the actual area geometry
                     if ((areasGeo.Geometries.Any(g => g.Intersects(tileGeo))) && (areasGeo.Geometries.Any(g => tileGeo.Intersects(g))))

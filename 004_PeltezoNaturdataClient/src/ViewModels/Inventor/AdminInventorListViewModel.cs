@@ -185,7 +185,7 @@ namespace Peltezo.Naturdata.Client.ViewModels.Inventor
                     {
                         inventorRepository = this._inventorRepository,
                         authorityRepository = this._authorityRepository,
-                        municipalityId = ApplicationContext.Current.LoggedInUser.UserMetadata.MunicipalityID
+                        authorityId = ApplicationContext.Current.LoggedInUser.UserMetadata.MunicipalityID
                     });
             vm.OnSaved = () => { this.LoadInventors(); };
 

@@ -23,7 +23,6 @@ using Peltezo.Naturdata.Domain.Metadata;
 using Peltezo.Naturdata.Domain.Services;
 using Peltezo.Naturdata.Domain.Tasks;
 using Peltezo.Naturdata.NaturDbService13Proxy;
-using GeoAPI.Geometries;
 using log4net;
 using Microsoft.Win32;
 using NetTopologySuite.Geometries;
@@ -292,9 +291,9 @@ namespace Peltezo.Naturdata.Client.ViewModels.MainArea
             }
         }
 
-        private IGeometry _mapDefinedGeometry;
+        private Geometry _mapDefinedGeometry;
 
-        public IGeometry MapDefinedGeometry
+        public Geometry MapDefinedGeometry
         {
             get { return _mapDefinedGeometry; }
             set
@@ -523,7 +522,7 @@ namespace Peltezo.Naturdata.Client.ViewModels.MainArea
 
         private void InitMap()
         {
-            var gpsGeometries = new List<IGeometry>();
+            var gpsGeometries = new List<Geometry>();
             if (GPSLocationUpdatedEvent.Current != null)
             {
                 gpsGeometries.Add(new Point(GPSLocationUpdatedEvent.Current));

@@ -6,7 +6,6 @@ using Peltezo.Naturdata.Client.Views.MainArea;
 using Peltezo.Naturdata.Domain;
 using Peltezo.Naturdata.Domain.ApiContracts.MainAreas;
 using Peltezo.Naturdata.Domain.Metadata;
-using Peltezo.Naturdata.Domain.MetadataInterfaces;
 using Peltezo.Naturdata.Domain.Services;
 using Peltezo.Naturdata.Domain.Tasks;
 using Peltezo.Naturdata.NaturDbService13Proxy;

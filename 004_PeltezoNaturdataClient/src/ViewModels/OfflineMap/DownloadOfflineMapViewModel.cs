@@ -5,7 +5,7 @@ using System.Drawing;
 using System.Linq;
 using System.Windows;
 using System.Windows.Input;
-using GeoAPI.Geometries;
+using NetTopologySuite.Geometries;
 using Peltezo.Naturdata.Client.Comparers;
 using Peltezo.Naturdata.Client.Events;
 using Peltezo.Naturdata.Client.Infrastructure.Interfaces;
@@ -17,7 +17,6 @@ using Peltezo.Naturdata.Domain.Services;
 using log4net;
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.Events;
-using Microsoft.Practices.Prism.Logging;
 using Microsoft.Practices.Prism.ViewModel;
 using SharpMap.Converters.WellKnownText;
 using SharpMap.Data.Providers;
@@ -154,8 +153,8 @@ namespace Peltezo.Naturdata.Client.ViewModels.OfflineMap
 
             var region = _regionRepo.GetBy(SelectedRegion.Id);
             var regionEnvelope =
-                ((IGeometry)
-                    MapFactory.ConvertToGeometryCollection(new IGeometry[] { GeometryFromWKT.Parse(region.ShapeWkt) }))
+                ((Geometry)
+                    MapFactory.ConvertToGeometryCollection(new Geometry[] { GeometryFromWKT.Parse(region.ShapeWkt) }))
                         .EnvelopeInternal;
 
             foreach (var area in _allAreas)
@@ -342,7 +341,7 @@ namespace Peltezo.Naturdata.Client.ViewModels.OfflineMap
         {
             _emptyAreasLayer = new VectorLayer("Empty - Gray")
             {
-                DataSource = new GeometryProvider(new List<IPolygon>()),
+                DataSource = new GeometryProvider(new List<Polygon>()),
                 Style = new VectorStyle
                 {
                     Outline = new Pen(Color.FromArgb(80, Color.DarkGray), 0),
@@ -352,7 +351,7 @@ namespace Peltezo.Naturdata.Client.ViewModels.OfflineMap
             };
             _newAreasLayer = new VectorLayer("New - Blue")
             {
-                DataSource = new GeometryProvider(new List<IPolygon>()),
+                DataSource = new GeometryProvider(new List<Polygon>()),
                 Style = new VectorStyle
                 {
                     Outline = new Pen(Color.Blue, 1),
@@ -363,7 +362,7 @@ namespace Peltezo.Naturdata.Client.ViewModels.OfflineMap
 
             _completedAreasLayer = new VectorLayer("Completed - Green")
             {
-                DataSource = new GeometryProvider(new List<IPolygon>()),
+                DataSource = new GeometryProvider(new List<Polygon>()),
                 Style = new VectorStyle
                 {
                     Outline = new Pen(Color.FromArgb(100, 34, 139, 34), 0),
@@ -373,7 +372,7 @@ namespace Peltezo.Naturdata.Client.ViewModels.OfflineMap
             };
             _notCompletedAreasLayer = new VectorLayer("Not completed - Yellow")
             {
-                DataSource = new GeometryProvider(new List<IPolygon>()),
+                DataSource = new GeometryProvider(new List<Polygon>()),
                 Style = new VectorStyle
                 {
                     Outline = new Pen(Color.FromArgb(100, 222, 216, 21), 0),
@@ -384,7 +383,7 @@ namespace Peltezo.Naturdata.Client.ViewModels.OfflineMap
 
             _deletedAreasLayer = new VectorLayer("Deleted - Red")
             {
-                DataSource = new GeometryProvider(new List<IPolygon>()),
+                DataSource = new GeometryProvider(new List<Polygon>()),
                 Style = new VectorStyle
                 {
                     Outline = new Pen(Color.Red, 1),

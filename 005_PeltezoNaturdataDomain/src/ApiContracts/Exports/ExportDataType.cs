@@ -4,6 +4,11 @@ namespace Peltezo.Naturdata.Domain.ApiContracts.Exports
     {
         Text = 1,
         Numeric = 2,
-        Date = 3
+        Date = 3,
+        Int = 4,
+        String = Text,
+        Number = Numeric,
+        Float = Numeric,
+        DateTime = Date
     }
 }

@@ -4,6 +4,7 @@ namespace Peltezo.Naturdata.Domain.ApiContracts.Exports
     {
         GML = 1,
         Shapefile = 2,
-        MapInfo = 3
+        MapInfo = 3,
+        ShapeFile = Shapefile
     }
 }

@@ -19,7 +19,10 @@ namespace Peltezo.Naturdata.Domain.ApiContracts.Exports
             Text,
             Integer,
             Double,
-            DateTime
+            DateTime,
+            Number = Double,
+            Decimal = Double,
+            Date = DateTime
         }
 
         public class Column

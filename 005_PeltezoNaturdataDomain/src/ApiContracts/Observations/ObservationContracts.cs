@@ -3,10 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.IO;
 using Peltezo.Naturdata.Domain.Mapping;
-using Peltezo.Naturdata.Domain.Security;
-using System.Data.Entity;
-using Peltezo.Naturdata.Domain.Extensions;
-using Peltezo.Naturdata.Domain.Structures;
 
 namespace Peltezo.Naturdata.Domain.ApiContracts.Observations
 {

@@ -1,0 +1,1 @@
+global using IoC = Peltezo.Naturdata.Client.Infrastructure.IoC;

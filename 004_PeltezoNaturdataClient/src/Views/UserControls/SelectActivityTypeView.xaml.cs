@@ -1,0 +1,23 @@
+/*
+ * Popup view over SelectActivityTypeViewModel; its InstanceId is the bound view model's, so DataContext is set first.
+ */
+using System;
+using System.Windows.Controls;
+using Peltezo.Naturdata.Client.Infrastructure;
+using Peltezo.Naturdata.Client.ViewModels;
+
+namespace Peltezo.Naturdata.Client.Views.UserControls
+{
+	public partial class SelectActivityTypeView : UserControl, IPopupDialog
+	{
+		public SelectActivityTypeView()
+		{
+			InitializeComponent();
+		}
+
+		public Guid InstanceId
+		{
+			get { return ((SelectActivityTypeViewModel)DataContext).InstanceId; }
+		}
+	}
+}

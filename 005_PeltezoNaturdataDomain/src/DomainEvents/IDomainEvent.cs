@@ -1,0 +1,6 @@
+namespace Peltezo.Naturdata.Domain.DomainEvents
+{
+    public interface IDomainEvent
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Peltezo.Naturdata.Domain.Metadata
+{
+    public interface IVisibleByStatusRepository : IMetadataDbRepository<VisibleByStatusStructure>
+    {
+    }
+}
