@@ -62,7 +62,9 @@ namespace Peltezo.Naturdata.Client
                 }
                 return;
             }
-            _mainView.SetContext(Container.Current.Resolve<MainWindowViewModel>());
+            var viewModel = Container.Current.Resolve<MainWindowViewModel>();
+            _mainView.SetContext(viewModel);
+            viewModel.InitializeData();
         }
 
         private void OnDispatcherUnhandledException(object sender, DispatcherUnhandledExceptionEventArgs e)

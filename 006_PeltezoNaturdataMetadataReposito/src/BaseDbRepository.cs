@@ -45,11 +45,6 @@ namespace Peltezo.Naturdata.MetadataRepository
 
         public abstract void FetchDataFromServer();
 
-        protected ICurrentUser CurrentUser
-        {
-            get { return _currentUser; }
-        }
-
         protected SQLiteConnection CreateConnection()
         {
             var file = Path.Combine(_currentUser.GetMetadata().Path, DatabaseFileName);

@@ -37,7 +37,7 @@ namespace Peltezo.Naturdata.Domain.Tasks
             get { return Guid.Empty; }
         }
 
-        public bool StopOnFailed { get; protected set; }
+        public bool StopOnFailed { get; set; }
 
         public ExecutionResult ExecutionResult { get; protected set; }
 

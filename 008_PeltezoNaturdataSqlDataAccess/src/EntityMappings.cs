@@ -64,7 +64,8 @@ namespace Peltezo.Naturdata.SqlDataAccess
             {
                 Id = e.ID,
                 LocalChildActivityId = e.LocalUnderActivityID,
-                ParentActivityId = e.UnderActivityId,
+                ActivityId = e.UnderActivityId,
+                ParentActivityId = e.AktivitetsID,
                 ProgramId = e.ProgramId,
                 StatusId = e.StatusId,
                 StartDateTime = e.StartDateTime,

@@ -84,7 +84,7 @@ namespace Peltezo.Naturdata.Client.ActionHandlers
 
         private void DeleteFullActivities(IList<ActivityStructure> activities) {
 
-            if(!activities.Any(x => x.LocalStatus == LocalActivityStatus.ReadyForVeryFirstRemoteSave || x.LocalStatus == LocalActivityStatus.New)) {
+            if(!activities.Any(x => x.LocalStatus == LocalActivityStatus.ReadyForVeryFirstRemoteSave || x.Identifier != 0)) {
                 if(MessageBox.Show(
                     string.Format("Vær opmærksom på du ikke har indleveret disse aktiviteter endnu. Er du sikker på du vil slette {0} aktiviteter?", activities.Count),
                     "Slet aktiviteter",

@@ -34,7 +34,7 @@ namespace Peltezo.Naturdata.Client.Builders
 
         public static ActivityCoreDataViewModel WithActivity(this ActivityCoreDataViewModel coreDataViewModel, ActivityStructure activity)
         {
-            coreDataViewModel.InitializeDate(activity.StartDateTime, activity.EndDateTime);
+            coreDataViewModel.InitializeDate(activity.StartDateTime == default(DateTime) ? (DateTime?)null : activity.StartDateTime, activity.EndDateTime);
             coreDataViewModel.JournalId = activity.JournalNumber;
             coreDataViewModel.Note = activity.NoteText;
             coreDataViewModel.BuildInventors(activity);

@@ -53,7 +53,7 @@ namespace Peltezo.Naturdata.Client.Builders
         public static SubActivityViewModel WithLocation(this SubActivityViewModel model,SubActivityDefinitionStructure subActivityDef, LocationStructure location, int activityStatusCode)
         {
             if (location == null || !model.GeographicallyLocatedIndicator) return model;
-            var locationView = _container.Resolve<LocationViewModel>( new { location = location });
+            var locationView = _container.Resolve<LocationViewModel>( new { locationData = location });
             locationView.ActivityStatusCode = activityStatusCode;
             locationView.IsShapeSupported = subActivityDef.IsShape;
             locationView.IsLineSupported = subActivityDef.IsLine;

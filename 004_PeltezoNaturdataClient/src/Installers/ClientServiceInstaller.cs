@@ -25,6 +25,7 @@ namespace Peltezo.Naturdata.Client.Installers
             container.Register(Component.For<IImportExportActivityService>().ImplementedBy<ImportExportActivityService>());
             container.Register(Component.For<ActivityStatusChecker>().ImplementedBy<ActivityStatusChecker>().LifestyleSingleton());
             container.Register(Component.For<IStartupRunner>().ImplementedBy<StartupRunner>());
+            container.Register(Component.For<ISearchActivityCriteriaViewModel>().ImplementedBy<SearchActivityCriteriaViewModel>().LifeStyle.Transient);
             container.Register(Component.For<ILog>().UsingFactoryMethod(() => Logger.Current));
 
             container.Register(Component.For<IGeometryService>().ImplementedBy<GeometryService>());

@@ -37,7 +37,7 @@ namespace Peltezo.Naturdata.Client.Tasks
             Uri uri;
             if (!Uri.TryCreate(_endpoint, UriKind.RelativeOrAbsolute, out uri))
             {
-                Logger.Current.Debug("The endpoint is incorrect format: " + uri);
+                Logger.Current.Debug("The endpoint is incorrect format: " + _endpoint);
                 return;
             }
 
@@ -55,25 +55,21 @@ namespace Peltezo.Naturdata.Client.Tasks
                 });
                 var ids = messages.Select(x => x.Id).ToList();
                 // Remove all local messages that was removed from the service
-                var messagesToBeRemoved = _repository.GetAllMessages().Where(x => !ids.Contains(x.Id)).ToList();
+                var messagesToBeRemoved = _repository.Find().Where(x => !ids.Contains(x.Id)).ToList();
 
                 foreach (var message in messagesToBeRemoved)
                 {
-                    _repository.Delete(message.Id);
+                    _repository.Remove(message);
                 }
 
                 // Insert all new and update the old ones
-                var unreadCount = _repository.GetAllMessages().Count(x => !x.Read);
+                var unreadCount = _repository.UnreadCount;
                 foreach (var message in messages)
                 {
-                    var old = _repository.GetBy(message.Id);
-                    if (old == null) _repository.Insert(message);
-                    else if (old.UpdatedDate != message.UpdatedDate) _repository.Update(message);
+                    _repository.AddOrUpdateByUpdatedDate(message);
                 }
-                _repository.SaveChange();
-                var newUnreadCount = _repository.GetAllMessages().Count(x => !x.Read);
-                if (newUnreadCount > unreadCount)
-                    _eventAggregator.GetEvent<FetchMessagesDoneEvent>().Publish(newUnreadCount);
+                if (_repository.UnreadCount > unreadCount)
+                    _eventAggregator.GetEvent<FetchMessagesDoneEvent>().Publish(_repository.UnreadCount);
             });
         }
     }

@@ -65,7 +65,7 @@ namespace Peltezo.Naturdata.Client.ViewModels
             _delActs = delActs.ToList();
             foreach (var act in _delActs)
             {
-                if (act.LocalStatus != LocalActivityStatus.Deleted && act.LocalStatus != LocalActivityStatus.New)
+                if (act.Identifier == 0)
                 {
                     _uncommittedActs.Add(act);
                 }

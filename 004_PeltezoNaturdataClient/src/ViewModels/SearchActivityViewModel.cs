@@ -788,7 +788,8 @@ namespace Peltezo.Naturdata.Client.ViewModels
                 var currentSpecies = SearchActivityCriteria.SelectedSpeciesList.Select(species => new CurrentSpeciesViewModel
                 {
                     Identifier = species.Id,
-                    DisplayName = StringFormatter.ToDisplayName(species)
+                    DisplayName = StringFormatter.ToDisplayName(species),
+                    SpeciesStructure = species
                 }).ToList();
                 searchSpeciesViewModel.Initialize(currentSpecies);
             }

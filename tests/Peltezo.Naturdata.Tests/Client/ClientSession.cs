@@ -1,23 +1,30 @@
 using System;
+using System.Collections.Specialized;
+using System.Configuration;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using Castle.MicroKernel.Registration;
+using Castle.MicroKernel.Resolvers.SpecializedResolvers;
+using Castle.Windsor;
 using log4net;
 using Peltezo.Naturdata.Client.Helpers;
 using Peltezo.Naturdata.Client.Infrastructure;
 using Peltezo.Naturdata.Client.Infrastructure.IoC;
+using Peltezo.Naturdata.Client.Installers;
 using Peltezo.Naturdata.Client.Models;
-using Peltezo.Naturdata.Client.Tasks;
 using Peltezo.Naturdata.Domain;
 using Peltezo.Naturdata.Domain.DomainEvents;
 using Peltezo.Naturdata.Domain.Infrastructure.Interfaces;
+using Peltezo.Naturdata.Domain.Repositories;
 using Peltezo.Naturdata.NaturDbService13Proxy;
 
 namespace Peltezo.Naturdata.Tests.Client
 {
     /// <summary>
-    /// The client's start for one signed-in user, as App and the user selection run it (the WPF parts left out): data folders,
-    /// the container with every installer (Bootstrapper.Initialize without the Win32 message-box hook), the user session (StartupUserSessionTask), the database check and the metadata
-    /// download StartupRunner hands to its Worker, run here directly through ScenarioImpl.
+    /// The client's start for one signed-in user, as App and the user selection run it, followed through the code where Mono
+    /// can't load WPF: data folders, the container, the user session, the database check and the metadata download
+    /// StartupRunner hands to its Worker, run here directly through ScenarioImpl.
     /// </summary>
     public static class ClientSession
     {
@@ -41,14 +48,30 @@ namespace Peltezo.Naturdata.Tests.Client
         private static UserMetadata Start()
         {
             AppConfigManager.Instance.Initialize();
+            DataAccess.MonoEntitySchemas.Install();
             Directory.CreateDirectory(Path.Combine(ConfigurationHelper.ExecutionPath, "gdal-data"));
-            Container.Initialize();
-            DomainEventPublisher.SetDefaultPublisher(new DomainEventPublisher(Container.Current));
+            // Container.Initialize, less the two installers that scan the client assembly (its WPF types don't load here)
+            var container = new WindsorContainer();
+            container.Kernel.Resolver.AddSubResolver(new CollectionResolver(container.Kernel, false));
+            container.Kernel.Resolver.AddSubResolver(new ListResolver(container.Kernel));
+            container.Register(Component.For<IWindsorContainer>().Instance(container));
+            container.Install(new PrismInstaller(), new ServiceBusInstaller(), new ClientServiceInstaller(), new ProxyTaskInstaller(),
+                new DomainFacadeInstaller(), new ObjectMapperInstaller(), new ProxyTasksInstaller(), new MetadataRepositoryInstaller(),
+                new IdentityProviderListRepositoryInstaller());
+            typeof(Container).GetField("_container", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, container);
+            DomainEventPublisher.SetDefaultPublisher(new DomainEventPublisher(container));
 
+            // the sign-in's result and StartupUserSessionTask's steps (the task also sets the WPF App's flag, which can't load here)
             var user = NewUser("Karen Testbruger");
             ApplicationContext.Current.SaveUserMetadata(user);
-            new StartupUserSessionTask(user, false).Execute();
+            ApplicationContext.Current.LoggedInUser.SetUserMetadata(user);
+            AppConfigManager.Instance.GetDataLocationAndCreateIfNotExistsForLoggedInUser();
+            Container.InstallComponentDependingOnDataLocation();
             new ChangeScriptManager(Log).DetectAndRun();
+            // under Mono the first Entity Framework metadata load empties the appSettings collection: load it once, then put them back
+            var settings = new NameValueCollection(ConfigurationManager.AppSettings);
+            container.Resolve<IActivityCommitHistoryReadRepository>().GetFor(Guid.Empty);
+            foreach (string key in settings) ConfigurationManager.AppSettings.Set(key, settings[key]);
 
             var metadata = Container.Current.Resolve<IMetadata>();
             var stored = metadata.GetMetadatasFromStorage().ToList();

@@ -29,6 +29,7 @@ namespace Peltezo.Naturdata.Client.Infrastructure.AutoMapperRegistration
                              o => o.MapFrom(s => !s.HidePctShareIndicator))
                       .ForMember(d => d.VBVID, 
                              o => o.MapFrom(x=> x.VBVID))
+                      .ForMember(d => d.NatureTypeListCode, o => o.MapFrom(s => s.CodeList))
                       .AfterMap((def, ctrl) =>
                                 {
                                     if(string.IsNullOrWhiteSpace(def.DefaultVal))

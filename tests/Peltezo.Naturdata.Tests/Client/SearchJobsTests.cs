@@ -1,0 +1,100 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Peltezo.Naturdata.Client.Infrastructure.Interfaces;
+using Peltezo.Naturdata.Client.Infrastructure.IoC;
+using Peltezo.Naturdata.Domain.ApiContracts.Exports;
+using Peltezo.Naturdata.Domain;
+using Peltezo.Naturdata.Domain.CommandBus;
+using Peltezo.Naturdata.Domain.Commands;
+using Peltezo.Naturdata.Domain.ReadModelFacades;
+using Peltezo.Naturdata.Domain.Services;
+using Peltezo.Naturdata.Domain.Tasks;
+using Peltezo.Naturdata.NaturDbService13Proxy;
+using Peltezo.Naturdata.Tests.TestSupport;
+using Xunit;
+
+namespace Peltezo.Naturdata.Tests.Client
+{
+    /// <summary>
+    /// C14 search on the server and download of hits, C15 export of the hits. SearchActivityViewModel and
+    /// ActivityExportViewModel hold WPF types in their fields (map popup), so under Mono they can't load: the criteria come from
+    /// the criteria view model they are given, and the tasks are those their commands build.
+    /// </summary>
+    [Collection(NaturDbServerCollection.Name)]
+    public class SearchJobsTests
+    {
+        public SearchJobsTests()
+        {
+            var user = ClientSession.User;
+        }
+
+        private static ISearchActivityCriteriaViewModel Criteria(string journal)
+        {
+            var criteria = Container.Current.Resolve<ISearchActivityCriteriaViewModel>();
+            criteria.JournalIdentifier = journal;
+            criteria.SelectedProgram = criteria.Programs.Single(p => p.Identifier == 10);
+            return criteria;
+        }
+
+        [Fact]
+        public void Search_TheCriteriaViewFindsTheHitAndItsFacet_AndTheHitNotStoredLocallyIsDownloaded()
+        {
+            var activity = ActivityJobsTests.Committed();
+            Container.Current.Resolve<ICommandSender>().Send(new DeleteActivityCommand(activity.Id));
+            var criteria = Criteria(activity.JournalNumber);
+            Assert.Equal(11, ((Peltezo.Naturdata.Client.ViewModels.SearchActivityCriteriaViewModel)criteria).SelectedActivityType.Identifier);
+
+            // SearchActivity(0) and LoadActivityTreeNode(null)
+            criteria.Page = 0;
+            criteria.PageSize = 100;
+            ActivitySearchResultStructure found = null;
+            IList<ActivityTreeNodeStructure> tree = null;
+            var facet = criteria.SearchCriterion.Clone();
+            facet.FacetType = 1;
+            UserJobsTests.Run(new ITask[] { new SearchActivityListTask(ClientSession.Log, criteria.SearchCriterion.ToSearchRequest(), r => found = r), new SearchActivityTreeNodesTask(ClientSession.Log, facet.ToSearchRequest(), n => tree = n) });
+            var hit = found.SearchResultStructures.Single();
+            Assert.Equal(activity.Identifier, hit.ActivityId);
+            Assert.Equal(1, tree.Single(n => n.Id == 11).TotalActivities);
+
+            // DoGetActivity: the hits not stored locally, each fetched, stored and given its map images
+            var service = Container.Current.Resolve<IActivityService>();
+            Assert.False(service.ActivityExists(hit.ActivityId));
+            var images = new Peltezo.Naturdata.Client.Tasks.GenerateActivityImagesTask(hit.ActivityId, ClientSession.Log);
+            var stored = Guid.Empty;
+            UserJobsTests.Run(new ITask[] { new GetActivityByIdentifierTask(hit.ActivityId, r => { images.Activity = r; stored = service.SaveLocallyNewActivity(r); }, ClientSession.Log) { StopOnFailed = true }, images });
+            Assert.True(service.ActivityExists(hit.ActivityId));
+            var local = Container.Current.Resolve<IActivityReadModelFacade>().GetById(stored);
+            Assert.Equal(activity.Identifier, local.Identifier);
+            Assert.Equal(LocalActivityStatus.Committed, local.LocalStatus);
+        }
+
+        [Fact]
+        public void Export_OfTheCriteriasHits_WritesTheActivityTypesWorkbook_TheSpeciesWorkbook_AndTheGeometryFile()
+        {
+            var activity = ActivityJobsTests.Committed();
+            // ActivityExportViewModel.GetSearchCriterion: every hit, no paging
+            var criterion = Criteria(activity.JournalNumber).SearchCriterion;
+            criterion.Page = 0;
+            criterion.PageSize = 0;
+            var token = Container.Current.Resolve<IRequestSecurityToken>();
+            var folder = Path.Combine(Path.GetTempPath(), "NaturApplHent_" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            try
+            {
+                Assert.Equal(ProcessStatus.Succeeded, new ExportActivityTask(ClientSession.Log, token, folder, criterion, m => { }, r => { }).Execute().Status);
+                Assert.Equal(ProcessStatus.Succeeded, new ExportActivitySpeciesTask(ClientSession.Log, token, folder, criterion, m => { }, r => { }).Execute().Status);
+                var shape = Path.Combine(folder, "geometri.zip");
+                Assert.Equal(ProcessStatus.Succeeded, new ExportGeometryTask(criterion, ExportGeomFormat.ShapeFile, b => File.WriteAllBytes(shape, b), ClientSession.Log).Execute().Status);
+
+                Assert.Equal(new[] { "ActivitySpecies.xlsx", "Vandhuller.xlsx", "geometri.zip" }, Directory.GetFiles(folder).Select(Path.GetFileName).OrderBy(f => f, StringComparer.Ordinal));
+                Assert.True(new FileInfo(shape).Length > 0);
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
+        }
+    }
+}
