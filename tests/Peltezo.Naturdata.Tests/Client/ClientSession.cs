@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Specialized;
 using System.Configuration;
 using System.IO;
 using System.Linq;
@@ -68,10 +67,6 @@ namespace Peltezo.Naturdata.Tests.Client
             AppConfigManager.Instance.GetDataLocationAndCreateIfNotExistsForLoggedInUser();
             Container.InstallComponentDependingOnDataLocation();
             new ChangeScriptManager(Log).DetectAndRun();
-            // under Mono the first Entity Framework metadata load empties the appSettings collection: load it once, then put them back
-            var settings = new NameValueCollection(ConfigurationManager.AppSettings);
-            container.Resolve<IActivityCommitHistoryReadRepository>().GetFor(Guid.Empty);
-            foreach (string key in settings) ConfigurationManager.AppSettings.Set(key, settings[key]);
 
             var metadata = Container.Current.Resolve<IMetadata>();
             var stored = metadata.GetMetadatasFromStorage().ToList();

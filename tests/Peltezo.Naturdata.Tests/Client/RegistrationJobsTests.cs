@@ -224,46 +224,49 @@ namespace Peltezo.Naturdata.Tests.Client
         [Fact]
         public void C4_MainWindow_RemembersProgramAndType_AndShowsTheChildActivitiesOfTheSelection()
         {
-            var first = Resolve<MainWindowViewModel>();
-            first.SelectedProgram = first.Programs.Single(p => p.Identifier == 10);
-            first.SelectedActivityType = first.ActivityTypes.Single(p => p.Identifier == 11);
-            var up = AppConfigManager.Instance.GetUserPreference();
-            Assert.Equal(new[] { 10, 11 }, new[] { up.ParentProgramIdentifier, up.ChildProgramIdentifier });
-
-            // the next main window (InitializeData) picks the remembered program, which brings back the remembered type
-            var main = Resolve<MainWindowViewModel>();
-            main.SelectedProgram = main.Programs.Single(p => p.Identifier == up.ParentProgramIdentifier);
-            Assert.Equal(11, main.SelectedActivityType.Identifier);
-            Assert.True(main.EnableAdd);
-
-            var child = SaveNew("J-" + Guid.NewGuid(), r => { });
-            var station = new ActivityStructure
+            // disposed: their list reload (a Worker, WPF) must not answer other tests' ReselectParentActivityEvent
+            using (var first = Resolve<MainWindowViewModel>())
+            using (var main = Resolve<MainWindowViewModel>())
             {
-                ProgramId = 10, ProgramName = "Naturovervågning", AuthorityId = 101, StatusCode = 20, StartDateTime = new DateTime(2026, 4, 1), JournalNumber = "S-" + Guid.NewGuid(), LocalGUID = Guid.NewGuid(),
-                Location = new LocationStructure { ID = Guid.NewGuid(), Name = "Station", ShapeWkt = "POINT (550000 6200000)", SRId = 25832, GeomType = 3 },
-                ChildActivityStructures = { new ChildActivityStructure { Id = Guid.NewGuid(), LocalChildActivityId = child.Id, ProgramId = 11, StatusId = 20, StartDateTime = child.StartDateTime, StedNavn = "Skovsøen" } }
-            };
-            var stationId = Resolve<IActivityService>().SaveLocallyNewActivity(station);
-            var item = Resolve<IActivityService>().Search(new SearchActivityOnViewCriterion { ActivityState = ActivityState.All, Keyword = station.JournalNumber }).Single();
-            var shown = new ManualResetEventSlim();
-            bool? hasChildren = null;
-            main.ShowChildActivities = b => { hasChildren = b; shown.Set(); };
+                first.SelectedProgram = first.Programs.Single(p => p.Identifier == 10);
+                first.SelectedActivityType = first.ActivityTypes.Single(p => p.Identifier == 11);
+                var up = AppConfigManager.Instance.GetUserPreference();
+                Assert.Equal(new[] { 10, 11 }, new[] { up.ParentProgramIdentifier, up.ChildProgramIdentifier });
 
-            main.SelectedActivity = item;
-            main.SelectedActivitiesChangedCommand.Execute(new List<ActivityItemModel> { item });
+                // the next main window (InitializeData) picks the remembered program, which brings back the remembered type
+                main.SelectedProgram = main.Programs.Single(p => p.Identifier == up.ParentProgramIdentifier);
+                Assert.Equal(11, main.SelectedActivityType.Identifier);
+                Assert.True(main.EnableAdd);
 
-            Assert.True(shown.Wait(TimeSpan.FromSeconds(20)));
-            Assert.True(hasChildren);
-            var listed = main.ChildActivityView.ChildActivities.Single();
-            Assert.Equal(new object[] { child.Id, "Vandhuller", "Kladde", "Naturovervågning" }, new object[] { listed.LocalChildActivityId, listed.ProgramName, listed.StatusName, listed.ParentProgramName });
-            Assert.Equal(stationId, main.ChildActivityView.ParentActivity.Id);
-            Assert.True(main.ChildActivityView.IsEnableAdd);
+                var child = SaveNew("J-" + Guid.NewGuid(), r => { });
+                var station = new ActivityStructure
+                {
+                    ProgramId = 10, ProgramName = "Naturovervågning", AuthorityId = 101, StatusCode = 20, StartDateTime = new DateTime(2026, 4, 1), JournalNumber = "S-" + Guid.NewGuid(), LocalGUID = Guid.NewGuid(),
+                    Location = new LocationStructure { ID = Guid.NewGuid(), Name = "Station", ShapeWkt = "POINT (550000 6200000)", SRId = 25832, GeomType = 3 },
+                    ChildActivityStructures = { new ChildActivityStructure { Id = Guid.NewGuid(), LocalChildActivityId = child.Id, ProgramId = 11, StatusId = 20, StartDateTime = child.StartDateTime, StedNavn = "Skovsøen" } }
+                };
+                var stationId = Resolve<IActivityService>().SaveLocallyNewActivity(station);
+                var item = Resolve<IActivityService>().Search(new SearchActivityOnViewCriterion { ActivityState = ActivityState.All, Keyword = station.JournalNumber }).Single();
+                var shown = new ManualResetEventSlim();
+                bool? hasChildren = null;
+                main.ShowChildActivities = b => { hasChildren = b; shown.Set(); };
 
-            // the child view's actions get their handler with the arguments they pass
-            var children = new List<ChildActivityItemModel> { listed };
-            Assert.NotNull(Container.Current.Resolve<ExportChildActivityHandler>(new { parentActivity = main.ChildActivityView.ParentActivity, childActivities = children }));
-            Assert.NotNull(Container.Current.Resolve<OpenChildActivityHandler>(new { parentActivity = main.ChildActivityView.ParentActivity, childActivity = listed }));
-            Assert.NotNull(Container.Current.Resolve<DeleteChildActivityHandler>(new { childActivities = children, parentActivity = main.ChildActivityView.ParentActivity }));
+                main.SelectedActivity = item;
+                main.SelectedActivitiesChangedCommand.Execute(new List<ActivityItemModel> { item });
+
+                Assert.True(shown.Wait(TimeSpan.FromSeconds(20)));
+                Assert.True(hasChildren);
+                var listed = main.ChildActivityView.ChildActivities.Single();
+                Assert.Equal(new object[] { child.Id, "Vandhuller", "Kladde", "Naturovervågning" }, new object[] { listed.LocalChildActivityId, listed.ProgramName, listed.StatusName, listed.ParentProgramName });
+                Assert.Equal(stationId, main.ChildActivityView.ParentActivity.Id);
+                Assert.True(main.ChildActivityView.IsEnableAdd);
+
+                // the child view's actions get their handler with the arguments they pass
+                var children = new List<ChildActivityItemModel> { listed };
+                Assert.NotNull(Container.Current.Resolve<ExportChildActivityHandler>(new { parentActivity = main.ChildActivityView.ParentActivity, childActivities = children }));
+                Assert.NotNull(Container.Current.Resolve<OpenChildActivityHandler>(new { parentActivity = main.ChildActivityView.ParentActivity, childActivity = listed }));
+                Assert.NotNull(Container.Current.Resolve<DeleteChildActivityHandler>(new { childActivities = children, parentActivity = main.ChildActivityView.ParentActivity }));
+            }
         }
 
         [Fact]
