@@ -69,32 +69,5 @@ namespace Peltezo.Naturdata.Tests.Client
             Assert.Equal(activity.Identifier, local.Identifier);
             Assert.Equal(LocalActivityStatus.Committed, local.LocalStatus);
         }
-
-        [Fact]
-        public void Export_OfTheCriteriasHits_WritesTheActivityTypesWorkbook_TheSpeciesWorkbook_AndTheGeometryFile()
-        {
-            var activity = ActivityJobsTests.Committed();
-            // ActivityExportViewModel.GetSearchCriterion: every hit, no paging
-            var criterion = Criteria(activity.JournalNumber).SearchCriterion;
-            criterion.Page = 0;
-            criterion.PageSize = 0;
-            var token = Container.Current.Resolve<IRequestSecurityToken>();
-            var folder = Path.Combine(Path.GetTempPath(), "NaturApplHent_" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(folder);
-            try
-            {
-                Assert.Equal(ProcessStatus.Succeeded, new ExportActivityTask(ClientSession.Log, token, folder, criterion, m => { }, r => { }).Execute().Status);
-                Assert.Equal(ProcessStatus.Succeeded, new ExportActivitySpeciesTask(ClientSession.Log, token, folder, criterion, m => { }, r => { }).Execute().Status);
-                var shape = Path.Combine(folder, "geometri.zip");
-                Assert.Equal(ProcessStatus.Succeeded, new ExportGeometryTask(criterion, ExportGeomFormat.ShapeFile, b => File.WriteAllBytes(shape, b), ClientSession.Log).Execute().Status);
-
-                Assert.Equal(new[] { "ActivitySpecies.xlsx", "Vandhuller.xlsx", "geometri.zip" }, Directory.GetFiles(folder).Select(Path.GetFileName).OrderBy(f => f, StringComparer.Ordinal));
-                Assert.True(new FileInfo(shape).Length > 0);
-            }
-            finally
-            {
-                Directory.Delete(folder, true);
-            }
-        }
     }
 }

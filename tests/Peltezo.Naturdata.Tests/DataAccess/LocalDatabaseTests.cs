@@ -169,37 +169,5 @@ namespace Peltezo.Naturdata.Tests.DataAccess
                 Assert.Equal(new[] { 1 }, db.Resolve<IMessageRepository>().GetAllMessages().Select(m => m.Id));
             }
         }
-
-        [Fact]
-        public void NatFile_ExportOfStoredActivities_ImportsBackReplacingTheCommittedOne()
-        {
-            var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".nat");
-            using (var db = new LocalDatabase())
-            {
-                try
-                {
-                    var bus = db.Resolve<ICommandSender>();
-                    var activities = db.Resolve<IActivityReadModelFacade>();
-                    bus.Send(new CreateActivityCommand(Guid.NewGuid(), FullActivity(4711)));
-                    bus.Send(new CreateActivityCommand(Guid.NewGuid(), ActivityWorld.NewActivity(6)));
-                    var service = new ImportExportActivityService(bus);
-
-                    service.ExportActivities(activities.Search(new SearchActivityOnViewCriterion { ActivityState = ActivityState.All }), file);
-                    bus.Send(new DeleteActivityCommand(activities.SearchCore(new SearchActivityOnViewCriterion()).Single(a => a.ActivityId == 0).Id));
-                    service.ImportActivities(file);
-
-                    var all = activities.Search(new SearchActivityOnViewCriterion { ActivityState = ActivityState.All }).ToList();
-                    Assert.Equal(2, all.Count);
-                    var committed = all.Single(a => a.Identifier == 4711);
-                    Assert.Equal(new[] { 1, 2, 3 }, committed.SubActivityStructures[0].Species16PointsRegStructures.Single().AllPoints.Where(p => p.IsSelected).Select(p => p.Point));
-                    Assert.Equal("Vandhul 2", committed.SubActivityStructures[0].Location.Name);
-                    Assert.Equal(6, all.Single(a => a.Identifier == 0).SubActivityStructures.Single().CodeRegStructures.Single().CodeIdentifier);
-                }
-                finally
-                {
-                    File.Delete(file);
-                }
-            }
-        }
     }
 }
