@@ -11,7 +11,6 @@ using System.Configuration;
 using System.Linq;
 using System.Net;
 using System.Text;
-using System.Web;
 using Newtonsoft.Json.Linq;
 
 namespace Peltezo.Naturdata.Domain

@@ -6,8 +6,6 @@ namespace Peltezo.Naturdata.Domain
         Closed,
         Committed,
         CommittedButChangedLocally,
-        New,
-        Deleted,
         ReadyForVeryFirstRemoteSave,
         Changed = CommittedButChangedLocally
     }

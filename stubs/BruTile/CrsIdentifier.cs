@@ -26,10 +26,5 @@ namespace BruTile.Wmts
                 return false;
             return true;
         }
-
-        public override string ToString()
-        {
-            return string.IsNullOrEmpty(Version) ? Authority + ":" + Identifier : "urn:ogc:def:crs:" + Authority + ":" + Version + ":" + Identifier;
-        }
     }
 }

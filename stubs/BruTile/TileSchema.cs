@@ -20,13 +20,6 @@ namespace BruTile
         public double MaxY { get; private set; }
         public double CenterX { get { return (MinX + MaxX) / 2.0; } }
         public double CenterY { get { return (MinY + MaxY) / 2.0; } }
-        public double Width { get { return MaxX - MinX; } }
-        public double Height { get { return MaxY - MinY; } }
-
-        public bool Intersects(Extent box)
-        {
-            return !(box.MinX > MaxX || box.MaxX < MinX || box.MinY > MaxY || box.MaxY < MinY);
-        }
     }
 
     public struct Resolution
@@ -82,7 +75,6 @@ namespace BruTile
     public interface ITileSchema
     {
         string Name { get; }
-        string Srs { get; }
         Extent Extent { get; }
         string Format { get; }
         YAxis YAxis { get; }
@@ -97,7 +89,6 @@ namespace BruTile
         int GetMatrixFirstRow(string level);
         IEnumerable<TileInfo> GetTileInfos(Extent extent, string level);
         IEnumerable<TileInfo> GetTileInfos(Extent extent, double unitsPerPixel);
-        Extent GetExtentOfTilesInView(Extent extent, string level);
     }
 
     public static class TileTransform

@@ -3,16 +3,10 @@ using System.Collections.ObjectModel;
 
 namespace Microsoft.Expression.Encoder.Devices
 {
-    public enum EncoderDeviceType { Audio, Video }
+    public enum EncoderDeviceType { Video }
 
     public class EncoderDevice
     {
-        public EncoderDevice(string name, string devicePath)
-        {
-            Name = name;
-            DevicePath = devicePath;
-        }
-
         public string Name { get; private set; }
         public string DevicePath { get; private set; }
     }

@@ -90,12 +90,8 @@ namespace OSGeo.OGR
 
         public Geometry(wkbGeometryType type)
         {
-            switch (type)
-            {
-                case wkbGeometryType.wkbPoint: _geometry = GeometryFactory.Default.CreatePoint(); break;
-                case wkbGeometryType.wkbLineString: _geometry = GeometryFactory.Default.CreateLineString(); break;
-                default: throw new NotSupportedException("Creating an empty " + type + " is not supported.");
-            }
+            if (type != wkbGeometryType.wkbPoint) throw new NotSupportedException("Creating an empty " + type + " is not supported.");
+            _geometry = GeometryFactory.Default.CreatePoint();
         }
 
         internal Geometry(NtsGeometry geometry) { _geometry = geometry; }
@@ -123,13 +119,10 @@ namespace OSGeo.OGR
             }
         }
 
-        /// <summary>Sets the point, or appends a vertex to the line string.</summary>
+        /// <summary>Sets the point.</summary>
         public void AddPoint_2D(double x, double y)
         {
-            var c = new Coordinate(x, y);
-            _geometry = _geometry is Point
-                ? (NtsGeometry)GeometryFactory.Default.CreatePoint(c)
-                : GeometryFactory.Default.CreateLineString(_geometry.Coordinates.Concat(new[] { c }).ToArray());
+            _geometry = GeometryFactory.Default.CreatePoint(new Coordinate(x, y));
         }
 
         public void GetPoint_2D(int point, double[] argout)

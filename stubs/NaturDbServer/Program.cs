@@ -84,6 +84,7 @@ app.MapGet("/metadata/{name}.json", (string name) =>
 
 // messages, bug-report mail
 app.MapGet("/messages", () => Results.Text(store.Locked(() => store.Messages.ToJsonString()), "application/json", Encoding.UTF8));
+// the server side's own part: publishing a message, reading the mail it received
 app.MapPost("/messages", (JsonObject msg) => store.Locked(() => store.AddMessage(msg)));
 app.MapPost("/mail", (JsonObject mail) =>
 {
@@ -98,7 +99,7 @@ app.MapGet("/update/version.txt", () => Results.Text(Update.Version(updateDir)))
 app.MapGet("/update/{file}.zip", (string file) => Results.File(Update.Package(updateDir), "application/zip", file + ".zip"));
 
 // the migration information the client's installer reads (MIGRATION_URL line naming the package)
-app.MapGet("/update/migration.txt", (HttpRequest r) => Results.Text("VERSION=" + Update.Version(updateDir) + "\nMIGRATION_URL=" + r.Scheme + "://" + r.Host + "/update/Peltezo.Naturdata.Client.zip\n"));
+app.MapGet("/update/migration.txt", (HttpRequest r) => Results.Text("MIGRATION_URL=" + r.Scheme + "://" + r.Host + "/update/Peltezo.Naturdata.Client.zip\n"));
 
 // report page of a committed activity (the client opens NatureReportSiteUrl + id in the browser)
 app.MapGet("/report/{id:int}", (int id) => store.Locked(() => Report.Page(store, id)));

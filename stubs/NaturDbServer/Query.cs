@@ -40,13 +40,10 @@ public static class Search
 			r = r.Where(a => Env.Str(a["Id"]) == text.Trim() || Has(a["NoteText"], text) || Has(a["JournalNumber"], text) || Has(a["ProgramName"], text) || Has(a["Location"]?["Name"], text)).ToList();
 		if (!string.IsNullOrWhiteSpace(Env.Str(q["JournalNumber"]))) r = r.Where(a => Has(a["JournalNumber"], Env.Str(q["JournalNumber"]))).ToList();
 		if (!string.IsNullOrWhiteSpace(Env.Str(q["LocationName"]))) r = r.Where(a => Has(a["Location"]?["Name"], Env.Str(q["LocationName"]))).ToList();
-		if (!string.IsNullOrWhiteSpace(Env.Str(q["SpeciesName"])))
-			r = r.Where(a => Subs(a, "SpeciesRegs").Any(x => Has(s.Find("Species", Env.Int(x["SpeciesId"]))?["Name"], Env.Str(q["SpeciesName"])))).ToList();
 		if ((bool?)q["HasDocuments"] == true) r = r.Where(a => s.Docs.Values.Any(d => d.ActivityId == Env.Int(a["Id"]))).ToList();
 		if (Date(q["DateFrom"]) is { } from) r = r.Where(a => Date(a["StartDateTime"]) >= from).ToList();
 		if (Date(q["DateTo"]) is { } to) r = r.Where(a => Date(a["StartDateTime"]) <= to).ToList();
 		if (Env.Int(q["StartYear"]) is > 0 and var year) r = r.Where(a => Date(a["StartDateTime"])?.Year == year).ToList();
-		if (Env.Int(q["FromId"]) is > 0 and var fromId) r = r.Where(a => Env.Int(a["Id"]) >= fromId).ToList();
 		return r.OrderBy(a => Env.Int(a["Id"])).ToList();
 	}
 
@@ -180,7 +177,7 @@ public static class Export
 	public static IResult Geometry(Store s, JsonObject q, string format)
 	{
 		var items = Search.Filter(s, q).Where(a => !string.IsNullOrEmpty(Env.Str(a["Location"]?["ShapeWkt"]))).ToList();
-		if (format.Equals("GML", StringComparison.OrdinalIgnoreCase) || format == "1")
+		if (format.Equals("GML", StringComparison.OrdinalIgnoreCase))
 		{
 			var sb = new StringBuilder("<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<wfs:FeatureCollection xmlns:wfs=\"http://www.opengis.net/wfs\" xmlns:gml=\"http://www.opengis.net/gml\">\n");
 			foreach (var a in items)

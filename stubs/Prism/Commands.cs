@@ -18,19 +18,9 @@ namespace Microsoft.Practices.Prism.Commands
 
         public event EventHandler CanExecuteChanged;
 
-        public void RaiseCanExecuteChanged()
-        {
-            var handler = CanExecuteChanged;
-            if (handler != null) handler(this, EventArgs.Empty);
-        }
-
         bool ICommand.CanExecute(object parameter) { return _canExecute(parameter); }
 
         void ICommand.Execute(object parameter) { _execute(parameter); }
-
-        protected bool CanExecute(object parameter) { return _canExecute(parameter); }
-
-        protected void Execute(object parameter) { _execute(parameter); }
     }
 
     public class DelegateCommand : DelegateCommandBase
@@ -42,10 +32,6 @@ namespace Microsoft.Practices.Prism.Commands
         {
             if (executeMethod == null || canExecuteMethod == null) throw new ArgumentNullException("executeMethod");
         }
-
-        public void Execute() { Execute(null); }
-
-        public bool CanExecute() { return CanExecute(null); }
     }
 
     public class DelegateCommand<T> : DelegateCommandBase
@@ -57,9 +43,5 @@ namespace Microsoft.Practices.Prism.Commands
         {
             if (executeMethod == null || canExecuteMethod == null) throw new ArgumentNullException("executeMethod");
         }
-
-        public void Execute(T parameter) { base.Execute(parameter); }
-
-        public bool CanExecute(T parameter) { return base.CanExecute(parameter); }
     }
 }

@@ -6,7 +6,7 @@ using System.Threading;
 
 namespace Microsoft.Practices.Prism.Events
 {
-    public enum ThreadOption { PublisherThread, UIThread, BackgroundThread }
+    public enum ThreadOption { PublisherThread, UIThread }
 
     public class SubscriptionToken { }
 
@@ -89,11 +89,6 @@ namespace Microsoft.Practices.Prism.Events
             return Subscribe(action, threadOption, false);
         }
 
-        public SubscriptionToken Subscribe(Action<TPayload> action, bool keepSubscriberReferenceAlive)
-        {
-            return Subscribe(action, ThreadOption.PublisherThread, keepSubscriberReferenceAlive);
-        }
-
         public SubscriptionToken Subscribe(Action<TPayload> action, ThreadOption threadOption, bool keepSubscriberReferenceAlive)
         {
             return Subscribe(action, threadOption, keepSubscriberReferenceAlive, null);
@@ -138,9 +133,6 @@ namespace Microsoft.Practices.Prism.Events
                     case ThreadOption.UIThread:
                         if (UIContext != null && UIContext != SynchronizationContext.Current) UIContext.Post(_ => action(payload), null);
                         else action(payload);
-                        break;
-                    case ThreadOption.BackgroundThread:
-                        ThreadPool.QueueUserWorkItem(_ => action(payload));
                         break;
                     default:
                         action(payload);

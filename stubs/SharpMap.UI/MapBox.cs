@@ -10,7 +10,7 @@ namespace SharpMap.Forms
 {
     public class MapBox : Control
     {
-        public enum Tools { Pan, ZoomIn, ZoomOut, Query, ZoomWindow, DrawPoint, DrawLine, DrawPolygon, None, Custom }
+        public enum Tools { Pan, DrawPoint, DrawLine, DrawPolygon, None, Custom }
 
         private System.Drawing.Point? _dragStart;
 
@@ -93,14 +93,8 @@ namespace SharpMap.Forms.Tools
 {
     public class MapTool
     {
-        public MapTool(string name, string description)
-        {
-            Name = name;
-            Description = description;
-        }
+        public MapTool(string name, string description) { }
 
-        public string Name { get; private set; }
-        public string Description { get; private set; }
         public Cursor Cursor { get; set; }
         public bool Enabled { get; set; }
 

@@ -20,9 +20,7 @@ namespace SharpMap.Data.Providers
     {
         public GeometryProvider(IEnumerable<Geometry> geometries) { Geometries = new List<Geometry>(geometries); }
 
-        public GeometryProvider(Geometry geometry) : this(new[] { geometry }) { }
-
-        public GeometryProvider(string wellKnownText) : this(Converters.WellKnownText.GeometryFromWKT.Parse(wellKnownText)) { }
+        public GeometryProvider(string wellKnownText) : this(new[] { Converters.WellKnownText.GeometryFromWKT.Parse(wellKnownText) }) { }
 
         public IList<Geometry> Geometries { get; set; }
 
@@ -59,20 +57,15 @@ namespace SharpMap.Layers
 {
     public interface ILayer : System.IDisposable
     {
-        string LayerName { get; set; }
-        int SRID { get; set; }
-        bool Enabled { get; set; }
         Envelope Envelope { get; }
         void Render(Graphics g, Map map);
     }
 
     public abstract class Layer : DisposableObject, ILayer
     {
-        protected Layer(string layerName) { LayerName = layerName; Enabled = true; }
+        protected Layer(string layerName) { }
 
-        public string LayerName { get; set; }
         public int SRID { get; set; }
-        public bool Enabled { get; set; }
         public abstract Envelope Envelope { get; }
 
         public virtual void Render(Graphics g, Map map) { }
@@ -106,7 +99,7 @@ namespace SharpMap.Layers
         public override void Render(Graphics g, Map map)
         {
             var provider = DataSource as GeometryProvider;
-            if (!Enabled || Style == null || !Style.Enabled || provider == null) return;
+            if (Style == null || !Style.Enabled || provider == null) return;
             g.SmoothingMode = SmoothingMode;
             foreach (var geometry in provider.Geometries.Where(x => x != null))
                 for (int i = 0; i < geometry.NumGeometries; i++) Draw(g, map, geometry.GetGeometryN(i));

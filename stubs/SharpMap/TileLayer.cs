@@ -29,7 +29,7 @@ namespace SharpMap.Layers
         public override void Render(Graphics g, Map map)
         {
             var schema = TileSource.Schema;
-            if (!Enabled || schema.Resolutions.Count == 0) return;
+            if (schema.Resolutions.Count == 0) return;
             var view = map.Envelope;
             var extent = new Extent(view.MinX, view.MinY, view.MaxX, view.MaxY);
             foreach (var info in schema.GetTileInfos(extent, map.Zoom / map.Size.Width).Where(t => t.Index.Col >= 0 && t.Index.Row >= 0))

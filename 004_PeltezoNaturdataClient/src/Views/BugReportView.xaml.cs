@@ -8,16 +8,16 @@ using Peltezo.Naturdata.Client.ViewModels;
 
 namespace Peltezo.Naturdata.Client.Views
 {
-	public partial class BugReportView : Window, IView<BugReportViewModel>
-	{
-		public BugReportView()
-		{
-			InitializeComponent();
-		}
+    public partial class BugReportView : Window, IView<BugReportViewModel>
+    {
+        public BugReportView()
+        {
+            InitializeComponent();
+        }
 
-		public void SetContext(BugReportViewModel viewModel)
-		{
-			DataContext = viewModel;
-		}
-	}
+        public void SetContext(BugReportViewModel viewModel)
+        {
+            DataContext = viewModel;
+        }
+    }
 }

@@ -10,7 +10,6 @@ namespace Peltezo.Naturdata.Domain.Domain
             if (activity == null) throw new ArgumentNullException("activity");
 
             Identifier = inventorStructure.Identifier;
-            Alias = inventorStructure.Alias;
             DisplayName = inventorStructure.DisplayName;
             Email = inventorStructure.Email;
             FirstName = inventorStructure.FirstName;
@@ -21,7 +20,6 @@ namespace Peltezo.Naturdata.Domain.Domain
         }
 
         public int Identifier { get; private set; }
-        public string Alias { get; private set; }
         public string DisplayName { get; private set; }
         public string Email { get; private set; }
         public string FirstName { get; private set; }

@@ -13,7 +13,6 @@ namespace Peltezo.Naturdata.Domain.Domain
             ResultCode = receiptStructure.ResultCode;
             ResultReason = receiptStructure.ResultReason;
             ResultDetail = receiptStructure.ResultDetail;
-            ExecutionTime = receiptStructure.ExecutionTime;
         }
 
         public Guid LocalActivityId { get; private set; }
@@ -21,6 +20,5 @@ namespace Peltezo.Naturdata.Domain.Domain
         public int ResultCode { get; private set; }
         public string ResultReason { get; private set; }
         public string ResultDetail { get; private set; }
-        public string ExecutionTime { get; private set; }
     }
 }

@@ -139,7 +139,7 @@ namespace Peltezo.Naturdata.Tests.Client
             var user = ClientSession.User;
             var areas = Resolve<IOfflineMapAreaRepository>();
             var statuses = new List<OfflineMapStatusPayload>();
-            Resolve<IEventAggregator>().GetEvent<OfflineMapStatusUpdatedEvent>().Subscribe(statuses.Add, true);
+            Resolve<IEventAggregator>().GetEvent<OfflineMapStatusUpdatedEvent>().Subscribe(statuses.Add, ThreadOption.PublisherThread, true);
             var grid = MapFactory.CreateGridAreas(OfflineMapType.Tile1km);
             var first = grid[1000];
             var second = grid[1001];

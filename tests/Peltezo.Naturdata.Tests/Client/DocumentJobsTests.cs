@@ -45,7 +45,7 @@ namespace Peltezo.Naturdata.Tests.Client
             var activity = ClientJobTests.SaveLocalActivity(20, false);
             var changed = new List<DocumentStructure>();
             var events = Container.Current.Resolve<IEventAggregator>();
-            var token = events.GetEvent<DocumentChangedEvent>().Subscribe(changed.Add, true);
+            var token = events.GetEvent<DocumentChangedEvent>().Subscribe(changed.Add, ThreadOption.PublisherThread, true);
             try
             {
                 // DocumentsViewModel.DoCreateCommand's dialog

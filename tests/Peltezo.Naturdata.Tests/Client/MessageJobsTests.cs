@@ -43,7 +43,7 @@ namespace Peltezo.Naturdata.Tests.Client
             var unread = -1;
             using (var done = new ManualResetEventSlim())
             {
-                var token = Container.Current.Resolve<IEventAggregator>().GetEvent<FetchMessagesDoneEvent>().Subscribe(n => { unread = n; done.Set(); }, true);
+                var token = Container.Current.Resolve<IEventAggregator>().GetEvent<FetchMessagesDoneEvent>().Subscribe(n => { unread = n; done.Set(); }, ThreadOption.PublisherThread, true);
                 new FetchMessagesFromExternalEndpointTask(Endpoint, new MessageRepository(new SqlObjectContextFactory(AppConfigManager.Instance.BuildConnectionString())), Container.Current.Resolve<IEventAggregator>()).Execute();
                 done.Wait(TimeSpan.FromSeconds(20));
                 Container.Current.Resolve<IEventAggregator>().GetEvent<FetchMessagesDoneEvent>().Unsubscribe(token);

@@ -8,16 +8,16 @@ using Peltezo.Naturdata.Client.ViewModels.UserControls;
 
 namespace Peltezo.Naturdata.Client.Views.UserControls
 {
-	public partial class RemoveLocalUserView : UserControl, IPopupDialog
-	{
-		public RemoveLocalUserView()
-		{
-			InitializeComponent();
-		}
+    public partial class RemoveLocalUserView : UserControl, IPopupDialog
+    {
+        public RemoveLocalUserView()
+        {
+            InitializeComponent();
+        }
 
-		public Guid InstanceId
-		{
-			get { return ((RemoveLocalUserViewModel)DataContext).InstanceId; }
-		}
-	}
+        public Guid InstanceId
+        {
+            get { return ((RemoveLocalUserViewModel)DataContext).InstanceId; }
+        }
+    }
 }

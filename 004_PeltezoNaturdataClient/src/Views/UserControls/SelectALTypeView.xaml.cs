@@ -8,16 +8,16 @@ using Peltezo.Naturdata.Client.ViewModels.UserControls;
 
 namespace Peltezo.Naturdata.Client.Views.UserControls
 {
-	public partial class SelectALTypeView : UserControl, IPopupDialog
-	{
-		public SelectALTypeView()
-		{
-			InitializeComponent();
-		}
+    public partial class SelectALTypeView : UserControl, IPopupDialog
+    {
+        public SelectALTypeView()
+        {
+            InitializeComponent();
+        }
 
-		public Guid InstanceId
-		{
-			get { return ((SelectALTypeViewModel)DataContext).InstanceId; }
-		}
-	}
+        public Guid InstanceId
+        {
+            get { return ((SelectALTypeViewModel)DataContext).InstanceId; }
+        }
+    }
 }

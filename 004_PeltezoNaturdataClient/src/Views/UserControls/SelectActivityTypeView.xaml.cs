@@ -8,16 +8,16 @@ using Peltezo.Naturdata.Client.ViewModels;
 
 namespace Peltezo.Naturdata.Client.Views.UserControls
 {
-	public partial class SelectActivityTypeView : UserControl, IPopupDialog
-	{
-		public SelectActivityTypeView()
-		{
-			InitializeComponent();
-		}
+    public partial class SelectActivityTypeView : UserControl, IPopupDialog
+    {
+        public SelectActivityTypeView()
+        {
+            InitializeComponent();
+        }
 
-		public Guid InstanceId
-		{
-			get { return ((SelectActivityTypeViewModel)DataContext).InstanceId; }
-		}
-	}
+        public Guid InstanceId
+        {
+            get { return ((SelectActivityTypeViewModel)DataContext).InstanceId; }
+        }
+    }
 }

@@ -8,16 +8,16 @@ using Peltezo.Naturdata.Client.ViewModels.UserControls;
 
 namespace Peltezo.Naturdata.Client.Views.UserControls
 {
-	public partial class SelectNumericClassesView : UserControl, IPopupDialog
-	{
-		public SelectNumericClassesView()
-		{
-			InitializeComponent();
-		}
+    public partial class SelectNumericClassesView : UserControl, IPopupDialog
+    {
+        public SelectNumericClassesView()
+        {
+            InitializeComponent();
+        }
 
-		public Guid InstanceId
-		{
-			get { return ((SelectNumericClassesViewModel)DataContext).InstanceId; }
-		}
-	}
+        public Guid InstanceId
+        {
+            get { return ((SelectNumericClassesViewModel)DataContext).InstanceId; }
+        }
+    }
 }

@@ -10,32 +10,32 @@ using Peltezo.Naturdata.Client.ViewModels;
 
 namespace Peltezo.Naturdata.Client.Views.UserControls
 {
-	public partial class SelectPointsView : UserControl, IPopupDialog, IView<SelectPointsViewModel>
-	{
-		public SelectPointsView()
-		{
-			InitializeComponent();
-		}
+    public partial class SelectPointsView : UserControl, IPopupDialog, IView<SelectPointsViewModel>
+    {
+        public SelectPointsView()
+        {
+            InitializeComponent();
+        }
 
-		public Guid InstanceId
-		{
-			get { return ((SelectPointsViewModel)DataContext).InstanceId; }
-		}
+        public Guid InstanceId
+        {
+            get { return ((SelectPointsViewModel)DataContext).InstanceId; }
+        }
 
-		public void SetContext(SelectPointsViewModel viewModel)
-		{
-			DataContext = viewModel;
-		}
+        public void SetContext(SelectPointsViewModel viewModel)
+        {
+            DataContext = viewModel;
+        }
 
-		public void Show()
-		{
-			AppWindowHelper.AddControlToCurrentActiveContentGrid(this);
-		}
+        public void Show()
+        {
+            AppWindowHelper.AddControlToCurrentActiveContentGrid(this);
+        }
 
-		public bool? ShowDialog()
-		{
-			Show();
-			return null;
-		}
-	}
+        public bool? ShowDialog()
+        {
+            Show();
+            return null;
+        }
+    }
 }

@@ -8,16 +8,16 @@ using Peltezo.Naturdata.Client.ViewModels;
 
 namespace Peltezo.Naturdata.Client.Views.UserControls
 {
-	public partial class SelectUserView : UserControl, IPopupDialog
-	{
-		public SelectUserView()
-		{
-			InitializeComponent();
-		}
+    public partial class SelectUserView : UserControl, IPopupDialog
+    {
+        public SelectUserView()
+        {
+            InitializeComponent();
+        }
 
-		public Guid InstanceId
-		{
-			get { return ((SelectUserViewModel)DataContext).InstanceId; }
-		}
-	}
+        public Guid InstanceId
+        {
+            get { return ((SelectUserViewModel)DataContext).InstanceId; }
+        }
+    }
 }

@@ -10,22 +10,22 @@ using Peltezo.Naturdata.Client.Models;
 
 namespace Peltezo.Naturdata.Client.Views.UserControls
 {
-	public partial class WaitPopup : UserControl, IPopupDialog
-	{
-		public WaitPopup()
-		{
-			InitializeComponent();
-		}
+    public partial class WaitPopup : UserControl, IPopupDialog
+    {
+        public WaitPopup()
+        {
+            InitializeComponent();
+        }
 
-		public Guid InstanceId
-		{
-			get { return ((WaitDialogModel)DataContext).InstanceId; }
-		}
+        public Guid InstanceId
+        {
+            get { return ((WaitDialogModel)DataContext).InstanceId; }
+        }
 
-		public void TurnCloseButton(bool on)
-		{
-			btClose.Visibility = on ? Visibility.Visible : Visibility.Collapsed;
-			btStop.Visibility = on ? Visibility.Collapsed : Visibility.Visible;
-		}
-	}
+        public void TurnCloseButton(bool on)
+        {
+            btClose.Visibility = on ? Visibility.Visible : Visibility.Collapsed;
+            btStop.Visibility = on ? Visibility.Collapsed : Visibility.Visible;
+        }
+    }
 }
