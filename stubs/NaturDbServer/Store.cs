@@ -236,7 +236,7 @@ public class Store
 
 	// ---- inventors
 	public IResult Inventors(bool includeEnded) => Env.Ok(Env.Page(Env.Objs(List("Inventors"))
-		.Where(i => Env.Int(i["AuthorityId"]) == AuthorityId && (includeEnded || !(DateTime.TryParse(Env.Str(i["EndDate"]), out var end) && end < DateTime.Today)))
+		.Where(i => includeEnded || !(DateTime.TryParse(Env.Str(i["EndDate"]), out var end) && end < DateTime.Today))
 		.Select(i => i.DeepClone()), null));
 
 	public IResult UpsertInventor(int id, JsonObject req)
