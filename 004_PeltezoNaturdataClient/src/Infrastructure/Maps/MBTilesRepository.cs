@@ -180,6 +180,18 @@ namespace Peltezo.Naturdata.Client.Infrastructure.Maps
             }
         }
 
+        /// <summary>
+        /// Get the ids of the stored tiles
+        /// </summary>
+        public HashSet<string> GetTileIds()
+        {
+            using (var conn = CreateConnection())
+            {
+                conn.Open();
+                return new HashSet<string>(conn.Query<string>("SELECT id FROM tiles"));
+            }
+        }
+
         public void UpdateTiles(List<TileDataIndex> tiles)
         {
             if (tiles == null || tiles.Count == 0)
@@ -251,7 +263,7 @@ namespace Peltezo.Naturdata.Client.Infrastructure.Maps
         }
 
         /// <summary>
-        /// Delete area tiles by area Id, then delete the tiles not listed for that area
+        /// Delete area tiles by area Id, then delete the tiles no area lists any more
         /// </summary>
         public void DeleteTiles(int areaId)
         {

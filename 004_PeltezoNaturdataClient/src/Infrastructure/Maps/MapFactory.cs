@@ -80,11 +80,19 @@ namespace Peltezo.Naturdata.Client.Infrastructure.Maps
         }
 
         /// <summary>
+        /// The .mbtiles file that holds the downloaded tiles of the base or ortho map.
+        /// </summary>
+        public static string GetOfflineMapFilePath(MapLayerType layerType)
+        {
+            return layerType == MapLayerType.OrtoOffline ? AppConfigManager.Instance.OrtoOfflineMapFilePath : AppConfigManager.Instance.BaseOfflineMapFilePath;
+        }
+
+        /// <summary>
         /// The downloaded tiles of the base or ortho map, or null when nothing has been downloaded.
         /// </summary>
         public static TileLayer GetOfflineTileLayer(MapLayerType layerType, int srid)
         {
-            var file = layerType == MapLayerType.OrtoOffline ? AppConfigManager.Instance.OrtoOfflineMapFilePath : AppConfigManager.Instance.BaseOfflineMapFilePath;
+            var file = GetOfflineMapFilePath(layerType);
             if (!File.Exists(file))
             {
                 return null;
@@ -169,8 +177,6 @@ namespace Peltezo.Naturdata.Client.Infrastructure.Maps
 
             public ITileSchema Schema { get; private set; }
 
-            public string Name { get { return Schema.Name; } }
-
             public string GetUrl(TileIndex index)
             {
                 return string.Format(CultureInfo.InvariantCulture, "{0}{1}/{2}/{3}/{4}.{5}", AppConfigManager.Instance.OfflineMapStorageUrl, Schema.Name, index.Level, index.Col, index.Row, Schema.Format);
@@ -197,8 +203,6 @@ namespace Peltezo.Naturdata.Client.Infrastructure.Maps
 
             public ITileSchema Schema { get; private set; }
 
-            public string Name { get { return Schema.Name; } }
-
             public byte[] GetTile(TileInfo tileInfo)
             {
                 return _repository.GetTileData(int.Parse(tileInfo.Index.Level, CultureInfo.InvariantCulture), tileInfo.Index.Col, tileInfo.Index.Row);
@@ -216,8 +220,6 @@ namespace Peltezo.Naturdata.Client.Infrastructure.Maps
             }
 
             public ITileSchema Schema { get; private set; }
-
-            public string Name { get { return Schema.Name; } }
 
             public byte[] GetTile(TileInfo tileInfo)
             {

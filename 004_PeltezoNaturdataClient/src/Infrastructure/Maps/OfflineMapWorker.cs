@@ -107,12 +107,11 @@ namespace Peltezo.Naturdata.Client.Infrastructure.Maps
 
         private Job Prepare(List<OfflineMapArea> areas, MapLayerType layerType, double finestTileSize)
         {
-            var file = layerType == MapLayerType.OrtoOffline ? AppConfigManager.Instance.OrtoOfflineMapFilePath : AppConfigManager.Instance.BaseOfflineMapFilePath;
             var schema = MapFactory.CreateTileSchema(MapFactory.GetLayerName(layerType));
             var level = Utilities.GetNearestLevel(schema.Resolutions, finestTileSize / 256);
             var job = new Job
             {
-                Repository = new MBTilesRepository(file),
+                Repository = new MBTilesRepository(MapFactory.GetOfflineMapFilePath(layerType)),
                 Source = new MapFactory.HttpTileSource(schema),
                 Areas = areas.Where(a => !a.Deleted).ToList()
             };
@@ -131,8 +130,8 @@ namespace Peltezo.Naturdata.Client.Infrastructure.Maps
             job.Repository.UpdateMetadata(schema.Name, 0, int.Parse(level), box.Centre.X + "," + box.Centre.Y, box.MinX + "," + box.MinY + "," + box.MaxX + "," + box.MaxY, schema.Format, JsonConvert.SerializeObject(schema));
 
             job.AreaTiles = job.Areas.Where(a => !a.Completed).ToDictionary(a => a, a => TileFetchStrategy.GetTiles(schema, new Extent(a.MinX, a.MinY, a.MaxX, a.MaxY), level));
-            job.Missing = job.AreaTiles.Values.SelectMany(t => t).GroupBy(Id).Select(g => g.First())
-                .Where(t => job.Repository.GetTileData(int.Parse(t.Index.Level), t.Index.Col, t.Index.Row) == null).ToList();
+            var stored = job.Repository.GetTileIds();
+            job.Missing = job.AreaTiles.Values.SelectMany(t => t).GroupBy(Id).Select(g => g.First()).Where(t => !stored.Contains(Id(t))).ToList();
             return job;
         }
 
