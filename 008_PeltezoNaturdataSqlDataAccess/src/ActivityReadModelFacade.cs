@@ -77,7 +77,7 @@ namespace Peltezo.Naturdata.SqlDataAccess
                     ActivityCommitHistory lastCommit;
                     lastCommits.TryGetValue(a.ID, out lastCommit);
                     var parent = parents[a.ID].FirstOrDefault();
-                    return new ActivityItemModel
+                    var item = new ActivityItemModel
                     {
                         Id = a.ID,
                         ActivityId = a.AktivitetsID,
@@ -97,8 +97,9 @@ namespace Peltezo.Naturdata.SqlDataAccess
                         LastCommitError = lastCommit != null && !string.IsNullOrEmpty(lastCommit.ErrorMessage),
                         LocalStatus = a.LocalStatus()
                     };
+                    return Matches(item, a, criterion.Keyword) ? item : null;
                 });
-                return items.Where(i => Matches(i, rows.First(r => r.ID == i.Id), criterion.Keyword)).ToList();
+                return items.Where(i => i != null).ToList();
             }
         }
 
