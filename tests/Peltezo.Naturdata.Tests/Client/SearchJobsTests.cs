@@ -18,9 +18,9 @@ using Xunit;
 namespace Peltezo.Naturdata.Tests.Client
 {
     /// <summary>
-    /// C14 search on the server and download of hits, C15 export of the hits. SearchActivityViewModel and
-    /// ActivityExportViewModel hold WPF types in their fields (map popup), so under Mono they can't load: the criteria come from
-    /// the criteria view model they are given, and the tasks are those their commands build.
+    /// C14 search on the server and download of hits (C15's export tasks are tested in ServiceTaskTests). SearchActivityViewModel
+    /// holds WPF types in its fields (map popup), so under Mono it can't load: the criteria come from the criteria view model it
+    /// is given, and the tasks are those its commands build.
     /// </summary>
     [Collection(NaturDbServerCollection.Name)]
     public class SearchJobsTests
