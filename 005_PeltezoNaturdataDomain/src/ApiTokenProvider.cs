@@ -30,6 +30,12 @@ namespace Peltezo.Naturdata.Domain
             return !string.IsNullOrEmpty(AccessToken) && DateTime.UtcNow < _expiresAt;
         }
 
+        /// <summary>Drops the token, so that the next service call asks for a sign-in.</summary>
+        public static void Forget()
+        {
+            AccessToken = null;
+        }
+
         public static Uri BuildLoginUri()
         {
             var settings = ConfigurationManager.AppSettings;

@@ -138,7 +138,7 @@ namespace Peltezo.Naturdata.SqlDataAccess
             using (var db = Factory.CreateObjectContext())
             {
                 var parents = db.AktivitetStrukturs.Where(a => list.Contains(a.ID)).ToList().ToDictionary(a => a.ID);
-                return db.UnderAktivitetStrukturs.Where(u => list.Contains(u.LocalActivityID)).ToList().Select(u => new ChildActivityItemModel
+                return WithLocalCopies(db, db.UnderAktivitetStrukturs.Where(u => list.Contains(u.LocalActivityID)).ToList()).Select(u => new ChildActivityItemModel
                 {
                     Id = u.ID,
                     ParentActivityId = parents[u.LocalActivityID].AktivitetsID,

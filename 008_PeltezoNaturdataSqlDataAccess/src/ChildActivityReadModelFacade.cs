@@ -1,5 +1,6 @@
 /*
- * Reads the child-activity rows of local activities by their row id or by the child's server id.
+ * Reads the child-activity rows of local activities by their row id or by the child's server id, linked to the child's
+ * local copy where there is one.
  */
 using System;
 using System.Collections.Generic;
@@ -29,14 +30,14 @@ namespace Peltezo.Naturdata.SqlDataAccess
         {
             var list = ids.ToList();
             using (var db = Factory.CreateObjectContext())
-                return db.UnderAktivitetStrukturs.Where(u => list.Contains(u.ID)).ToList().Select(u => u.ToStructure()).ToList();
+                return WithLocalCopies(db, db.UnderAktivitetStrukturs.Where(u => list.Contains(u.ID)).ToList()).Select(u => u.ToStructure()).ToList();
         }
 
         public IList<ChildActivityStructure> GetByIds(IList<int> childActivities)
         {
             var list = childActivities.ToList();
             using (var db = Factory.CreateObjectContext())
-                return db.UnderAktivitetStrukturs.Where(u => list.Contains(u.UnderActivityId)).ToList().Select(u => u.ToStructure()).ToList();
+                return WithLocalCopies(db, db.UnderAktivitetStrukturs.Where(u => list.Contains(u.UnderActivityId)).ToList()).Select(u => u.ToStructure()).ToList();
         }
     }
 }

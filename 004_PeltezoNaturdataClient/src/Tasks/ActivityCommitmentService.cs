@@ -19,7 +19,7 @@ namespace Peltezo.Naturdata.Client.Tasks
 {
     /// <summary>
     /// Commits local activities to the service. Each activity runs the same chain sharing one CommitActivityContext:
-    /// initiate, completion check, create/update on the service, document upload, start status, local copy update and
+    /// initiate, completion check, create/update on the service, document upload, start status (see BuildTasks), local copy update and
     /// the commit history; a summary of all activities ends the run.
     /// </summary>
     public class ActivityCommitmentService : IActivityCommitmentService
@@ -48,7 +48,7 @@ namespace Peltezo.Naturdata.Client.Tasks
         public void Commit(IEnumerable<ActivityStructure> activityStructures, Dispatcher dispatcher, bool turnOnAdditionAction, Action<bool> callbackAfterCommitted, Action callbackAfterCloseButtonClicked = null)
         {
             CommitActivitySummaryTask summary;
-            var tasks = BuildTasks(activityStructures.ToList(), out summary);
+            var tasks = BuildTasks(activityStructures.ToList(), turnOnAdditionAction, out summary);
             _requestSecurityToken.RequestToken(() =>
             {
                 var worker = new Worker(new MultiStepsTaskScenario("Indlevering af aktiviteter", tasks, dispatcher), _log)
@@ -65,7 +65,11 @@ namespace Peltezo.Naturdata.Client.Tasks
             });
         }
 
-        internal List<ITask> BuildTasks(List<ActivityStructure> activities, out CommitActivitySummaryTask summary)
+        /// <summary>
+        /// The start action is sent only when asked for, and only for an activity not committed yet or standing where the
+        /// start action begins.
+        /// </summary>
+        internal List<ITask> BuildTasks(List<ActivityStructure> activities, bool turnOnAdditionAction, out CommitActivitySummaryTask summary)
         {
             var committed = new List<ActivityStructure>();
             var tasks = new List<ITask>();
@@ -79,10 +83,11 @@ namespace Peltezo.Naturdata.Client.Tasks
                     new CheckActivityCompletionTask(activity, _log, _statusChecker) { CommitActivityContext = context },
                     new ActivityCommitTask(activity, updated => { serverCopy = updated; committed.Add(updated); }, RecordReceipts, _log) { CommitActivityContext = context },
                     new DocumentPutAllTask(activity.Identifier, activity.DocumentStructures.Where(d => File.Exists(d.LocalPathFile)).Select(ToUpload).ToList(),
-                        documents => UpdateLocalCopy(activity, serverCopy, documents), _log) { CommitActivityContext = context, OriginalDocuments = activity.DocumentStructures },
-                    new ValidateActivityAfterCommitTask(activity.Id, (id, statusId) => _commandSender.Send(new ChangeActivityStatusCodeCommand(id, statusId, null)), _log) { CommitActivityContext = context },
-                    new UpdateLocalActivityAfterCommitTask(activity, _log)
+                        documents => UpdateLocalCopy(activity, serverCopy, documents), _log) { CommitActivityContext = context, OriginalDocuments = activity.DocumentStructures }
                 };
+                if (turnOnAdditionAction && (activity.Identifier == 0 || activity.StatusCode == ConstantProvider.StartActionRole.FromStatusID))
+                    chain.Add(new ValidateActivityAfterCommitTask(activity.Id, (id, statusId) => _commandSender.Send(new ChangeActivityStatusCodeCommand(id, statusId, null)), _log) { CommitActivityContext = context });
+                chain.Add(new UpdateLocalActivityAfterCommitTask(activity, _log));
                 chain.Add(new RecordCommitHistoryTask(activity, context, chain.ToList(), _historyRepository, _log));
                 tasks.AddRange(chain);
             }

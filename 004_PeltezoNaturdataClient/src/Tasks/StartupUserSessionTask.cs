@@ -7,8 +7,8 @@ using Peltezo.Naturdata.Domain.Tasks;
 namespace Peltezo.Naturdata.Client.Tasks
 {
     /// <summary>
-    /// Opens the session of a local user profile: the user becomes the logged-in user, the user's data
-    /// folder is ensured and the components that depend on it (database, repositories) are installed.
+    /// Opens the session of a local user profile: the user becomes the logged-in user (another user's service token is
+    /// dropped), the user's data folder is ensured and the components that depend on it (database, repositories) are installed.
     /// </summary>
     public class StartupUserSessionTask : TaskBase
     {
@@ -30,10 +30,18 @@ namespace Peltezo.Naturdata.Client.Tasks
 
         protected override void ExecuteTask()
         {
-            ApplicationContext.Current.LoggedInUser.SetUserMetadata(_user);
-            Log.Info("User session: " + AppConfigManager.Instance.GetDataLocationAndCreateIfNotExistsForLoggedInUser());
-            IoC.Container.InstallComponentDependingOnDataLocation();
+            Start(_user);
             App.ApplicationReady = true;
+        }
+
+        internal static void Start(UserMetadata user)
+        {
+            var previous = ApplicationContext.Current.LoggedInUser.UserMetadata;
+            if (previous != null && previous.UniqueAccountKey != user.UniqueAccountKey)
+                ApiTokenProvider.Forget();
+            ApplicationContext.Current.LoggedInUser.SetUserMetadata(user);
+            Logger.Current.Info("User session: " + AppConfigManager.Instance.GetDataLocationAndCreateIfNotExistsForLoggedInUser());
+            IoC.Container.InstallComponentDependingOnDataLocation();
         }
     }
 }

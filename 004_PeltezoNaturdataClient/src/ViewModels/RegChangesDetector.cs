@@ -1,7 +1,7 @@
 /*
  * Tells whether an edited sub-activity's registrations differ from its saved copy, so that only
  * changed sub-activities get a ChangeSubActivityRegsCommand. Registrations are compared by value,
- * ignoring their order and the ids the store assigns.
+ * ignoring their order and the ids the store and the server assign.
  */
 using System.Collections.Generic;
 using System.Linq;
@@ -38,7 +38,7 @@ namespace Peltezo.Naturdata.Client.ViewModels
             return (regs ?? Enumerable.Empty<T>()).Select(reg =>
             {
                 var value = JObject.FromObject(reg);
-                value.Descendants().OfType<JProperty>().Where(p => p.Name == "Id" || p.Name == "ArtRegIdentifier").ToList().ForEach(p => p.Remove());
+                value.Descendants().OfType<JProperty>().Where(p => p.Name == "Id" || p.Name == "RegIdentifier" || p.Name == "ArtRegIdentifier").ToList().ForEach(p => p.Remove());
                 return value.ToString(Formatting.None);
             }).OrderBy(v => v);
         }

@@ -52,7 +52,12 @@ namespace Peltezo.Naturdata.Domain.Domain
 
         internal static List<Document> ToDocuments(this IEnumerable<DocumentStructure> structures, Activity activity)
         {
-            return (structures ?? Enumerable.Empty<DocumentStructure>()).Select(s => new Document(s.Id.ThisOrNew(), s)).ToList();
+            return (structures ?? Enumerable.Empty<DocumentStructure>()).Select(s =>
+            {
+                s.ActivityId = activity.Identifier;
+                s.LocalActivityId = activity.Id;
+                return new Document(s.Id.ThisOrNew(), s);
+            }).ToList();
         }
 
         internal static List<ChildActivity> ToChildActivities(this IEnumerable<ChildActivityStructure> structures, Activity activity)

@@ -9,7 +9,9 @@ using Peltezo.Naturdata.Domain;
 using Peltezo.Naturdata.Domain.CommandBus;
 using Peltezo.Naturdata.Domain.Commands;
 using Peltezo.Naturdata.Domain.Metadata;
+using Peltezo.Naturdata.Domain.Models;
 using Peltezo.Naturdata.Domain.ReadModelFacades;
+using Peltezo.Naturdata.Domain.Repositories;
 using Peltezo.Naturdata.Domain.Services;
 using Peltezo.Naturdata.Domain.Tasks;
 using Peltezo.Naturdata.NaturDbService13Proxy;
@@ -76,6 +78,42 @@ namespace Peltezo.Naturdata.Tests.Client
             Assert.Equal(50, local.StatusCode);
             Assert.Equal(LocalActivityStatus.Committed, local.LocalStatus);
             Assert.Equal(50, FromServer(activity.Identifier).StatusCode);
+        }
+
+        [Fact]
+        public void Commit_SendsTheStartActionOnlyWhenAskedFor_AndOnlyWhereItBegins()
+        {
+            // committed (now at 30), changed and committed again: no start action
+            var again = Committed();
+            var sender = Container.Current.Resolve<ICommandSender>();
+            sender.Send(new ChangeActivityCoreDataCommand(again.Id, again.StartDateTime, null, again.JournalNumber + "-B", again.InventorStructures, again.PurposeId, null));
+            Assert.False(ClientJobTests.RunCommit(Facade.GetById(again.Id)).HasFailedTask);
+            Assert.All(Container.Current.Resolve<IActivityCommitHistoryReadRepository>().GetFor(again.Id), h => Assert.Null(h.ErrorMessage));
+            Assert.Equal(30, FromServer(again.Identifier).StatusCode);
+
+            // set status of a changed draft at 20: ActivitySetStatusViewModel commits it without the start action, then runs the chosen one
+            var draft = Committed();
+            SetStatus(StatusView(draft.Id), 3);
+            SetStatus(StatusView(draft.Id), 4);
+            sender.Send(new ChangeActivityCoreDataCommand(draft.Id, draft.StartDateTime, null, draft.JournalNumber + "-B", draft.InventorStructures, draft.PurposeId, null));
+            Assert.False(ClientJobTests.RunCommit(Facade.GetById(draft.Id), false).HasFailedTask);
+            SetStatus(StatusView(draft.Id), 1);
+            Assert.Equal(30, FromServer(draft.Identifier).StatusCode);
+        }
+
+        [Fact]
+        public void ChildActivity_StoredLocally_IsLinkedToItsLocalCopy_AndOffersSetStatus()
+        {
+            var child = Committed();
+            var parent = ClientJobTests.SaveLocalActivity(20, false, new ChildActivityStructure { Id = Guid.NewGuid(), ActivityId = child.Identifier, ProgramId = 11, StatusId = 30, StartDateTime = child.StartDateTime });
+
+            var listed = Facade.GetChildActivities(new[] { parent.Id }).Single();
+            var view = UserJobsTests.ViewModel<ChildActivityViewModel>();
+            view.SelectedActivitiesChangedCommand.Execute(new List<ChildActivityItemModel> { listed });
+
+            Assert.Equal(child.Id, listed.LocalChildActivityId);
+            Assert.Equal(child.Id, Container.Current.Resolve<IChildActivityReadModelFacade>().GetById(child.Identifier).LocalChildActivityId);
+            Assert.True(view.IsSetStatusEnabled);
         }
 
         [Fact]

@@ -42,7 +42,7 @@ namespace Peltezo.Naturdata.Tests.Client
             return connection;
         }
 
-        internal static ActivityStructure SaveLocalActivity(int statusCode, bool complete)
+        internal static ActivityStructure SaveLocalActivity(int statusCode, bool complete, ChildActivityStructure child = null)
         {
             var sub = new SubActivityStructure { Id = Guid.NewGuid(), Name = "Arter", SubActivityDefinitionIdentifier = 210, Order = 1, IsIgnoreLocationRequired = true };
             if (complete) sub.CodeRegStructures.Add(new CodeRegStructure { RegDefinitionIdentifier = 220, CodeIdentifier = 302 });
@@ -54,15 +54,16 @@ namespace Peltezo.Naturdata.Tests.Client
                 InventorStructures = { new InventorStructure { Identifier = 500 } },
                 SubActivityStructures = { sub }
             };
+            if (child != null) activity.ChildActivityStructures.Add(child);
             var id = Resolve<IActivityService>().SaveLocallyNewActivity(activity);
             return Resolve<IActivityReadModelFacade>().GetById(id);
         }
 
-        internal static CommitActivitySummaryTask RunCommit(ActivityStructure activity)
+        internal static CommitActivitySummaryTask RunCommit(ActivityStructure activity, bool turnOnAdditionAction = true)
         {
             var service = (ActivityCommitmentService)Resolve<IActivityCommitmentService>();
             CommitActivitySummaryTask summary;
-            var tasks = service.BuildTasks(new List<ActivityStructure> { activity }, out summary);
+            var tasks = service.BuildTasks(new List<ActivityStructure> { activity }, turnOnAdditionAction, out summary);
             // Commit runs them in a MultiStepsTaskScenario, whose dispatcher call Mono's WindowsBase lacks; the chain has no child tasks, so it runs the same here
             new ScenarioImpl("Indlevering af aktiviteter", tasks).ExecuteRegisteredTasks(new WaitDialogModel());
             return summary;

@@ -11,6 +11,7 @@ using Peltezo.Naturdata.Domain;
 using Peltezo.Naturdata.Domain.CommandBus;
 using Peltezo.Naturdata.Domain.Commands;
 using Peltezo.Naturdata.Domain.Metadata;
+using Peltezo.Naturdata.Domain.Services;
 using Peltezo.Naturdata.NaturDbService13Proxy;
 using Peltezo.Naturdata.Tests.TestSupport;
 using Xunit;
@@ -80,16 +81,20 @@ namespace Peltezo.Naturdata.Tests.Client
             }
         }
 
-        [Fact]
-        public void Documents_OfACommittedActivity_CarryTheServerIds_ThatTheDownloadFetchesTheFileBy()
+        private static ActivityStructure CommittedWithDocument()
         {
             var activity = ClientJobTests.SaveLocalActivity(20, true);
             var file = TempFile("Kort over søen");
             var attached = new DocumentStructure { Id = Guid.NewGuid(), LocalActivityId = activity.Id, TitleName = "Kort", FileTypeName = "txt", LocalPathFile = file, FileDateTime = DateTime.Now };
             Container.Current.Resolve<ICommandSender>().Send(new DocumentCreateCommand(attached.Id, attached));
             Assert.False(ClientJobTests.RunCommit(ActivityJobsTests.Facade.GetById(activity.Id)).HasFailedTask);
+            return ActivityJobsTests.Facade.GetById(activity.Id);
+        }
 
-            var committed = ActivityJobsTests.Facade.GetById(activity.Id);
+        [Fact]
+        public void Documents_OfACommittedActivity_CarryTheServerIds_ThatTheDownloadFetchesTheFileBy()
+        {
+            var committed = CommittedWithDocument();
             var doc = committed.DocumentStructures.Single();
             Assert.True(doc.Identifier > 0);
             Assert.Equal(committed.Identifier, doc.ActivityId);
@@ -100,7 +105,21 @@ namespace Peltezo.Naturdata.Tests.Client
             var path = Path.Combine(AppConfigManager.Instance.EnsureDocumentsFolderForCurrentUser(), doc.Id + ".txt");
             File.WriteAllBytes(path, content);
             Container.Current.Resolve<ICommandSender>().Send(new DocumentUpdateDocumentLocalPathFileCommand(doc.Id, path));
-            Assert.Equal(path, ActivityJobsTests.Facade.GetById(activity.Id).DocumentStructures.Single().LocalPathFile);
+            Assert.Equal(path, ActivityJobsTests.Facade.GetById(committed.Id).DocumentStructures.Single().LocalPathFile);
+        }
+
+        [Fact]
+        public void Documents_OfADownloadedSearchHit_BelongToItsLocalCopy()
+        {
+            var committed = CommittedWithDocument();
+            Container.Current.Resolve<ICommandSender>().Send(new DeleteActivityCommand(committed.Id));
+
+            // SearchActivityViewModel.DoGetActivity: the hit fetched and stored locally
+            var stored = Guid.Empty;
+            UserJobsTests.Run(new[] { new GetActivityByIdentifierTask(committed.Identifier, a => stored = Container.Current.Resolve<IActivityService>().SaveLocallyNewActivity(a), ClientSession.Log) });
+
+            var document = ActivityJobsTests.Facade.GetById(stored).DocumentStructures.Single();
+            Assert.Equal(new object[] { stored, committed.Identifier }, new object[] { document.LocalActivityId, document.ActivityId });
         }
     }
 }

@@ -222,6 +222,20 @@ namespace Peltezo.Naturdata.Tests.Client
         }
 
         [Fact]
+        public void C6_ACommittedActivityOpened_ItsUntouchedRegistrationsAreUnchanged_SoTheyKeepTheirServerIds()
+        {
+            var saved = SaveNew("J-" + Guid.NewGuid(), FillAll);
+            Assert.False(ClientJobTests.RunCommit(saved).HasFailedTask);
+            var committedSub = Resolve<IActivityReadModelFacade>().GetById(saved.Id).SubActivityStructures.Single();
+
+            var form = Collect(committedSub.Id, Definition(210), Regs(Definition(210), committedSub));
+            form.SpeciesRegStructures.AddRange(committedSub.SpeciesRegStructures);
+
+            Assert.True(committedSub.CodeRegStructures.Single().RegIdentifier > 0);
+            Assert.False(RegChangesDetector.IsSubActivityHasRegChanges(form, committedSub));
+        }
+
+        [Fact]
         public void C4_MainWindow_RemembersProgramAndType_AndShowsTheChildActivitiesOfTheSelection()
         {
             // disposed: their list reload (a Worker, WPF) must not answer other tests' ReselectParentActivityEvent

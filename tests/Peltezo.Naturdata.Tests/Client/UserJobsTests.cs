@@ -149,12 +149,10 @@ namespace Peltezo.Naturdata.Tests.Client
             var second = ClientSession.NewUser("Søren Skifter");
             ApplicationContext.Current.SaveUserMetadata(second);
             Func<List<Guid>> local = () => Resolve<IActivityService>().Search(new SearchActivityOnViewCriterion { ActivityState = ActivityState.LocalActivity, Keyword = "" }).Select(a => a.Id).ToList();
-            // StartupUserSessionTask (it also sets the WPF App's flag, which can't load here), then StartupRunner's database check
+            // StartupUserSessionTask (less the WPF App's flag, which can't load here), then StartupRunner's database check
             Action<UserMetadata> startSession = u =>
             {
-                ApplicationContext.Current.LoggedInUser.SetUserMetadata(u);
-                AppConfigManager.Instance.GetDataLocationAndCreateIfNotExistsForLoggedInUser();
-                Container.InstallComponentDependingOnDataLocation();
+                StartupUserSessionTask.Start(u);
                 new ChangeScriptManager(ClientSession.Log).DetectAndRun();
             };
             try
@@ -162,10 +160,12 @@ namespace Peltezo.Naturdata.Tests.Client
                 startSession(second);
                 Assert.StartsWith(second.Path, AppConfigManager.Instance.BuildConnectionString().Split('"')[1]);
                 Assert.Empty(local());
+                Assert.False(ApiTokenProvider.IsValid());
             }
             finally
             {
                 startSession(first);
+                NaturDbServerFixture.SignIn();
             }
             Assert.Contains(firstActivity.Id, local());
 

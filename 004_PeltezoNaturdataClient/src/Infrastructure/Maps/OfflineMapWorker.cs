@@ -28,7 +28,7 @@ namespace Peltezo.Naturdata.Client.Infrastructure.Maps
         private readonly IOfflineMapAreaRepository _areaRepository;
         private readonly ILog _log;
         private readonly object _sync = new object();
-        private Task _running;
+        private bool _running;
         private bool _runAgain;
 
         public OfflineMapWorker(IEventAggregator eventAggregator, IOfflineMapAreaRepository areaRepository, ILog log)
@@ -46,23 +46,29 @@ namespace Peltezo.Naturdata.Client.Infrastructure.Maps
         {
             lock (_sync)
             {
-                if (_running != null && !_running.IsCompleted)
+                if (_running)
                 {
                     _runAgain = true;
                     return;
                 }
-                _running = Task.Factory.StartNew(RunUntilUpToDate);
+                _running = true;
             }
+            Task.Factory.StartNew(RunUntilUpToDate);
         }
 
         private void RunUntilUpToDate()
         {
+            bool again;
             do
             {
-                lock (_sync) _runAgain = false;
                 Run();
+                lock (_sync)
+                {
+                    again = _running = _runAgain;
+                    _runAgain = false;
+                }
             }
-            while (_runAgain);
+            while (again);
         }
 
         /// <summary>
