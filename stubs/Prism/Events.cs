@@ -131,7 +131,7 @@ namespace Microsoft.Practices.Prism.Events
                 switch (call.Value)
                 {
                     case ThreadOption.UIThread:
-                        if (UIContext != null && UIContext != SynchronizationContext.Current) UIContext.Post(_ => action(payload), null);
+                        if (UIContext != null) UIContext.Post(_ => action(payload), null);
                         else action(payload);
                         break;
                     default:
