@@ -1,5 +1,6 @@
 // Stand-in for SharpMap's WPF host, SharpMap.UI.WPF.SharpMapHost: a WindowsFormsHost around the stand-in MapBox, with
-// bindable layers, background layer, extent, tools and mouse coordinate. Own code.
+// bindable layers, background layer, extent, tools, mouse coordinate, the drawn geometry and toggles
+// that finish, undo or cancel the drawing. Own code.
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Windows;
@@ -20,6 +21,11 @@ namespace SharpMap.UI.WPF
         public static readonly DependencyProperty CustomToolProperty = Register<MapTool>("CustomTool");
         public static readonly DependencyProperty CurrentMouseCoordinateProperty = DependencyProperty.Register("CurrentMouseCoordinate",
             typeof(Coordinate), typeof(SharpMapHost), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
+        public static readonly DependencyProperty DefinedGeometryProperty = DependencyProperty.Register("DefinedGeometry",
+            typeof(Geometry), typeof(SharpMapHost), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault));
+        public static readonly DependencyProperty FinishDrawingProperty = Register<bool>("FinishDrawing");
+        public static readonly DependencyProperty UndoDrawingProperty = Register<bool>("UndoDrawing");
+        public static readonly DependencyProperty CancelDrawingProperty = Register<bool>("CancelDrawing");
 
         private readonly MapBox _mapBox = new MapBox();
 
@@ -27,6 +33,7 @@ namespace SharpMap.UI.WPF
         {
             Child = _mapBox;
             _mapBox.MapMouseMove += (coordinate, e) => CurrentMouseCoordinate = coordinate;
+            _mapBox.GeometryDefined += geometry => DefinedGeometry = geometry;
         }
 
         public IEnumerable<ILayer> MapLayers { get { return (IEnumerable<ILayer>)GetValue(MapLayersProperty); } set { SetValue(MapLayersProperty, value); } }
@@ -35,6 +42,12 @@ namespace SharpMap.UI.WPF
         public MapBox.Tools ActiveTool { get { return (MapBox.Tools)GetValue(ActiveToolProperty); } set { SetValue(ActiveToolProperty, value); } }
         public MapTool CustomTool { get { return (MapTool)GetValue(CustomToolProperty); } set { SetValue(CustomToolProperty, value); } }
         public Coordinate CurrentMouseCoordinate { get { return (Coordinate)GetValue(CurrentMouseCoordinateProperty); } set { SetValue(CurrentMouseCoordinateProperty, value); } }
+        public Geometry DefinedGeometry { get { return (Geometry)GetValue(DefinedGeometryProperty); } set { SetValue(DefinedGeometryProperty, value); } }
+
+        /// <summary>Each change of these toggles finishes, undoes the last vertex of, or cancels the drawing.</summary>
+        public bool FinishDrawing { get { return (bool)GetValue(FinishDrawingProperty); } set { SetValue(FinishDrawingProperty, value); } }
+        public bool UndoDrawing { get { return (bool)GetValue(UndoDrawingProperty); } set { SetValue(UndoDrawingProperty, value); } }
+        public bool CancelDrawing { get { return (bool)GetValue(CancelDrawingProperty); } set { SetValue(CancelDrawingProperty, value); } }
 
         private static DependencyProperty Register<T>(string name)
         {
@@ -58,6 +71,9 @@ namespace SharpMap.UI.WPF
             else if (e.Property == MapExtentProperty) _mapBox.Map.ZoomToBox(MapExtent);
             else if (e.Property == ActiveToolProperty) _mapBox.ActiveTool = ActiveTool;
             else if (e.Property == CustomToolProperty) _mapBox.CustomTool = CustomTool;
+            else if (e.Property == FinishDrawingProperty) _mapBox.FinishDrawing();
+            else if (e.Property == UndoDrawingProperty) _mapBox.UndoDrawing();
+            else if (e.Property == CancelDrawingProperty) _mapBox.CancelDrawing();
             _mapBox.Invalidate();
         }
 
