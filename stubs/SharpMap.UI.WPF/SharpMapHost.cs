@@ -1,6 +1,6 @@
 // Stand-in for SharpMap's WPF host, SharpMap.UI.WPF.SharpMapHost: a WindowsFormsHost around the stand-in MapBox, with
-// bindable layers, background layer, extent, tools, mouse coordinate, the drawn geometry and toggles
-// that finish, undo or cancel the drawing. Own code.
+// bindable layers, background layer, extent, tools (a custom tool makes Custom the active tool), mouse coordinate, the drawn
+// geometry and toggles that finish, undo or cancel the drawing. Own code.
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Windows;
@@ -70,7 +70,11 @@ namespace SharpMap.UI.WPF
             }
             else if (e.Property == MapExtentProperty) _mapBox.Map.ZoomToBox(MapExtent);
             else if (e.Property == ActiveToolProperty) _mapBox.ActiveTool = ActiveTool;
-            else if (e.Property == CustomToolProperty) _mapBox.CustomTool = CustomTool;
+            else if (e.Property == CustomToolProperty)
+            {
+                _mapBox.CustomTool = CustomTool;
+                if (CustomTool != null) ActiveTool = MapBox.Tools.Custom;
+            }
             else if (e.Property == FinishDrawingProperty) _mapBox.FinishDrawing();
             else if (e.Property == UndoDrawingProperty) _mapBox.UndoDrawing();
             else if (e.Property == CancelDrawingProperty) _mapBox.CancelDrawing();

@@ -38,7 +38,7 @@ namespace SharpMap.Forms
         public MapTool CustomTool { get; set; }
 
         /// <summary>Raised with the world coordinate under the pointer.</summary>
-        public event Action<Coordinate, MouseEventArgs> MapMouseMove, MapMouseClick;
+        public event Action<Coordinate, MouseEventArgs> MapMouseMove, MapMouseClick, MapMouseDoubleClick;
 
         /// <summary>Raised with the geometry a draw tool finished, in the map's coordinates.</summary>
         public event Action<Geometry> GeometryDefined;
@@ -98,6 +98,7 @@ namespace SharpMap.Forms
         protected override void OnMouseDoubleClick(MouseEventArgs e)
         {
             base.OnMouseDoubleClick(e);
+            MapMouseDoubleClick?.Invoke(Map.ImageToWorld(e.Location), e);
             FinishDrawing();
         }
 
