@@ -37,6 +37,7 @@ namespace Peltezo.Naturdata.Client
             Logger.Current.Info("Starting " + ConfigurationManager.AppSettings["ApplicationTitle"]);
             DispatcherUnhandledException += OnDispatcherUnhandledException;
             AppDomain.CurrentDomain.UnhandledException += (s, args) => Logger.Current.Fatal("Unhandled exception", args.ExceptionObject as Exception);
+            SqlServerTypes.Utilities.LoadNativeAssemblies(AppDomain.CurrentDomain.BaseDirectory);
 
             AppConfigManager.Instance.Initialize();
             Mechanic.CheckAndMoveDataFromOldLocationToAppData();
