@@ -1,5 +1,6 @@
-// Stand-in for SharpMap's Map and Session (SharpMap 1.x); not a map renderer: layers are kept in collections and GetMap draws
-// only the vector layers' geometries onto an image of the map's size. Own code, only the members the client calls.
+// Stand-in for SharpMap's Map and Session (SharpMap 1.x); not a full map renderer: layers are kept in collections and GetMap
+// draws, onto an image of the map's size, the background layers and then the layers: a vector layer's geometries, a tile
+// layer's tiles as its tile source gives them (online, stored offline or an image). Own code, only the members the client calls.
 using System;
 using System.Collections.ObjectModel;
 using System.Drawing;
