@@ -1,8 +1,14 @@
-// Stand-in of the remote server's geometry handling (WKT envelopes, GML), client update files and blank map tiles.
+// Stand-in of the remote server's geometry handling (WKT read with NetTopologySuite, SRIDs transformed with ProjNET), client
+// update files and blank map tiles.
 using System.Globalization;
 using System.IO.Compression;
 using System.Text;
 using System.Text.RegularExpressions;
+using NetTopologySuite.Geometries;
+using NetTopologySuite.Geometries.Utilities;
+using NetTopologySuite.IO;
+using ProjNet.CoordinateSystems;
+using ProjNet.CoordinateSystems.Transformations;
 
 namespace NaturDbServer;
 
@@ -18,11 +24,33 @@ public static class Wkt
 		return p.Count == 0 ? null : new[] { p.Min(x => x[0]), p.Min(x => x[1]), p.Max(x => x[0]), p.Max(x => x[1]) };
 	}
 
-	public static bool Intersects(string a, string b)
+	// EPSG 25832 (ETRS89 / UTM zone 32N), the SRID of the activities' shapes, as a shapefile's .prj names it
+	public const string Prj = "PROJCS[\"ETRS_1989_UTM_Zone_32N\",GEOGCS[\"GCS_ETRS_1989\",DATUM[\"D_ETRS_1989\",SPHEROID[\"GRS_1980\",6378137.0,298.257222101]],"
+		+ "PRIMEM[\"Greenwich\",0.0],UNIT[\"Degree\",0.0174532925199433]],PROJECTION[\"Transverse_Mercator\"],PARAMETER[\"False_Easting\",500000.0],"
+		+ "PARAMETER[\"False_Northing\",0.0],PARAMETER[\"Central_Meridian\",9.0],PARAMETER[\"Scale_Factor\",0.9996],PARAMETER[\"Latitude_Of_Origin\",0.0],UNIT[\"Meter\",1.0]]";
+
+	static readonly Dictionary<int, CoordinateSystem> Systems = new() { [4326] = GeographicCoordinateSystem.WGS84, [25832] = new CoordinateSystemFactory().CreateFromWkt(Prj) };
+
+	// the shape given in srid (0: the activities' SRID), in EPSG 25832
+	public static Geometry Read(string wkt, int srid = 0)
 	{
-		var (x, y) = (Envelope(a), Envelope(b));
-		return x != null && y != null && x[0] <= y[2] && y[0] <= x[2] && x[1] <= y[3] && y[1] <= x[3];
+		var g = string.IsNullOrWhiteSpace(wkt) ? null : new WKTReader().Read(wkt);
+		if (g == null || srid is 0 or 25832) return g;
+		var t = new CoordinateTransformationFactory().CreateFromCoordinateSystems(Systems[srid], Systems[25832]).MathTransform;
+		return new GeometryEditor().Edit(g, new GeometryEditor.CoordinateSequenceOperation((seq, _) =>
+		{
+			for (var i = 0; i < seq.Count; i++)
+			{
+				double x = seq.GetX(i), y = seq.GetY(i);
+				t.Transform(ref x, ref y);
+				seq.SetX(i, x);
+				seq.SetY(i, y);
+			}
+			return seq;
+		}));
 	}
+
+	public static bool Intersects(string a, string b, int srid = 0) => Read(a, srid) is { } x && Read(b) is { } y && x.Intersects(y);
 
 	public static string ToGml(string wkt) =>
 		"<gml:MultiPoint><gml:coordinates>" + string.Join(" ", Points(wkt).Select(p => p[0].ToString(CultureInfo.InvariantCulture) + "," + p[1].ToString(CultureInfo.InvariantCulture))) + "</gml:coordinates></gml:MultiPoint>";

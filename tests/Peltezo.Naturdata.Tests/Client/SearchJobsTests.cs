@@ -69,5 +69,22 @@ namespace Peltezo.Naturdata.Tests.Client
             Assert.Equal(activity.Identifier, local.Identifier);
             Assert.Equal(LocalActivityStatus.Committed, local.LocalStatus);
         }
+
+        [Fact]
+        public void MapSearch_APolygonDrawnInLonLat_FindsTheActivityInsideIt_AndNotOneOnlyInsideItsBoundingBox()
+        {
+            var activity = ActivityJobsTests.Committed();
+            Func<string, int> hits = polygon =>
+            {
+                // MapSearchViewModel draws in 4326 and hands the shape to the criteria's WithInLocation
+                var criteria = Criteria(activity.JournalNumber);
+                criteria.WithInLocation = Container.Current.Resolve<IGeometryService>().TransformCoordinateSystem(polygon, 25832, 4326);
+                ActivitySearchResultStructure found = null;
+                UserJobsTests.Run(new ITask[] { new SearchActivityListTask(ClientSession.Log, criteria.SearchCriterion.ToSearchRequest(), r => found = r) });
+                return found.Total;
+            };
+            Assert.Equal(1, hits("POLYGON ((549500 6199500, 550500 6199500, 550500 6200500, 549500 6200500, 549500 6199500))"));
+            Assert.Equal(0, hits("POLYGON ((549500 6199500, 550400 6199500, 549500 6200400, 549500 6199500))"));
+        }
     }
 }
