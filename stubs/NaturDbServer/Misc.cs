@@ -1,4 +1,4 @@
-// Stand-in of the remote server's geometry handling (WKT read with NetTopologySuite, SRIDs transformed with ProjNET), client
+// Stand-in of the remote server's geometry handling (WKT envelopes, WKT read with NetTopologySuite, SRIDs transformed with ProjNET), client
 // update files and blank map tiles.
 using System.Globalization;
 using System.IO.Compression;
@@ -51,9 +51,6 @@ public static class Wkt
 	}
 
 	public static bool Intersects(string a, string b, int srid = 0) => Read(a, srid) is { } x && Read(b) is { } y && x.Intersects(y);
-
-	public static string ToGml(string wkt) =>
-		"<gml:MultiPoint><gml:coordinates>" + string.Join(" ", Points(wkt).Select(p => p[0].ToString(CultureInfo.InvariantCulture) + "," + p[1].ToString(CultureInfo.InvariantCulture))) + "</gml:coordinates></gml:MultiPoint>";
 }
 
 public static class Update

@@ -3,6 +3,12 @@ using System.Globalization;
 using System.IO.Compression;
 using System.Text;
 using System.Text.Json.Nodes;
+using System.Xml;
+using NetTopologySuite.Features;
+using NetTopologySuite.Geometries;
+using NetTopologySuite.Geometries.Utilities;
+using NetTopologySuite.IO.Esri;
+using NetTopologySuite.IO.GML2;
 
 namespace NaturDbServer;
 
@@ -173,25 +179,63 @@ public static class Export
 		return Env.Ok(new JsonObject { ["Total"] = all.Count, ["Tables"] = new JsonArray(t.Json) });
 	}
 
-	// GML: one feature collection; Shapefile and MapInfo are given as a zip of WKT text files (no GIS writer is rebuilt)
+	// a zip of GML (NetTopologySuite's GML writer), of an ESRI shapefile set per kind of geometry (NetTopologySuite.IO.Esri.Shapefile)
+	// or of MapInfo's interchange pair .mif/.mid: one feature per activity with its id and program, in EPSG 25832
 	public static IResult Geometry(Store s, JsonObject q, string format)
 	{
-		var items = Search.Filter(s, q).Where(a => !string.IsNullOrEmpty(Env.Str(a["Location"]?["ShapeWkt"]))).ToList();
-		if (format.Equals("GML", StringComparison.OrdinalIgnoreCase))
+		var items = Search.Filter(s, q).Where(a => !string.IsNullOrEmpty(Env.Str(a["Location"]?["ShapeWkt"])))
+			.Select(a => (Id: Env.Int(a["Id"]), Program: Env.Str(a["ProgramName"]), Shape: Wkt.Read(Env.Str(a["Location"]["ShapeWkt"])))).ToList();
+		var dir = Directory.CreateTempSubdirectory("export").FullName;
+		try
 		{
-			var sb = new StringBuilder("<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<wfs:FeatureCollection xmlns:wfs=\"http://www.opengis.net/wfs\" xmlns:gml=\"http://www.opengis.net/gml\">\n");
-			foreach (var a in items)
-				sb.Append("<gml:featureMember><Aktivitet id=\"").Append(Env.Int(a["Id"])).Append("\"><Program>").Append(System.Security.SecurityElement.Escape(Env.Str(a["ProgramName"])))
-					.Append("</Program><Geometri srsName=\"EPSG:").Append(Env.Int(a["Location"]?["SRId"]) is > 0 and var srid ? srid : 25832).Append("\">")
-					.Append(Wkt.ToGml(Env.Str(a["Location"]["ShapeWkt"]))).Append("</Geometri></Aktivitet></gml:featureMember>\n");
-			return Env.Ok(Convert.ToBase64String(Encoding.UTF8.GetBytes(sb.Append("</wfs:FeatureCollection>\n").ToString())));
+			if (format.Equals("GML", StringComparison.OrdinalIgnoreCase))
+				using (var w = XmlWriter.Create(Path.Combine(dir, "Aktiviteter.gml"), new XmlWriterSettings { Indent = true }))
+				{
+					w.WriteStartElement("wfs", "FeatureCollection", "http://www.opengis.net/wfs");
+					w.WriteAttributeString("xmlns", "gml", null, "http://www.opengis.net/gml");
+					foreach (var (id, program, shape) in items)
+					{
+						w.WriteStartElement("featureMember", "http://www.opengis.net/gml");
+						w.WriteStartElement("Aktivitet");
+						w.WriteAttributeString("id", id.ToString());
+						w.WriteElementString("Program", program);
+						w.WriteStartElement("Geometri");
+						w.WriteAttributeString("srsName", "EPSG:25832");
+						w.WriteNode(new GMLWriter().Write(shape), false);
+						w.WriteEndElement();
+						w.WriteEndElement();
+						w.WriteEndElement();
+					}
+				}
+			else if (format.Equals("MapInfo", StringComparison.OrdinalIgnoreCase))
+			{
+				string Xy(Coordinate c) => c.X.ToString(CultureInfo.InvariantCulture) + " " + c.Y.ToString(CultureInfo.InvariantCulture) + "\n";
+				string Part(Geometry g) => g.NumPoints + "\n" + string.Concat(g.Coordinates.Select(Xy));
+				string Region(List<LineString> rings) => "Region " + rings.Count + "\n" + string.Concat(rings.Select(Part));
+				File.WriteAllText(Path.Combine(dir, "Aktiviteter.mif"), "Version 300\nCharset \"WindowsLatin1\"\nDelimiter \",\"\n"
+					+ "CoordSys Earth Projection 8, 115, \"m\", 9, 0, 0.9996, 500000, 0\nColumns 2\n  Id Integer\n  Program Char(254)\nData\n"
+					+ string.Concat(items.Select(i => i.Shape switch
+					{
+						Point p => "Point " + Xy(p.Coordinate),
+						MultiPoint m => "Multipoint " + Part(m),
+						LineString l => "Pline " + Part(l),
+						MultiLineString m => "Pline Multiple " + m.NumGeometries + "\n" + string.Concat(m.Geometries.Select(Part)),
+						var g => Region(PolygonExtracter.GetPolygons(g).Cast<Polygon>().SelectMany(p => p.InteriorRings.Prepend(p.ExteriorRing)).ToList())
+					})), Encoding.Latin1);
+				File.WriteAllText(Path.Combine(dir, "Aktiviteter.mid"), string.Concat(items.Select(i => i.Id + ",\"" + i.Program?.Replace("\"", "\"\"") + "\"\n")), Encoding.Latin1);
+			}
+			else
+				foreach (var g in items.GroupBy(i => i.Shape.Dimension))
+					Shapefile.WriteAllFeatures(g.Select(i => (IFeature)new Feature(i.Shape, new AttributesTable { { "Id", i.Id }, { "Program", i.Program } })),
+						Path.Combine(dir, g.Key switch { Dimension.Point => "Punkter", Dimension.Curve => "Linjer", _ => "Flader" }), Wkt.Prj);
+			using var ms = new MemoryStream();
+			ZipFile.CreateFromDirectory(dir, ms);
+			return Env.Ok(Convert.ToBase64String(ms.ToArray()));
 		}
-		using var ms = new MemoryStream();
-		using (var zip = new ZipArchive(ms, ZipArchiveMode.Create, true))
-			foreach (var a in items)
-				using (var w = new StreamWriter(zip.CreateEntry("Aktivitet_" + Env.Int(a["Id"]) + ".wkt").Open()))
-					w.Write(Env.Str(a["Location"]["ShapeWkt"]));
-		return Env.Ok(Convert.ToBase64String(ms.ToArray()));
+		finally
+		{
+			Directory.Delete(dir, true);
+		}
 	}
 }
 

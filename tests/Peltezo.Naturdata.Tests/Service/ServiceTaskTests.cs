@@ -3,9 +3,12 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Xml.Linq;
 using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Spreadsheet;
 using log4net;
+using NetTopologySuite.Geometries;
+using NetTopologySuite.IO.GML2;
 using Peltezo.Naturdata.Domain;
 using Peltezo.Naturdata.Domain.ApiContracts;
 using Peltezo.Naturdata.Domain.ApiContracts.Exports;
@@ -337,10 +340,35 @@ namespace Peltezo.Naturdata.Tests.Service
             {
                 Directory.Delete(folder, true);
             }
+        }
 
-            byte[] gml = null;
-            Assert.Equal(ProcessStatus.Succeeded, Run(new ExportGeometryTask(criterion, ExportGeomFormat.GML, b => gml = b, Log)).Status);
-            Assert.Contains("id=\"" + id + "\"", Encoding.UTF8.GetString(gml));
+        [Fact]
+        public void ExportGeometry_GmlShapefileAndMapInfo_AreZipsOfTheirFiles_WithOneFeaturePerActivity()
+        {
+            var journal = "G-" + Guid.NewGuid();
+            var ids = new[] { Commit(NewActivity(journal)).Identifier, Commit(NewActivity(journal)).Identifier };
+            var criterion = new SearchCriterionStructure { JournalIdentifier = journal };
+            Func<ExportGeomFormat, Dictionary<string, byte[]>> export = format =>
+            {
+                byte[] zip = null;
+                Assert.Equal(ProcessStatus.Succeeded, Run(new ExportGeometryTask(criterion, format, b => zip = b, Log)).Status);
+                using (var archive = Ionic.Zip.ZipFile.Read(new MemoryStream(zip)))
+                    return archive.Entries.ToDictionary(e => e.FileName, e => { var m = new MemoryStream(); e.Extract(m); return m.ToArray(); });
+            };
+
+            var gml = XDocument.Load(new MemoryStream(export(ExportGeomFormat.GML)["Aktiviteter.gml"])).Descendants("Aktivitet").ToList();
+            Assert.Equal(ids.Select(i => i.ToString()), gml.Select(a => a.Attribute("id").Value));
+            Assert.All(gml, a => Assert.Equal(new Coordinate(550000, 6200000), new GMLReader().Read(new XDocument(a.Element("Geometri").Elements().Single())).Coordinate));
+
+            var shp = export(ExportGeomFormat.ShapeFile);
+            Assert.Equal(new[] { "Punkter.cpg", "Punkter.dbf", "Punkter.prj", "Punkter.shp", "Punkter.shx" }, shp.Keys.OrderBy(k => k, StringComparer.Ordinal));
+            var features = NetTopologySuite.IO.Esri.Shapefile.ReadAllFeatures(new MemoryStream(shp["Punkter.shp"]), new MemoryStream(shp["Punkter.dbf"]));
+            Assert.Equal(ids, features.Select(f => Convert.ToInt32(f.Attributes["Id"])));
+            Assert.All(features, f => Assert.Equal("Vandhuller", f.Attributes["Program"]));
+
+            var mapInfo = export(ExportGeomFormat.MapInfo);
+            Assert.Equal(new[] { "Point 550000 6200000", "Point 550000 6200000" }, Encoding.UTF8.GetString(mapInfo["Aktiviteter.mif"]).Split('\n').SkipWhile(l => l != "Data").Skip(1).Where(l => l != ""));
+            Assert.Equal(ids.Select(i => i + ",\"Vandhuller\""), Encoding.UTF8.GetString(mapInfo["Aktiviteter.mid"]).Split('\n').Where(l => l != ""));
         }
 
         /// <summary>Sheet name → all cell texts of the sheet, joined.</summary>
