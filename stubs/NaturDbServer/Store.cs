@@ -247,6 +247,7 @@ public class Store
 		if (id > 0 && old == null) return Env.Failed(4, "Inventør " + id + " findes ikke");
 		var i = (JsonObject)req.DeepClone();
 		i["Id"] = id > 0 ? id : NextId();
+		if (Env.Int(i["PersonId"]) == 0) i["PersonId"] = Env.Int(old?["PersonId"]) is > 0 and var person ? person : NextId();
 		i["AuthorityId"] = AuthorityId;
 		if (old != null) List("Inventors").Remove(old);
 		List("Inventors").Add(i);

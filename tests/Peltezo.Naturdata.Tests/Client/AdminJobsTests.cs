@@ -73,6 +73,18 @@ namespace Peltezo.Naturdata.Tests.Client
         }
 
         [Fact]
+        public void Inventors_TwoNewPersonsCreatedInARow_GetTheirOwnPersonIds()
+        {
+            var user = ClientSession.User;
+            var last = "Nyby" + Guid.NewGuid().ToString("N").Substring(0, 6);
+            // AdminInventorCreateViewModel's second step for a brand-new person, twice
+            foreach (var first in new[] { "Ib", "Bo" })
+                Run((IEnumerable<ITask>)CallPrivate(Input(101, first, last), "BuildTasks"));
+            var created = ViewModel<AdminInventorListViewModel>().InventorItems.Where(i => i.LastName == last).ToList();
+            Assert.Equal(2, created.Select(i => i.PersonId).Distinct().Count(p => p > 0));
+        }
+
+        [Fact]
         public void InventorRules_LookAlikeNames_CopyFromAnotherAuthority_AndNamesLockedForAPersonSharedWithOthers()
         {
             var user = ClientSession.User;
