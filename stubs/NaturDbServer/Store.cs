@@ -140,7 +140,7 @@ public class Store
 		{
 			GiveIds(s);
 			GiveIds(s["Location"] as JsonObject);
-			foreach (var list in new[] { "CodeRegs", "NatureTypeRegs", "NumberRegs", "SpeciesRegs", "TextRegs" })
+			foreach (var list in RegLists)
 				foreach (var r in Env.Objs(s[list])) GiveIds(r);
 		}
 		var speciesIds = Env.Objs(a["SubActivities"]).SelectMany(s => Env.Objs(s["SpeciesRegs"])).Select(r => Env.Int(r["SpeciesId"])).Distinct().ToList();
@@ -162,22 +162,49 @@ public class Store
 		if (o != null && Env.Int(o["Id"]) == 0) o["Id"] = NextId();
 	}
 
+	static readonly string[] RegLists = { "CodeRegs", "NatureTypeRegs", "NumberRegs", "SpeciesRegs", "TextRegs" };
+
+	// a registration's value: its fields but the ids, a single one as it is
+	static JsonNode RegValue(JsonObject r)
+	{
+		var v = r?.Where(p => p.Key is not ("Id" or "RegDefinitionId") && p.Value != null).ToList();
+		return v == null ? null : v.Count == 1 ? v[0].Value.DeepClone() : new JsonObject(v.Select(p => KeyValuePair.Create(p.Key, p.Value.DeepClone())));
+	}
+
 	void Revise(int id, JsonObject old, JsonObject now, string at)
 	{
 		var log = RevisionLog.TryGetValue(id, out var l) ? l : RevisionLog[id] = new List<JsonObject>();
+		void Add(string sub, string field, JsonNode o, JsonNode n)
+		{
+			if (o?.ToJsonString() != n?.ToJsonString()) log.Add(new JsonObject { ["ChangedAt"] = at, ["ChangedBy"] = User["Name"]?.DeepClone(), ["SubActivityName"] = sub, ["Field"] = field, ["OldValue"] = o?.DeepClone(), ["NewValue"] = n?.DeepClone() });
+		}
 		void Diff(JsonObject o, JsonObject n, string sub)
 		{
 			foreach (var k in o.Select(p => p.Key).Union(n.Select(p => p.Key)).Where(k => k is not ("UpdatedAt" or "Id" or "LocalGuid")))
 			{
 				if (o[k] is JsonObject or JsonArray || n[k] is JsonObject or JsonArray) continue;
-				var (ov, nv) = (o[k]?.ToJsonString(), n[k]?.ToJsonString());
-				if (ov != nv) log.Add(new JsonObject { ["ChangedAt"] = at, ["ChangedBy"] = User["Name"]?.DeepClone(), ["SubActivityName"] = sub, ["Field"] = k, ["OldValue"] = o[k]?.DeepClone(), ["NewValue"] = n[k]?.DeepClone() });
+				Add(sub, k, o[k], n[k]);
 			}
 		}
 		Diff(old, now, null);
 		var (os, ns) = (Env.Objs(old["SubActivities"]).ToList(), Env.Objs(now["SubActivities"]).ToList());
+		var regDefs = Env.Objs(List("ActivityDefinitions")).SelectMany(p => Env.Objs(p["SubActivityDefinitions"])).SelectMany(d => Env.Objs(d["RegDefinitions"])).ToList();
 		for (var i = 0; i < Math.Min(os.Count, ns.Count); i++)
-			Diff(os[i], ns[i], Env.Str(ns[i]["Name"]) ?? NameOf("ActivityDefinitions", Env.Int(ns[i]["SubActivityDefinitionId"])) ?? "Delaktivitet " + (i + 1));
+		{
+			var sub = Env.Str(ns[i]["Name"]) ?? NameOf("ActivityDefinitions", Env.Int(ns[i]["SubActivityDefinitionId"])) ?? "Delaktivitet " + (i + 1);
+			Diff(os[i], ns[i], sub);
+			// each registration by its id: changed, added (a new id) or removed, under its registration name
+			foreach (var list in RegLists)
+			{
+				var (or, nr) = (Env.Objs(os[i][list]).ToList(), Env.Objs(ns[i][list]).ToList());
+				foreach (var r in or.Concat(nr).GroupBy(r => Env.Int(r["Id"])).Select(g => g.First()))
+				{
+					var def = Env.Int(r["RegDefinitionId"]);
+					JsonObject Of(List<JsonObject> regs) => regs.FirstOrDefault(x => Env.Int(x["Id"]) == Env.Int(r["Id"]));
+					Add(sub, Env.Str(regDefs.FirstOrDefault(d => Env.Int(d["Id"]) == def)?["Name"]) ?? "Registrering " + def, RegValue(Of(or)), RegValue(Of(nr)));
+				}
+			}
+		}
 	}
 
 	public IResult Revisions(int id) =>

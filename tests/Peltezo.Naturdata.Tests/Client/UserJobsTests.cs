@@ -76,12 +76,15 @@ namespace Peltezo.Naturdata.Tests.Client
         }
 
         [Fact]
-        public void ChangeLog_OfACommittedActivityChangedAndCommittedAgain_ShowsTheChangedFieldsOfTheLatestRevision()
+        public void ChangeLog_OfACommittedActivityChangedAndCommittedAgain_ShowsTheChangedFieldsAndRegistrationsOfTheLatestRevision()
         {
             var user = ClientSession.User;
             var committed = Commit(ClientJobTests.SaveLocalActivity(20, true));
-            // ActivityViewModel's save of changed core data, then a new commit
-            Resolve<ICommandSender>().SendBatch(new ChangeActivityCoreDataCommand(committed.Id, committed.StartDateTime, committed.EndDateTime, "J-rev-2", committed.InventorStructures, committed.PurposeId, committed.NoteText));
+            // ActivityViewModel's save of changed core data and registrations (Vandstand 302 → 303), then a new commit
+            var sub = committed.SubActivityStructures.Single();
+            sub.CodeRegStructures.Single().CodeIdentifier = 303;
+            Resolve<ICommandSender>().SendBatch(new ChangeActivityCoreDataCommand(committed.Id, committed.StartDateTime, committed.EndDateTime, "J-rev-2", committed.InventorStructures, committed.PurposeId, committed.NoteText),
+                new ChangeSubActivityRegsCommand(committed.Id, sub));
             Commit(Resolve<IActivityReadModelFacade>().GetById(committed.Id));
 
             // ActivityViewModel.RevisionView
@@ -92,6 +95,7 @@ namespace Peltezo.Naturdata.Tests.Client
             Assert.True(revisions.ChangedAtItems.Single().IsLatest);
             Assert.Same(revisions.ChangedAtItems[0], revisions.SelectedItem);
             Assert.Contains(revisions.ActivityRevisions, r => r.Field.Contains("Journal"));
+            Assert.Single(revisions.ActivityRevisions, r => r.Field == "Vandstand" && r.SubActivityName == "Arter");
             var shown = JArray.Parse(revisions.RevisionText);
             Assert.Equal(revisions.ActivityRevisions.Count, shown.Count);
             Assert.Equal(revisions.SelectedItem.ChangedAt.ToString("dd-MM-yyyy HH:mm:ss"), (string)shown[0]["ChangedAt"]);
