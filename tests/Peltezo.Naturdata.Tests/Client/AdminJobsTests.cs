@@ -82,6 +82,7 @@ namespace Peltezo.Naturdata.Tests.Client
                 Run((IEnumerable<ITask>)CallPrivate(Input(101, first, last), "BuildTasks"));
             var created = ViewModel<AdminInventorListViewModel>().InventorItems.Where(i => i.LastName == last).ToList();
             Assert.Equal(2, created.Select(i => i.PersonId).Distinct().Count(p => p > 0));
+            Run(created.Select(i => (ITask)new InventorDeleteTask(Logger.Current, i.Id, i.LastName)));
         }
 
         [Fact]
