@@ -37,7 +37,7 @@ namespace Peltezo.Naturdata.Tests.Metadata
                 Assert.Equal(16, statuses.Length);
                 Assert.All(statuses, s => Assert.Equal(ProcessStatus.Succeeded, s));
                 Assert.True(File.Exists(Path.Combine(store.Folder, "Metadata.db")));
-                Assert.Equal(new[] { 10, 11 }, store.Get<IProgramRepository>().GetAll().Select(p => p.Identifier).OrderBy(i => i));
+                Assert.Equal(new[] { 10, 11, 14, 15 }, store.Get<IProgramRepository>().GetAll().Select(p => p.Identifier).OrderBy(i => i));
                 Assert.Equal(4, store.Get<ISpeciesRepository>().GetAll().Count);
                 Assert.Equal("Vandhuller", store.Get<IActivityDefinitionRepository>().GetBy(11).ProgramName);
                 Assert.Equal(new[] { 301, 302, 303, 304 }, store.Get<ICodeListRepository>().GetByCodeListId(300).Select(c => c.Id));

@@ -50,7 +50,7 @@ namespace Peltezo.Naturdata.Tests.Metadata
             Assert.Equal(new[] { 101 }, vandhuller.AllowedAuthorities);
             Assert.Empty(vandhuller.Children);
             Assert.True(programs.GetBy(11).UseMainAreaGrouping);
-            Assert.Equal(new[] { 11 }, programs.GetActiveChildren(10).Select(p => p.Identifier));
+            Assert.Equal(new[] { 11, 14 }, programs.GetActiveChildren(10).Select(p => p.Identifier));
             Assert.True(programs.DoesActiveChildExist(10));
             Assert.False(programs.DoesActiveChildExist(11));
         }
@@ -155,7 +155,9 @@ namespace Peltezo.Naturdata.Tests.Metadata
 
             Assert.Equal(new[] { "Gadekæret", "Kærgården Syd", "Kærmosen", "Kærvej" }, manager.Search(50, "kær", null, null).Select(s => s.Name));
             Assert.Equal(new[] { "Kærgården Syd", "Kærmosen" }, manager.Search(50, "Kær", 11, null).Select(s => s.Name));
-            var point = manager.Search(50, "Kær", null, new List<int> { (int)GeomType.Point, (int)GeomType.Line }).First();
+            var points = manager.Search(50, "Kær", null, new List<int> { (int)GeomType.Point, (int)GeomType.Line });
+            Assert.Equal(new[] { "Gadekæret", "Kærgården Syd", "Kærvej" }, points.Select(s => s.Name));
+            var point = points.ElementAt(1);
             Assert.Equal(1100, point.ActivityId);
             Assert.Equal("POINT (6002 0)", point.ShapeWkt);
             Assert.Single(manager.Search(1, "Kær", null, null));
@@ -209,9 +211,9 @@ namespace Peltezo.Naturdata.Tests.Metadata
             var regions = _store.Get<IRegionRepository>();
 
             Assert.Equal(new[] { 101 }, authorities.GetWritableAccessList().Select(a => a.Id));
-            Assert.Equal("Nabokommune", authorities.GetMainAreaBorderAuthorityIdTexts().Single().Text);
+            Assert.Equal(new[] { "Nabokommune", "Testkommune" }, authorities.GetMainAreaBorderAuthorityIdTexts().Select(a => a.Text));
             Assert.Equal(902, regions.Query(RegionType.Area, 102).Single().Id);
-            Assert.Null(regions.GetSingle(RegionType.Area, 101));
+            Assert.Equal(903, regions.GetSingle(RegionType.Area, 101).Id);
             Assert.Equal("Region Test", regions.GetIdTextsByType(RegionType.Sogn).Single().Text);
             Assert.Equal(2, authorities.GetBy(new List<int> { 101, 102 }).Count);
         }
