@@ -50,7 +50,7 @@ public static class Wkt
 		}));
 	}
 
-	public static bool Intersects(string a, string b, int srid = 0) => Read(a, srid) is { } x && Read(b) is { } y && x.Intersects(y);
+	public static bool Intersects(string a, string b) => Read(a) is { } x && Read(b) is { } y && x.Intersects(y);
 }
 
 public static class Update

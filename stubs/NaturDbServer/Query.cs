@@ -39,8 +39,8 @@ public static class Search
 		In("SpeciesIds", a => Subs(a, "SpeciesRegs").Select(x => Env.Int(x["SpeciesId"])));
 		In("NatureTypeIds", a => Subs(a, "NatureTypeRegs").Select(x => Env.Int(x["NatureTypeId"])));
 		In("MainAreaIds", a => Ints(q, "MainAreaIds").Where(m => Wkt.Intersects(Env.Str(s.Find("MainAreas", m)?["ShapeWkt"]), Env.Str(a["Location"]?["ShapeWkt"]))));
-		var shapes = (q["ShapeWkts"] as JsonArray ?? new JsonArray()).Select(Env.Str).Where(w => !string.IsNullOrWhiteSpace(w)).ToList();
-		if (shapes.Count > 0) r = r.Where(a => shapes.Any(w => Wkt.Intersects(w, Env.Str(a["Location"]?["ShapeWkt"]), Env.Int(q["ShapeSRId"])))).ToList();
+		var shapes = (q["ShapeWkts"] as JsonArray ?? new JsonArray()).Select(Env.Str).Where(w => !string.IsNullOrWhiteSpace(w)).Select(w => Wkt.Read(w, Env.Int(q["ShapeSRId"]))).ToList();
+		if (shapes.Count > 0) r = r.Where(a => Wkt.Read(Env.Str(a["Location"]?["ShapeWkt"])) is { } g && shapes.Any(g.Intersects)).ToList();
 		var text = Env.Str(q["SearchText"]);
 		if (!string.IsNullOrWhiteSpace(text))
 			r = r.Where(a => Env.Str(a["Id"]) == text.Trim() || Has(a["NoteText"], text) || Has(a["JournalNumber"], text) || Has(a["ProgramName"], text) || Has(a["Location"]?["Name"], text)).ToList();
