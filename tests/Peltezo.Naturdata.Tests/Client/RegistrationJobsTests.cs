@@ -176,6 +176,26 @@ namespace Peltezo.Naturdata.Tests.Client
         }
 
         [Fact]
+        public void C5_SingleSpecies_OffersTheDefinitionsFrequencyCodesAndNumber_AndTheChosenOnesAreSaved()
+        {
+            var definition = Resolve<IActivityDefinitionRepository>().GetBy(14).SubActivityDefinitionStructures.Single(s => s.Id == 230);
+            var species = (RegSingleOldSpeciesControlViewModel)SubActivityRegBuilder.Build(definition.RegDefinitionStructures.Single(r => r.Identifier == 242))
+                .WithActivityName("Småsøer").WithSubActivity(definition.Name, definition.MultiIndicator, Guid.NewGuid());
+
+            Assert.Equal(new[] { 311, 312, 313 }, species.FrequencyCodeList.Select(c => c.Id));
+            Assert.True(species.IsFrequencyNumberVisible);
+
+            species.SelectedOldSpecies = new OldSpeciesView { Identifier = 401 }; // what the species search hands back
+            species.SelectedFrequencyCode = species.FrequencyCodeList.Single(c => c.Id == 312);
+            species.Hyppighed = 7;
+            var sub = new SubActivityStructure();
+            sub.AddRegControl(species);
+
+            var reg = sub.SpeciesRegStructures.Single();
+            Assert.Equal(new int?[] { 242, 401, 312, 7 }, new int?[] { reg.RegDefinitionIdentifier, reg.SpeciesIdentifier, reg.FrequencyCode, reg.FrequencyOfMeasure });
+        }
+
+        [Fact]
         public void C6_OpenedActivity_ShowsItsSavedValues_EditsGoThroughTheCommandBus_AndAreReadBack()
         {
             var saved = SaveNew("J-" + Guid.NewGuid(), FillAll);

@@ -11,8 +11,14 @@ namespace Peltezo.Naturdata.Client.Infrastructure.AutoMapperRegistration
         public void Register()
         {
             Map<Reg16PointControlViewModel>();
-            Map<RegSingleOldSpeciesControlViewModel>().AfterMap((s, d) => d.ApplyDefaultValues());
-            Map<RegOldSpeciesControlViewModel>().AfterMap((s, d) => d.ApplyDefaultValues());
+            Map<RegSingleOldSpeciesControlViewModel>()
+                      .ForMember(d => d.FrequencyCodeListCode, o => o.MapFrom(s => s.SpeciesFrequencyListCode))
+                      .ForMember(d => d.IsFrequencyNumberVisible, o => o.MapFrom(s => s.IsFrequency.GetValueOrDefault()))
+                      .AfterMap((s, d) => d.ApplyDefaultValues());
+            Map<RegOldSpeciesControlViewModel>()
+                      .ForMember(d => d.FrequencyCodeListCode, o => o.MapFrom(s => s.SpeciesFrequencyListCode))
+                      .ForMember(d => d.IsFrequencyNumberVisible, o => o.MapFrom(s => s.IsFrequency.GetValueOrDefault()))
+                      .AfterMap((s, d) => d.ApplyDefaultValues());
         }
 
         private static IMappingExpression<RegDefinitionStructure, T> Map<T>() where T : RegControlViewModelBase
