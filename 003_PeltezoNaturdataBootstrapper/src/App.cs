@@ -51,8 +51,16 @@ namespace Peltezo.Naturdata.Bootstrapper
 					System.Diagnostics.Process.Start(ProductHelper.GetAppExecutableFilePath());
 					this.Shutdown();
 				}
-				catch (Exception)
+				catch (Exception ex)
 				{
+					try
+					{
+						Logger.Error(ex);
+					}
+					catch (Exception)
+					{
+					}
+					this.Shutdown();
 				}
 			}
 		}
