@@ -49,6 +49,7 @@ namespace Peltezo.Naturdata.Bootstrapper
                 if (e2.Error != null)
                 {
                     Logger.Error(e2.Error);
+                    SetDialogResult(true);
                 }
             };
 
@@ -140,6 +141,7 @@ namespace Peltezo.Naturdata.Bootstrapper
             catch (Exception ex)
             {
                 Logger.Error(ex);
+                throw;
             }
         }
 
