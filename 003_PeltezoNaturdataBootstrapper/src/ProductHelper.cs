@@ -89,7 +89,8 @@ namespace Peltezo.Naturdata.Bootstrapper
 
 		private static Version GetLatestVersion()
 		{
-			return new Version(UpdateInfoContent);
+			Version latestVersion;
+			return Version.TryParse(UpdateInfoContent, out latestVersion) ? latestVersion : null;
 		}
 
 		public static string GetCompanyName()
