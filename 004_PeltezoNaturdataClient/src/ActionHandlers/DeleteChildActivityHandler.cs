@@ -67,7 +67,9 @@ namespace Peltezo.Naturdata.Client.ActionHandlers
                     LocalStatus = LocalActivityStatus.ReadyForVeryFirstRemoteSave,
                     StatusCode = notDownloadedActivity.StatusId
                 }));
-            } else {
+            }
+
+            if(_childActivities.Any(t => t.LocalChildActivityId.HasValue)) {
 
                 var localChildActivityIdsToDelete = (from t in _childActivities
                                                      where t.LocalChildActivityId.HasValue
