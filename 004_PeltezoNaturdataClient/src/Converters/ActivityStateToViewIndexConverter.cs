@@ -1,6 +1,6 @@
 /*
- * Binding converter from an ActivityState to its int index. A null source returns the IsWorking
- * enum value itself rather than an int, and ConvertBack casts the incoming value straight to
+ * Binding converter from an ActivityState to its int index. A null source returns the int index
+ * of IsWorking, and ConvertBack casts the incoming value straight to
  * ActivityState.
  */
 namespace Peltezo.Naturdata.Client.Converters
@@ -17,7 +17,7 @@ namespace Peltezo.Naturdata.Client.Converters
         {
             if (value == null)
             {
-                return ActivityState.IsWorking;
+                return (int)ActivityState.IsWorking;
             }
 
             // Unboxes to the enum first, then takes its underlying number.
