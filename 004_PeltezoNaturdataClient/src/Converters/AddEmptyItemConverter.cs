@@ -14,7 +14,9 @@ namespace Peltezo.Naturdata.Client.Converters
                 {
                     if (((dynamic)value).Count > 0)
                     {
-                        ((dynamic)value).Insert(0, Activator.CreateInstance(((dynamic)value)[0].GetType()));
+                        dynamic copy = Activator.CreateInstance(value.GetType(), value);
+                        copy.Insert(0, Activator.CreateInstance(((dynamic)value)[0].GetType()));
+                        return copy;
                     }
                 }
             }
