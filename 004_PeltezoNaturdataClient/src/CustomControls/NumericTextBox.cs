@@ -313,7 +313,7 @@ namespace Peltezo.Naturdata.Client.CustomControls
 
         /// <summary>
         /// Commits the final text on focus loss. Empty text sets Value to null; otherwise the text
-        /// is parsed, and a failed parse leaves val at 0, which is then stored.
+        /// is parsed, and a failed parse stores nothing and shows the stored value again.
         /// </summary>
         private void NumericTextBoxLostKeyboardFocus(object sender, KeyboardFocusChangedEventArgs e)
         {
@@ -331,7 +331,11 @@ namespace Peltezo.Naturdata.Client.CustomControls
             }
 
             double val;
-            double.TryParse(Text, NumberStyles.Number, this.CultureInfo, out val);
+            if (!double.TryParse(Text, NumberStyles.Number, this.CultureInfo, out val))
+            {
+                this.Text = !this.Value.HasValue ? "" : this.Value.Value.ToString(CultureInfo);
+                return;
+            }
 
             if (this.WarnUserWhenOutOfRange)
             {
