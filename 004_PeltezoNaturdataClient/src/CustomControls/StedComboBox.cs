@@ -171,7 +171,17 @@ namespace Peltezo.Naturdata.Client.CustomControls
             // OnApplyTemplate can run more than once, so the old text box is detached first;
             // otherwise one edit could start two searches.
             if (_textBox != null)
+            {
                 _textBox.TextChanged -= TextBoxTextChanged;
+                _textBox.KeyUp -= TextBoxKeyUp;
+                _textBox.Loaded -= TextBoxLoaded;
+                _textBox.LostFocus -= TextBoxLostFocus;
+            }
+            if (_listBox != null)
+            {
+                _listBox.KeyUp -= ListBoxKeyUp;
+                _listBox.MouseUp -= ListBoxMouseUp;
+            }
 
             // A template without any of the three named parts fails at once rather than failing
             // later in a handler.
@@ -192,14 +202,28 @@ namespace Peltezo.Naturdata.Client.CustomControls
             _textBox.TextChanged += TextBoxTextChanged;
 
             _textBox.KeyUp += TextBoxKeyUp;
-            _textBox.Loaded += (sender, e) =>
-            {
+            _textBox.Loaded += TextBoxLoaded;
+            _textBox.LostFocus += TextBoxLostFocus;
+
+            // Keeps the drop-down as wide as the text box above it.
+            _listBox.Width = _textBox.Width;
+            _listBox.DisplayMemberPath = "Name";
+            _listBox.SelectedValuePath = "ObjectId";
+            _listBox.KeyUp += ListBoxKeyUp;
+            // Picking with the mouse commits on button release; marking it handled stops the event
+            // from going further up.
+            _listBox.MouseUp += ListBoxMouseUp;
+        }
+
+        private void TextBoxLoaded(object sender, RoutedEventArgs e)
+        {
                 _suspendTextChanged = true;
                 _textBox.Text = Text;
                 _suspendTextChanged = false;
-            };
-            _textBox.LostFocus += (sender, e) =>
-            {
+        }
+
+        private void TextBoxLostFocus(object sender, RoutedEventArgs e)
+        {
                 // Down already moved focus to the list on purpose, so the popup stays open and the
                 // flag is cleared for the next loss of focus.
                 if (_selectionUsingKeydown)
@@ -230,20 +254,12 @@ namespace Peltezo.Naturdata.Client.CustomControls
                 }
                 // Even if we are not replace SelectedSted, we need to make sure the popup is closed...
                 _popup.IsOpen = false;
-            };
+        }
 
-            // Keeps the drop-down as wide as the text box above it.
-            _listBox.Width = _textBox.Width;
-            _listBox.DisplayMemberPath = "Name";
-            _listBox.SelectedValuePath = "ObjectId";
-            _listBox.KeyUp += ListBoxKeyUp;
-            // Picking with the mouse commits on button release; marking it handled stops the event
-            // from going further up.
-            _listBox.MouseUp += (sender, e) =>
-            {
+        private void ListBoxMouseUp(object sender, MouseButtonEventArgs e)
+        {
                 HandleItemSelected();
                 e.Handled = true;
-            };
         }
 
         private bool IsSearchResultPopulatedAndUserClickedOnTheResult()
@@ -357,7 +373,18 @@ namespace Peltezo.Naturdata.Client.CustomControls
             var geomTypes = FilteredGeomTypes;
 
             // Each change starts its own task with the keyword it had at that moment.
-            System.Threading.Tasks.Task.Factory.StartNew(() => DoSearch(keyword, programId, geomTypes));
+            System.Threading.Tasks.Task.Factory.StartNew(() => DoSearch(keyword, programId, geomTypes))
+                .ContinueWith(t =>
+                {
+                    var error = t.Exception.GetBaseException();
+                    Dispatcher.BeginInvoke(new Action(() =>
+                    {
+                        if (keyword != _textBox.Text)
+                            return;
+                        _popup.IsOpen = false;
+                        MessageBox.Show(error.Message);
+                    }));
+                }, System.Threading.Tasks.TaskContinuationOptions.OnlyOnFaulted);
         }
 
         private void DoSearch(string keyword, int? programId, List<int> geomTypes)
@@ -379,6 +406,10 @@ namespace Peltezo.Naturdata.Client.CustomControls
             // worker waits until it is done.
             Dispatcher.Invoke(new Action(() =>
             {
+                // A search for text that has since changed is ignored.
+                if (keyword != _textBox.Text)
+                    return;
+
                 // The query is lazy, so the grouping actually runs here on the UI thread when Any
                 // enumerates it.
                 if (!result.Any())
