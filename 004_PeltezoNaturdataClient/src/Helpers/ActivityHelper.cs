@@ -161,7 +161,7 @@ namespace Peltezo.Naturdata.Client.Helpers
             foreach (var fileName in Directory.GetFiles(folderPath))
             {
                 var inputFileName = Path.GetFileName(fileName);
-                if (!ids.Any(id => inputFileName.StartsWith(id)) && File.Exists(fileName))
+                if (!ids.Any(id => inputFileName.StartsWith(id + "_")) && File.Exists(fileName))
                 {
                     try
                     {
