@@ -110,7 +110,7 @@ namespace Peltezo.Naturdata.Client.Helpers
 
             XamlHelper.DisposeSharpMaps(control);
 
-            _parent.Children.Remove(control);
+            (control.Parent as Panel ?? _parent).Children.Remove(control);
             Children.Remove(instanceId);
         }
 
@@ -135,7 +135,7 @@ namespace Peltezo.Naturdata.Client.Helpers
             {
                 foreach (var control in waitDialogs)
                 {
-                    _parent.Children.Remove(control);
+                    (control.Parent as Panel ?? _parent).Children.Remove(control);
                     Children.Remove(control.InstanceId);
                 }
             }
