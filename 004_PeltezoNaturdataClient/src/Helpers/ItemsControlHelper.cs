@@ -20,6 +20,9 @@ namespace Peltezo.Naturdata.Client.Helpers
 			DependencyProperty.RegisterAttached("ScrollToItem", typeof(int), typeof(ItemsControlHelper),
 			new FrameworkPropertyMetadata(-1, OnScrollToItemChanged));
 
+		private static readonly DependencyProperty DetachExpanderProperty =
+			DependencyProperty.RegisterAttached("DetachExpander", typeof(Action), typeof(ItemsControlHelper));
+
 		public static void SetScrollToItem(UIElement sender, int value)
 		{
 			sender.SetValue(ScrollToItemProperty, value);
@@ -40,17 +43,31 @@ namespace Peltezo.Naturdata.Client.Helpers
 
 			if (itemsControl.ItemContainerGenerator.Status == GeneratorStatus.ContainersGenerated)
 			{
-				if (itemsControl.Items.Count > 0)
+				var value = (int)e.NewValue;
+				if (value >= 0 && value < itemsControl.Items.Count)
 				{
-					var value = (int)e.NewValue;
 					OnBringItemIntoView(itemsControl, itemsControl.Items[value]);
 				}
 			}
 			else
 			{
-				// The lambda captures this change's index; the handler stays attached, so each
-				// later completed generation scrolls to that same index again.
-				itemsControl.ItemContainerGenerator.StatusChanged += (s, a) => OnItemsChanged(itemsControl, s, e);
+				// The lambda captures this change's index; the handler detaches once generation
+				// completes or once a newer index has been set.
+				EventHandler handler = null;
+				handler = (s, a) =>
+				{
+					var current = (int)e.NewValue == GetScrollToItem(itemsControl);
+					if (!current || itemsControl.ItemContainerGenerator.Status == GeneratorStatus.ContainersGenerated)
+					{
+						itemsControl.ItemContainerGenerator.StatusChanged -= handler;
+					}
+
+					if (current)
+					{
+						OnItemsChanged(itemsControl, s, e);
+					}
+				};
+				itemsControl.ItemContainerGenerator.StatusChanged += handler;
 			}
 		}
 
@@ -67,9 +84,9 @@ namespace Peltezo.Naturdata.Client.Helpers
 				return;
 			}
 
-			if (itemsControl.Items.Count > 0)
+			var value = (int)e.NewValue;
+			if (value >= 0 && value < itemsControl.Items.Count)
 			{
-				var value = (int)e.NewValue;
 				ScrollIntoView(itemsControl, itemsControl.Items[value]);
 			}
 		}
@@ -113,13 +130,20 @@ namespace Peltezo.Naturdata.Client.Helpers
 
 				element.BringIntoView();
 
+				var detach = itemsControl.GetValue(DetachExpanderProperty) as Action;
+				if (detach != null)
+				{
+					detach();
+					itemsControl.ClearValue(DetachExpanderProperty);
+				}
+
 				var innerExpander = GetInnerExpander(element);
 				if (innerExpander != null)
 				{
 					// When the expander opens or closes, the container's height changes, so the
 					// same scroll-and-bring sequence runs again, this time using the expander's
 					// height.
-					innerExpander.SizeChanged += (sender, e) =>
+					SizeChangedEventHandler sizeHandler = (sender, e) =>
 					{
 						if (scrollViewer != null)
 						{
@@ -135,6 +159,9 @@ namespace Peltezo.Naturdata.Client.Helpers
 
 						element.BringIntoView();
 					};
+					innerExpander.SizeChanged += sizeHandler;
+					itemsControl.SetValue(DetachExpanderProperty,
+						(Action)(() => innerExpander.SizeChanged -= sizeHandler));
 				}
 			}
 
