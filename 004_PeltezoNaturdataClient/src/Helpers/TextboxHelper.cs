@@ -83,9 +83,6 @@ namespace Peltezo.Naturdata.Client.Helpers
         static void OnMinValueChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
             var textbox = sender as TextBox;
-            // The bound is captured when the property is set, so the handler compares against the
-            // value in effect at that moment.
-            var min = (int)e.NewValue;
 
             if (textbox == null)
                 return;
@@ -93,6 +90,9 @@ namespace Peltezo.Naturdata.Client.Helpers
             textbox.LostFocus += (s, evt) => 
             { 
                 var tb = (TextBox)s;
+                // The bound is read from the property each time focus leaves, so the handler
+                // compares against the value in effect at that moment.
+                var min = (int)tb.GetValue(MinValueProperty);
                 // An empty field is left as it is, so the lower bound applies only once something
                 // has been typed.
                 if(string.IsNullOrWhiteSpace(tb.Text))
@@ -100,7 +100,11 @@ namespace Peltezo.Naturdata.Client.Helpers
 
                 // With a minimum of 5, leaving the field with "3" replaces the text with "5",
                 // while "7" is left unchanged.
-                if (int.Parse(tb.Text) < min)
+                int number;
+                if (!int.TryParse(tb.Text, out number))
+                    return;
+
+                if (number < min)
                 {
                     evt.Handled = true;
                     // The invariant culture writes the bound as plain digits whatever the user's
@@ -129,7 +133,6 @@ namespace Peltezo.Naturdata.Client.Helpers
         static void OnMaxValueChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
             var textbox = sender as TextBox;
-            var max = (int) e.NewValue;
 
             if (textbox == null) 
                 return;
@@ -137,12 +140,17 @@ namespace Peltezo.Naturdata.Client.Helpers
             textbox.LostFocus += (s, evt) => 
             { 
                 var tb = (TextBox) s;
+                var max = (int)tb.GetValue(MaxValueProperty);
                 if(string.IsNullOrWhiteSpace(tb.Text))
                   return;
 
                 // With a maximum of 100, leaving the field with "250" replaces the text with
                 // "100"; "100" itself is kept, since the check is strict.
-                if (int.Parse(tb.Text) > max)
+                int number;
+                if (!int.TryParse(tb.Text, out number))
+                    return;
+
+                if (number > max)
                 {
                     evt.Handled = true;
                     textbox.Text = max.ToString(CultureInfo.InvariantCulture);
@@ -309,7 +317,9 @@ namespace Peltezo.Naturdata.Client.Helpers
                     // the text is then parsed with that culture's separator.
                     var cultureInfo = (CultureInfo)CultureInfo.CurrentUICulture.Clone();
                     cultureInfo.NumberFormat.NumberDecimalDigits = decimals;
-                    var value = Convert.ToDouble(t.Text, cultureInfo);
+                    double value;
+                    if (!double.TryParse(t.Text, NumberStyles.Float | NumberStyles.AllowThousands, cultureInfo, out value))
+                        return;
 
                     // With Min 0 and Max 100, "150" shows a message naming both bounds and puts
                     // the caret back in the field. Unlike the int min and max properties, the text
@@ -350,9 +360,9 @@ namespace Peltezo.Naturdata.Client.Helpers
 
             textbox.PreviewTextInput += (s, evt) =>
             {
-                // Input is blocked when the text already holds exactly maxlen characters: with a
+                // Input is blocked when the text already holds maxlen or more characters: with a
                 // limit of 4, typing into "abcd" shows the message and the character is dropped.
-                if (!string.IsNullOrWhiteSpace(textbox.Text) && textbox.Text.Length == maxlen)
+                if (!string.IsNullOrWhiteSpace(textbox.Text) && textbox.Text.Length >= maxlen)
                 {
                     MessageBox.Show($"Du kan ikke indsætte mere end {maxlen} tegn i dette felt", "NaturAppl",
                           MessageBoxButton.OK, MessageBoxImage.Hand);
