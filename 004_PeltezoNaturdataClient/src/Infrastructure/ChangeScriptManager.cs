@@ -62,7 +62,7 @@ namespace Peltezo.Naturdata.Client.Infrastructure
                 {
                     cmd.CommandType = CommandType.Text;
                     cmd.CommandText = "SELECT ExecutedScriptFile FROM DbChanges";
-                    var reader = cmd.ExecuteReader();
+                    using (var reader = cmd.ExecuteReader())
                     while (reader.Read())
                     {
                         scripts.Add(reader.GetString(0));
@@ -160,19 +160,28 @@ namespace Peltezo.Naturdata.Client.Infrastructure
 
                     if (unExecutedScripts.Count > 0)
                     {
+                        var applied = new List<string>();
                         foreach (var filename in unExecutedScripts)
                         {
                             try
                             {
                                 var script = File.ReadAllText(scripts[filename]);
                                 RunScript(script);
+                                applied.Add(filename);
                             }
                             catch (SQLiteException ex)
                             {
                                 if (ex.Message.Contains("duplicate column name:"))
                                 {
+                                    applied.Add(filename);
                                     continue;
                                 }
+                                UpdateExecutedChangesScripts(applied);
+                                throw;
+                            }
+                            catch (Exception)
+                            {
+                                UpdateExecutedChangesScripts(applied);
                                 throw;
                             }
                         }
