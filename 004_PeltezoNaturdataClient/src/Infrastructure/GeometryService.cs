@@ -206,7 +206,7 @@ namespace Peltezo.Naturdata.Client.Infrastructure
             foreach (var wkt in shapeWkts)
             {
                 var geom = reader.Read(wkt);
-                geoms.Add(geom.Boundary);
+                geoms.Add(geom);
             }
 
             var outter = geoms.OrderByDescending(p => p.Area).FirstOrDefault();
@@ -228,20 +228,18 @@ namespace Peltezo.Naturdata.Client.Infrastructure
                 return new double[] { x, y };
             }
 
-            var fromSpatialReference = CreateSpatialReference(fromSystemId);
-            var toSpatialReference = CreateSpatialReference(toSystemId);
-            var transformation = new CoordinateTransformation(fromSpatialReference, toSpatialReference);
-            var point = new OSGeo.OGR.Geometry(wkbGeometryType.wkbPoint);
-            point.AddPoint_2D(x, y);
-            point.Transform(transformation);
-            var rs = new double[2];
-            point.GetPoint_2D(0, rs);
+            using (var fromSpatialReference = CreateSpatialReference(fromSystemId))
+            using (var toSpatialReference = CreateSpatialReference(toSystemId))
+            using (var transformation = new CoordinateTransformation(fromSpatialReference, toSpatialReference))
+            using (var point = new OSGeo.OGR.Geometry(wkbGeometryType.wkbPoint))
+            {
+                point.AddPoint_2D(x, y);
+                point.Transform(transformation);
+                var rs = new double[2];
+                point.GetPoint_2D(0, rs);
 
-            fromSpatialReference.Dispose();
-            toSpatialReference.Dispose();
-            point.Dispose();
-
-            return rs;
+                return rs;
+            }
         }
 
         public string TransformCoordinateSystem(string shapeWkt, int fromSystemId, int toSystemId)
@@ -259,16 +257,14 @@ namespace Peltezo.Naturdata.Client.Infrastructure
                 return shapeWkt;
             }
 
-            var fromSpatialReference = CreateSpatialReference(fromSystemId);
-            var toSpatialReference = CreateSpatialReference(toSystemId);
-            var transformation = new CoordinateTransformation(fromSpatialReference, toSpatialReference);
-            var geometry = OSGeo.OGR.Geometry.CreateFromWkt(shapeWkt);
-            geometry.Transform(transformation);
-            geometry.ExportToWkt(out shapeWkt);
-
-            fromSpatialReference.Dispose();
-            toSpatialReference.Dispose();
-            geometry.Dispose();
+            using (var fromSpatialReference = CreateSpatialReference(fromSystemId))
+            using (var toSpatialReference = CreateSpatialReference(toSystemId))
+            using (var transformation = new CoordinateTransformation(fromSpatialReference, toSpatialReference))
+            using (var geometry = OSGeo.OGR.Geometry.CreateFromWkt(shapeWkt))
+            {
+                geometry.Transform(transformation);
+                geometry.ExportToWkt(out shapeWkt);
+            }
 
             return shapeWkt;
         }
