@@ -123,7 +123,7 @@ namespace Peltezo.Naturdata.Client.Infrastructure.Maps
             JObject jObj = JsonConvert.DeserializeObject<JObject>(json);
 
             OfflineTileSchema schema = jObj.ToObject<OfflineTileSchema>();
-            schema.Extent = new Extent(jObj["Extent"]["MinX"].ToObject<int>(), jObj["Extent"]["MinY"].ToObject<int>(), jObj["Extent"]["MaxX"].ToObject<int>(), jObj["Extent"]["MaxY"].ToObject<int>());
+            schema.Extent = new Extent(jObj["Extent"]["MinX"].ToObject<double>(), jObj["Extent"]["MinY"].ToObject<double>(), jObj["Extent"]["MaxX"].ToObject<double>(), jObj["Extent"]["MaxY"].ToObject<double>());
 
             CrsIdentifier identifier;
             if (CrsIdentifier.TryParse(schema.Srs, out identifier))
