@@ -86,6 +86,7 @@ namespace Peltezo.Naturdata.Client.ViewModels
                 FetchDataErrorMessage = "Der er ingen log. Der oprettes kun log poster mellem godkendte versioner af aktiviteten. Hvis der ikke er lavet ændringer eller aktiviteten kun har været indleveret én gang, så vil loggen være tom.";
                 return;
             }
+            FetchDataErrorMessage = null;
             ChangedAtItems = ActivityRevisions.GroupBy(t => t.ChangedAt).OrderByDescending(x => x.Key).Select(x => new RevisionChangedAtItem { ChangedAt = x.Key }).ToList();
 
             ChangedAtItems[0].IsLatest = true;
@@ -104,8 +105,7 @@ namespace Peltezo.Naturdata.Client.ViewModels
             set { 
                 if(_selectedItem != null) { _selectedItem.IsSelected = false; }
                 _selectedItem = value;
-                if(_selectedItem != null) { _selectedItem.IsSelected = true; }
-                UpdateData();
+                if(_selectedItem != null) { _selectedItem.IsSelected = true; UpdateData(); }
                 RaisePropertyChanged(() => SelectedItem);
             }
         }
