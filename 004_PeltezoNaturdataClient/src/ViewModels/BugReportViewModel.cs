@@ -146,15 +146,25 @@ namespace Peltezo.Naturdata.Client.ViewModels
                 .ContinueWith(ct =>
                     {
                         IsEnabled = true;
+                        client.Dispose();
+                        if (ct.IsFaulted || ct.IsCanceled)
+                        {
+                            Logger.Current.Error("SendMail - REST service", ct.Exception);
+                            ShowSendMailFailed();
+                            return;
+                        }
+
                         var response = ct.Result;
                         if (response.IsSuccessStatusCode)
                         {
                             IsOpen = false;
+                            response.Dispose();
                         }
                         else
                         {
                             response.Content.ReadAsStringAsync().ContinueWith(s =>
                             {
+                                response.Dispose();
                                 var responseText = s.Result;
                                 Logger.Current.Error("SendMail - REST service: " + responseText);
                                 MessageBox.Show(
@@ -165,6 +175,15 @@ namespace Peltezo.Naturdata.Client.ViewModels
                             });
                         }
                     });
+        }
+
+        private static void ShowSendMailFailed()
+        {
+            MessageBox.Show(
+                "Afsendelse af email fejlede. Forsøg venligst igen senere eller kontakt QUABETRO's support hvis problemet vedbliver.", 
+                "NaturAppl",
+                MessageBoxButton.OK,
+                MessageBoxImage.Error);
         }
 
         private void ResetAppenderLockingModel()
