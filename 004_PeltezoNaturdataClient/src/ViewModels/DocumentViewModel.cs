@@ -126,6 +126,7 @@ namespace Peltezo.Naturdata.Client.ViewModels
                 catch (Exception e)
                 {
                     _log.Error("Error while processing document.", e);
+                    _dialogService.ShowErrorDialog("Filen kunne ikke gemmes: " + e.Message);
                 }
             };
             worker.Run();
