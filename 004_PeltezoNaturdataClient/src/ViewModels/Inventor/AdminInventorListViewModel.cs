@@ -90,7 +90,7 @@ namespace Peltezo.Naturdata.Client.ViewModels.Inventor
             }
             set
             {
-                if (ReferenceEquals(value, this._selectedInventor) || !this._inventorItems.Contains(value))
+                if (ReferenceEquals(value, this._selectedInventor) || (value != null && !this._inventorItems.Contains(value)))
                 {
                     return;
                 }
