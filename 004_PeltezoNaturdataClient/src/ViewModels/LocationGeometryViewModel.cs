@@ -324,7 +324,7 @@ namespace Peltezo.Naturdata.Client.ViewModels
                 {
                     if (!layers.Contains(SelectedLayer))
                     {
-                        Task.Factory.StartNew(() => SelectedLayer = layers.FirstOrDefault());
+                        System.Windows.Application.Current.Dispatcher.BeginInvoke(new Action(() => SelectedLayer = layers.FirstOrDefault()));
                     }
                     else
                     {
