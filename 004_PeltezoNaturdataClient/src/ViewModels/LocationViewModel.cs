@@ -88,7 +88,7 @@ namespace Peltezo.Naturdata.Client.ViewModels
             _name = _locationData.Name;
 
             LocationMainAreaStructure userMainArea = _locationData.MainAreas.FirstOrDefault(p => p.UsageType == 1);
-            _selectedUserCollectionMainArea = userMainArea != null ? _userCollectionMainAreas.FirstOrDefault(m => m.Id == userMainArea.MainAreaId) : IdText.Empty();
+            _selectedUserCollectionMainArea = userMainArea != null ? _userCollectionMainAreas.FirstOrDefault(m => m.Id == userMainArea.MainAreaId) ?? IdText.Empty() : IdText.Empty();
 
             ShapeWkt = _geometryService.RemoveZ(_locationData.ShapeWkt);
 
@@ -280,7 +280,7 @@ namespace Peltezo.Naturdata.Client.ViewModels
             get { return _selectedUserCollectionMainArea; }
             set
             {
-                if (value == null || value.Id == 0 || _selectedUserCollectionMainArea == value)
+                if (value == null || _selectedUserCollectionMainArea == value)
                 {
                     return;
                 }
@@ -456,6 +456,8 @@ namespace Peltezo.Naturdata.Client.ViewModels
                 ShapeWkt = string.Empty;
                 MessageBox.Show("Geometrien skal tegnes indenfor hovedområdet", "Fejl", MessageBoxButton.OK, MessageBoxImage.Hand);
 
+                GeometryView.SetShapeWkt(ShapeWkt, isUpdateExtent);
+
                 return;
             }
 
@@ -537,8 +539,6 @@ namespace Peltezo.Naturdata.Client.ViewModels
             if (false == string.IsNullOrEmpty(ValidatingShapeWkt) && !_locationService.IsWithinArea(shapeWkt, ValidatingShapeWkt))
             {
                 MessageBox.Show("Info: punktet du har sat er udenfor aktivitetens omkreds. Tryk OK for at fortsætte.", "Obs!", MessageBoxButton.OK, MessageBoxImage.Exclamation);
-
-                return true;
             }
 
             _eventAggregator.GetEvent<LocationChangedEvent>().Publish(GetData());
