@@ -155,6 +155,10 @@ namespace Peltezo.Naturdata.Client.ViewModels.MainArea
         private void ChangeToOnlWBeskMode()
         {
             MapMaxZoom = 536684d;
+            if (MapLayers.Contains(OfflineLayer))
+            {
+                MapLayers.Remove(OfflineLayer);
+            }
             if (!MapLayers.Contains(DAIOnlineLayer))
             {
                 MapLayers.Add(DAIOnlineLayer);
