@@ -75,7 +75,7 @@ namespace Peltezo.Naturdata.Client.ViewModels.MainArea
             get { return _selectedItem; }
             set
             {
-                if (value == _selectedItem || !_items.Contains(value)) return;
+                if (value == _selectedItem || (value != null && !_items.Contains(value))) return;
                 _selectedItem = value;
                 RaisePropertyChanged(() => SelectedItem);
                 RaisePropertyChanged(() => CanEditing);
