@@ -247,6 +247,7 @@ namespace Peltezo.Naturdata.Client.ViewModels
         private void DoSelectActivity(object items)
         {
             _selectedActivities = ((IList)items).Cast<ActivityItemModel>().ToList();
+            var selectedActivities = _selectedActivities;
 
             var childActivities = new List<ChildActivityItemModel>();
             if (_buildChildActivitiesWorker != null && _buildChildActivitiesWorker.IsBusy)
@@ -260,10 +261,10 @@ namespace Peltezo.Naturdata.Client.ViewModels
             _buildChildActivitiesWorker = new BackgroundWorker { WorkerSupportsCancellation = true };
             _buildChildActivitiesWorker.DoWork += (sender, e) =>
             {
-                var children = _activityService.GetChildActivities(_selectedActivities.Select(p => p.Id).ToList()).ToList();
+                var children = _activityService.GetChildActivities(selectedActivities.Select(p => p.Id).ToList()).ToList();
                 foreach (var childAct in children)
                 {
-                    var parent = _selectedActivities.First(p => p.ActivityId == childAct.ParentActivityId);
+                    var parent = selectedActivities.First(p => p.ActivityId == childAct.ParentActivityId);
 
                     // check if the program is an active childprogram, add it only if it is
                     if (_programRepo.DoesActiveChildExist(parent.ProgramId))
@@ -297,6 +298,12 @@ namespace Peltezo.Naturdata.Client.ViewModels
             };
             _buildChildActivitiesWorker.RunWorkerCompleted += (sender, e) =>
             {
+                if (!ReferenceEquals(sender, _buildChildActivitiesWorker))
+                {
+                    ((BackgroundWorker)sender).Dispose();
+                    return;
+                }
+
                 ChildActivityView.ParentActivity = SelectedActivity != null ? _activityService.GetActivityStructureById(SelectedActivity.Id) : null;
                 ChildActivityView.ChildActivities = new ObservableCollection<ChildActivityItemModel>(childActivities);
 
@@ -817,14 +824,14 @@ namespace Peltezo.Naturdata.Client.ViewModels
         private void DoAddActivity()
         {
             var activityDefinition = _activityDefinitionRepo.GetBy(this._selectedActivityType.Identifier);
-            foreach (var subActivity in activityDefinition.SubActivityDefinitionStructures)
-            {
-                subActivity.RegDefinitionStructures = subActivity.RegDefinitionStructures.OrderBy(x => x.GroupIndicator).ThenBy(a => a.SortOrder).ToList();
-            }
-
             if (activityDefinition == null)
             {
                 throw new ArgumentException("Cannot find activity definition for selected version");
+            }
+
+            foreach (var subActivity in activityDefinition.SubActivityDefinitionStructures)
+            {
+                subActivity.RegDefinitionStructures = subActivity.RegDefinitionStructures.OrderBy(x => x.GroupIndicator).ThenBy(a => a.SortOrder).ToList();
             }
 
             // add activity to inprogress list, when not saved, a new activity will be created
