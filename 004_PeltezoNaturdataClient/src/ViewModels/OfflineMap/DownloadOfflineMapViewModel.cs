@@ -152,15 +152,16 @@ namespace Peltezo.Naturdata.Client.ViewModels.OfflineMap
                 return;
 
             var region = _regionRepo.GetBy(SelectedRegion.Id);
+            var regionGeometry = GeometryFromWKT.Parse(region.ShapeWkt);
             var regionEnvelope =
                 ((Geometry)
-                    MapFactory.ConvertToGeometryCollection(new Geometry[] { GeometryFromWKT.Parse(region.ShapeWkt) }))
+                    MapFactory.ConvertToGeometryCollection(new Geometry[] { regionGeometry }))
                         .EnvelopeInternal;
 
             foreach (var area in _allAreas)
             {
                 var areaGeometry = MapFactory.ConvertOfflineMapAreaToGeometry(area);
-                if (regionEnvelope.Intersects(areaGeometry.EnvelopeInternal) || regionEnvelope.Intersects(areaGeometry.EnvelopeInternal))
+                if (regionEnvelope.Intersects(areaGeometry.EnvelopeInternal) && regionGeometry.Intersects(areaGeometry))
                 {
                     if (!_selectedAreas.Contains(area))
                     {
@@ -192,6 +193,8 @@ namespace Peltezo.Naturdata.Client.ViewModels.OfflineMap
         {
             _selectedAreas.Where(p => p.IsNew).ToList().ForEach(p =>
             {
+                p.IsNew = false;
+                p.IsEmpty = true;
                 _selectedAreas.Remove(p);
             });
             RefreshAreasOnMap();
@@ -270,7 +273,18 @@ namespace Peltezo.Naturdata.Client.ViewModels.OfflineMap
             }
         }
 
-        public bool IsMapMouseDown { get; set; }
+        private bool _isMapMouseDown;
+        private OfflineMapArea _lastHoveredArea;
+
+        public bool IsMapMouseDown
+        {
+            get { return _isMapMouseDown; }
+            set
+            {
+                _isMapMouseDown = value;
+                _lastHoveredArea = null;
+            }
+        }
 
         public Coordinate CurrentMouseCoordinate
         {
@@ -287,21 +301,43 @@ namespace Peltezo.Naturdata.Client.ViewModels.OfflineMap
         {
             var offlineMapArea = _allAreas.Find(area => MapFactory.ConvertOfflineMapAreaToEnvelope(area).Contains(coordinate.X, coordinate.Y));
 
-            if (offlineMapArea == null)
+            if (offlineMapArea == null || offlineMapArea == _lastHoveredArea)
                 return;
+
+            _lastHoveredArea = offlineMapArea;
 
             if (IsBaseLayerSelected)
             {
                 if (!_selectedAreas.Contains(offlineMapArea))
+                {
+                    offlineMapArea.IsEmpty = false;
+                    offlineMapArea.IsNew = true;
                     _selectedAreas.Add(offlineMapArea);
-                else _selectedAreas.Remove(offlineMapArea);
+                }
+                else
+                {
+                    offlineMapArea.IsNew = false;
+                    offlineMapArea.IsEmpty = true;
+                    _selectedAreas.Remove(offlineMapArea);
+                }
             }
             else
             {
                 if (!_selectedAreas.Contains(offlineMapArea))
+                {
+                    offlineMapArea.IsEmpty = false;
+                    offlineMapArea.IsNew = true;
                     _selectedAreas.Add(offlineMapArea);
-                else _selectedAreas.Remove(offlineMapArea);
+                }
+                else
+                {
+                    offlineMapArea.IsNew = false;
+                    offlineMapArea.IsEmpty = true;
+                    _selectedAreas.Remove(offlineMapArea);
+                }
             }
+            RefreshAreasOnMap();
+            RaisePropertyChanged(() => HasChangeOnMap);
         }
 
         private void OnMapMouseClicked(Coordinate coordinate)
@@ -314,7 +350,11 @@ namespace Peltezo.Naturdata.Client.ViewModels.OfflineMap
             if (_selectedAreas.Contains(offlineMapArea))
             {
                 if (offlineMapArea.IsNew || offlineMapArea.IsEmpty)
+                {
+                    offlineMapArea.IsNew = false;
+                    offlineMapArea.IsEmpty = true;
                     _selectedAreas.Remove(offlineMapArea);
+                }
                 else
                 {
                     offlineMapArea.Deleted = true;
