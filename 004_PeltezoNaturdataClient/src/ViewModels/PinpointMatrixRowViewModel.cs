@@ -423,6 +423,7 @@ namespace Peltezo.Naturdata.Client.ViewModels
             return new PinpointMatrixRowViewModel
             {
                 SpeciesStructure = pinpoint.SpeciesStructure,
+                TemporaryIncompleted = pinpoint.TemporaryIncompleted,
                 Point1 = IsPointSelected(pinpoint, 1),
                 Point2 = IsPointSelected(pinpoint, 2),
                 Point3 = IsPointSelected(pinpoint, 3),
