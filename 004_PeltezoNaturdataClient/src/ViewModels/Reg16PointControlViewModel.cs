@@ -276,6 +276,8 @@ namespace Peltezo.Naturdata.Client.ViewModels
                         .ToList()
                         .ForEach(x => SelectedList.Remove(x));
 
+                    UpdateButtonTooltipFromCurrentSpeciesList();
+
                     RaisePropertyChanged(() => Total);
                 },
                 IoC.Container.Current.Resolve<ISpeciesRepository>());
@@ -341,7 +343,7 @@ namespace Peltezo.Naturdata.Client.ViewModels
 
             foreach (var button in Buttons)
             {
-                button.TotalSpecies = SelectedSpecies.Count(s => s.Points.Any(x => x.IsSelected && x.Point == button.Point));
+                button.TotalSpecies = SelectedList.Count(s => s.Points.Any(x => x.IsSelected && x.Point == button.Point));
             }
         }
 
