@@ -148,13 +148,33 @@ namespace Peltezo.Naturdata.Client.ViewModels
                 SelectedCode = null,
                 Codes = new ObservableCollection<CodeStructure>(InnerCodes),
                 MultiCodeList = new ObservableCollection<CustomSelectionView>(codes),
-                DefaultSelectedCode = DefaultSelectedCode
+                DefaultSelectedCode = DefaultSelectedCode,
+                ShowAsCheckbox = ShowAsCheckbox
             };
 
             if (DefaultSelectedCode != 0)
                 copy._selectedCode = copy.Codes.FirstOrDefault(x => x.Id == DefaultSelectedCode);
 
             ApplyCommonValues(copy); 
+
+            if (IsSingle)
+                foreach (var item in copy._codeTuples)
+                    item.PropertyChanged += (sender, e) =>
+                    {
+                        if (e.PropertyName != "IsSelected") return;
+
+                        var s = sender as CustomSelectionView;
+                        if (s != null && s.IsSelected)
+                        {
+                            foreach (var cst in copy._codeTuples)
+                            {
+                                if (cst.Identifier != s.Identifier)
+                                {
+                                    cst.IsSelected = false;
+                                }
+                            }
+                        }
+                    };
 
             return copy;
         }
