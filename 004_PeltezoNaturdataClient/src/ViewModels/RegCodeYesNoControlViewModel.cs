@@ -83,6 +83,7 @@ namespace Peltezo.Naturdata.Client.ViewModels
         {
             var copy = new RegCodeYesNoControlViewModel(_repository, _triggerManager);
             ApplyCommonValues(copy);
+            copy.CodeList = CodeList;
 
             return copy;
         }
