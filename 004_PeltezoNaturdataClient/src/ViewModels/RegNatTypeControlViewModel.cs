@@ -40,6 +40,7 @@ namespace Peltezo.Naturdata.Client.ViewModels
             {
                 ShowPercentage = this.ShowPercentage,
                 NatureTypeListCode = this.NatureTypeListCode,
+                DefaultPercentage = this.DefaultPercentage,
                 Children =
                     new ObservableCollection<RegControlViewModelBase>(Children.Select(x => x.CreateCopyWithoutValue()))
             };
@@ -61,7 +62,7 @@ namespace Peltezo.Naturdata.Client.ViewModels
             var item = new OneNatTypeControlViewModel()
             {
                 ShowPercentage = this.ShowPercentage,
-                CodeList = new ObservableCollection<NatureTypeStructure>(NatureTypes),
+                CodeList = new ObservableCollection<NatureTypeStructure>(NatureTypes ?? Enumerable.Empty<NatureTypeStructure>()),
                 Percentage = this.DefaultPercentage,
                 DefaultPercentage =  this.DefaultPercentage,
                 IsEditable = this.IsEditable
