@@ -125,6 +125,10 @@ namespace Peltezo.Naturdata.Client.ViewModels
                     this.ShowAllButton = false;
 					break;
 				default:
+					this.ShowNoButtonLabel = false;
+					this.ShowButton1 = false;
+					this.ShowButton2 = false;
+					this.ShowButton12 = false;
 					this.ShowAllButton = true;
 					break;
 			}
@@ -338,6 +342,9 @@ namespace Peltezo.Naturdata.Client.ViewModels
                 {
                     if (IsSingle || SelectedOldSpecies == null || removedIds == null || removedIds.Count == 0) return;
                     SelectedOldSpecies.Where(x => removedIds.Contains(x.Identifier)).ToList().ForEach(x => SelectedOldSpecies.Remove(x));
+                    RaisePropertyChanged(() => HasShowSpecies);
+                    RaisePropertyChanged(() => HasShowHyppighed);
+                    RaisePropertyChanged(() => TotalSelectedOldSpeciesText);
                 };
 
             var speciesSearchViewModel = new SpeciesSearchViewModel(!IsMulti, CodeList, searchAction, removeAction,Container.Current.Resolve<ISpeciesRepository>());
@@ -603,6 +610,7 @@ namespace Peltezo.Naturdata.Client.ViewModels
 					});
 				}
 			}
+			RaisePropertyChanged(() => TotalSelectedOldSpeciesText);
 		}
 
 		public override void RemoveSpeciesFromMainArea()
@@ -614,6 +622,9 @@ namespace Peltezo.Naturdata.Client.ViewModels
 			{
 				SelectedOldSpecies.Remove(viewModel);
 			}
+			RaisePropertyChanged(() => HasShowSpecies);
+			RaisePropertyChanged(() => HasShowHyppighed);
+			RaisePropertyChanged(() => TotalSelectedOldSpeciesText);
 		}
 
 		public override bool Validate(out string errorMessage)
