@@ -358,6 +358,7 @@ namespace Peltezo.Naturdata.Client.ViewModels
                 }, null, IoC.Container.Current.Resolve<ISpeciesRepository>());
             if (this.SelectedOldSpecies != null)
             {
+                this.LoadAllSpecies();
                 var species = this.GetSpeciesById(this.SelectedOldSpecies.Identifier);
                 searchViewModel.Initialize(new List<CurrentSpeciesViewModel>()
                                                {
@@ -467,6 +468,7 @@ namespace Peltezo.Naturdata.Client.ViewModels
         {
             this.SelectedArealCode = null;
             this.SelectedFrequencyCode = null;
+            this.SelectedRegtype = null;
             this.SelectedOldSpecies = null;
             this.Hyppighed = null;
 
