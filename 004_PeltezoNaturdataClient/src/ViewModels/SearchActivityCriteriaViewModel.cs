@@ -364,13 +364,13 @@ namespace Peltezo.Naturdata.Client.ViewModels
                     return;
                 _selectedAuthority = value;
 
-                List<IdText> mainAreas = _mainAreaRepository.GetIdTextsByAuthorityId(_selectedAuthority.Id);
+                List<IdText> mainAreas = _selectedAuthority != null ? _mainAreaRepository.GetIdTextsByAuthorityId(_selectedAuthority.Id) : new List<IdText>();
                 _mainAreas = new ObservableCollection<IdText>(mainAreas.OrderBy(p => p.Text));
                 RaisePropertyChanged(() => MainAreas);
 
                 SelectedMainArea = null;
                 SelectedLocation = null;
-                Inventors = new ObservableCollection<InventorStructure>(_inventorRepository.GetByAuthorityId(SelectedAuthority.Id));
+                Inventors = _selectedAuthority != null ? new ObservableCollection<InventorStructure>(_inventorRepository.GetByAuthorityId(SelectedAuthority.Id)) : new ObservableCollection<InventorStructure>();
 
                 RaisePropertyChanged(() => IsMainAreaEnabled);
                 RaisePropertyChanged(() => IsLocationEnabled);
