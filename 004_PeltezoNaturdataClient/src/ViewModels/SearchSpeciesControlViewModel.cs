@@ -36,7 +36,7 @@ namespace Peltezo.Naturdata.Client.ViewModels
         public Action UiActionAfterSearched { get; set; }
         private readonly Guid _instanceId = Guid.NewGuid();
         private ObservableCollection<SpeciesWithSynonym> _results;
-        private List<SpeciesStructure> _species;
+        private List<SpeciesStructure> _species = new List<SpeciesStructure>();
 
         /// <summary>
         /// Initializes a new instance of the <see cref="SearchSpeciesControlViewModel"/> class.
