@@ -144,7 +144,7 @@ namespace Peltezo.Naturdata.Client.ViewModels
 			ProgramStructure parent = null;
 			if (program.ParentId == 0)
 			{
-				return null;
+				return program;
 			}
 			parent = _programRepository.GetBy(program.ParentId);
 			if (parent != null && parent.ParentId > 0)
