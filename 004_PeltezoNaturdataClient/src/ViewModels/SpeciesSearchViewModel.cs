@@ -632,6 +632,11 @@ namespace Peltezo.Naturdata.Client.ViewModels
 
             // publish event
             ApplicationContext.Current.EventAggregator.GetEvent<SpeciesSearchSelectionChosenEvent>().Publish(true);
+
+            if (closeDialog)
+            {
+                DoCancel(null);
+            }
         }
 
         #endregion
