@@ -69,6 +69,8 @@ namespace Peltezo.Naturdata.Client.ViewModels.UserControls
                     return;
                 }
                 _loadedRecords = value;
+
+                RefreshUI();
             }
         }
 
@@ -249,7 +251,7 @@ namespace Peltezo.Naturdata.Client.ViewModels.UserControls
         private void GotoLastPage()
         {
             // Always go to last page, no matter current page.
-            CurrentPage = TotalPages - 1;
+            CurrentPage = Math.Max(TotalPages - 1, 0);
             OnPageChanged();
         }
 
