@@ -193,7 +193,12 @@ namespace Peltezo.Naturdata.Client.Views
 		{
 			// Keeps only the current cell. For example, if a row is copied as three cells and the
 			// current cell is in display column 1, the row content shrinks to that single cell.
-			var cc = e.ClipboardRowContent[grid.CurrentCell.Column.DisplayIndex];
+			var currentColumn = grid.CurrentCell.Column;
+			if (currentColumn == null)
+			{
+				return;
+			}
+			var cc = e.ClipboardRowContent[currentColumn.DisplayIndex];
 			e.ClipboardRowContent.Clear();
 			e.ClipboardRowContent.Add(cc);
 		}
