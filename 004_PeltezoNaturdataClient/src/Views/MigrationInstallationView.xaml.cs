@@ -73,7 +73,7 @@ namespace Peltezo.Naturdata.Client.Views
             if(string.IsNullOrEmpty(downloadUrlParam))
                 return string.Empty;
 
-            return downloadUrlParam.Replace("MIGRATION_URL", string.Empty).Replace("=", string.Empty).Trim();
+            return downloadUrlParam.Substring("MIGRATION_URL".Length).Trim().TrimStart('=').Trim();
         }
 
         private void DonwnloadNewInstallVersion(string downloadUrl)
@@ -85,7 +85,7 @@ namespace Peltezo.Naturdata.Client.Views
                 {
                     Directory.CreateDirectory(migrationFolderPath);
                 }
-                var outputFile = GetMigrationFolderPath() + downloadUrl.Substring(downloadUrl.LastIndexOf("/") + 1);
+                var outputFile = GetMigrationFolderPath() + Path.GetFileName(new Uri(downloadUrl).LocalPath);
 
                 client.DownloadProgressChanged += (sender, e) =>
                 {                
@@ -93,17 +93,20 @@ namespace Peltezo.Naturdata.Client.Views
                 };
                 client.DownloadFileCompleted += (sender, e) =>
                 {
+                    bool succeeded = false;
                     if (e.Error != null)
                     {
                         Logger.Current.Error("RunUninstallOldVersion: ", e.Error);
                         if (MessageBox.Show(this, NetworkProblem, "Fejl", MessageBoxButton.YesNo) == MessageBoxResult.Yes)
                         {
                             DonwnloadNewInstallVersion(downloadUrl);
+                            return;
                         }
                     }
                     else if (RunUninstallOldVersion())
                     {
                         RunInstallNewVersion(outputFile);                    
+                        succeeded = true;
                     }
                     try
                     {
@@ -113,7 +116,7 @@ namespace Peltezo.Naturdata.Client.Views
                     {
                         Logger.Current.Error("RunUninstallOldVersion - DeleteMigrationFolder: ", ex);
                     }
-                    SetDialogResult(true);
+                    SetDialogResult(succeeded);
                 };
 
                 client.DownloadFileAsync(new Uri(downloadUrl), outputFile);
