@@ -104,6 +104,11 @@ namespace Peltezo.Naturdata.Client.Views
                     }
 
                     var cellToSelect = (DataGridCell)cp.ItemContainerGenerator.ContainerFromIndex(0);
+                    if (cellToSelect == null)
+                    {
+                        return;
+                    }
+
                     Keyboard.Focus(cellToSelect);
                     cellToSelect.IsSelected = true;
                 }
