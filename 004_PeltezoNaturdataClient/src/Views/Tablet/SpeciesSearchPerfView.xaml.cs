@@ -100,6 +100,11 @@ namespace Peltezo.Naturdata.Client.Views.Tablet
                     }
 
                     var cell = (DataGridCell)presenter.ItemContainerGenerator.ContainerFromIndex(0);
+                    if (cell == null)
+                    {
+                        return;
+                    }
+
                     Keyboard.Focus(cell);
                     cell.IsSelected = true;
                 }
