@@ -35,6 +35,7 @@ namespace Peltezo.Naturdata.Client.Views
                     _cameraBox.ItemsSource = cameras;
                     _cameraBox.DisplayMemberPath = "Name";
                     _cameraBox.SelectedIndex = 0;
+                    WebcamCtrl.VideoDevice = cameras[0];
                     _cameraBox.SelectionChanged += _cameraBox_SelectionChanged;
                 }
 
