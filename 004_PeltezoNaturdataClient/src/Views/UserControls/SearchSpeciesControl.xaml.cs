@@ -111,6 +111,11 @@ namespace Peltezo.Naturdata.Client.Views.UserControls
 
                     var cell = presenter.ItemContainerGenerator.ContainerFromIndex(0)
                                as DataGridCell;
+                    if (cell == null)
+                    {
+                        return;
+                    }
+
                     Keyboard.Focus(cell);
                     cell.IsSelected = true;
 
