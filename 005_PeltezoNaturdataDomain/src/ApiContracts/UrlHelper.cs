@@ -9,7 +9,8 @@ namespace Peltezo.Naturdata.Domain.ApiContracts
     {
         private static bool IsDefaultType(object @object)
         {
-            return @object.GetType().IsPrimitive || @object is string || @object is DateTime;
+            return @object.GetType().IsPrimitive || @object is string || @object is DateTime
+                || @object is Enum || @object is Guid || @object is decimal;
         }
 
         public static string ToQueryString(object @object)
@@ -32,7 +33,7 @@ namespace Peltezo.Naturdata.Domain.ApiContracts
                     if (o is DateTime)
                         o = ((DateTime) o).ToString("u");
 
-                    props.Add(name + "=" + o);
+                    props.Add(name + "=" + Uri.EscapeDataString(o.ToString()));
                 }
                 else if (o is IEnumerable<int>)
                 {
@@ -45,6 +46,13 @@ namespace Peltezo.Naturdata.Domain.ApiContracts
                 else if (o is IEnumerable<string>)
                 {
                     foreach (var item in (o as IEnumerable<string>))
+                    {
+                        props.Add(name + "=" + Uri.EscapeDataString(item ?? string.Empty));
+                    }
+                }
+                else if (o is IEnumerable<Guid>)
+                {
+                    foreach (var item in (o as IEnumerable<Guid>))
                     {
                         props.Add(name + "=" + item);
                     }
