@@ -111,7 +111,7 @@ namespace Peltezo.Naturdata.Domain.CommandHandlers
 
         public void Handle(ChangeActivityStationCommand command)
         {
-            var activity = _activityRepository.GetById(command.ID);
+            var activity = GetAndValidate(command);
             activity.ChangeParentActivity(command.ParentActivity.ToParentActivity());
             _activityRepository.Save(activity);
         }
