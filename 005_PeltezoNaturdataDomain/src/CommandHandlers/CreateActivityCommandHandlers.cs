@@ -82,7 +82,7 @@ namespace Peltezo.Naturdata.Domain.CommandHandlers
             .Select(subActivityStructure => subActivityStructure.Location);
             var activityLocation = new Location(locationStructure.ID, locationStructure);
 
-            var subLocations = locations.Select(p => new Location(p.ID, p));
+            var subLocations = locations.Select(p => new Location(p.ID, p)).ToList();
 
             var activity = new Activity(command.ID, command.ActivityStructure, activityLocation, subLocations.ToDictionary(lo => lo.Id), activityDef);
             _locationRepository.Save(activityLocation);
