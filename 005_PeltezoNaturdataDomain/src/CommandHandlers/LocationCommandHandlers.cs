@@ -91,9 +91,13 @@ namespace Peltezo.Naturdata.Domain.CommandHandlers
                                                         " has already existed.");
                 }
             }
+            var activity = _activityRepository.GetById(command.ID);
+            if (activity == null)
+            {
+                throw new InvalidOperationException("The activity doesn't exist in storage.");
+            }
             var location = new Location(command.LocationStructure.ID.ThisOrNew(), command.LocationStructure);
             _locationRepository.Save(location);
-            var activity = _activityRepository.GetById(command.ID);
             activity.AddLocationToSubActivity(command.SubActivityId,location);
             _activityRepository.Save(activity);
         }
