@@ -278,7 +278,7 @@ namespace Peltezo.Naturdata.Domain.Domain
             {
                 throw new ArgumentNullException("inventors");
             }
-            if (startDate > endDate)
+            if (startDate > endDate.MinAsNull())
             {
                 throw new DomainEntityStateValidationException("StartDate must be before EndDate.");
             }
