@@ -115,7 +115,7 @@ namespace Peltezo.Naturdata.Domain.Impl
                         completionCalculationResult.Result = false;
                         return;
                     }
-                    if (!subActivityDefinition.IsLocationRequired && subActivity.IsIgnoreLocationRequired)
+                    if (!subActivityDefinition.IsLocationRequired && !subActivity.IsIgnoreLocationRequired)
                     {
                         completionCalculationResult.Result = false;
                         return;
@@ -170,7 +170,8 @@ namespace Peltezo.Naturdata.Domain.Impl
                         {
                             codeRegForTriggersOnActivity = subActivity.CodeRegs.FirstOrDefault(x => x.RegDefinitionIdentifier == regDefThatTrigger.RegDefinitionId);
                             speciesRegForTriggersOnActivity = subActivity.SpeciesRegs.FirstOrDefault(x => x.RegDefinitionIdentifier == regDefThatTrigger.RegDefinitionId);
-                            if ((codeRegForTriggersOnActivity == null || !IsVisibleByRule(regDefThatTrigger, codeRegForTriggersOnActivity.CodeIdentifier)) && speciesRegForTriggersOnActivity == null || !IsVisibleByRule(regDefThatTrigger, kodeLabelExistsOnSpeciesReg))
+                            kodeLabelExistsOnSpeciesReg = speciesRegForTriggersOnActivity?.FrequencyCode ?? speciesRegForTriggersOnActivity?.AreaCodeIdentifier ?? 0;
+                            if ((codeRegForTriggersOnActivity == null || !IsVisibleByRule(regDefThatTrigger, codeRegForTriggersOnActivity.CodeIdentifier)) && (speciesRegForTriggersOnActivity == null || !IsVisibleByRule(regDefThatTrigger, kodeLabelExistsOnSpeciesReg)))
                             {
                                 continue;
                             }
@@ -196,7 +197,7 @@ namespace Peltezo.Naturdata.Domain.Impl
                         }
                         break;
                     case RegType.TxtReg:
-                        if (subActivity.TextRegs.Any(textReg => textReg.RegDefinitionIdentifier == regDef.Identifier && string.IsNullOrEmpty(textReg.ValueText)))
+                        if (!subActivity.TextRegs.Any(textReg => textReg.RegDefinitionIdentifier == regDef.Identifier && !string.IsNullOrEmpty(textReg.ValueText)))
                         {
                             AddMissingRegError(completionCalculationResult, RegType.TxtReg, regDef.Identifier);
                         }
