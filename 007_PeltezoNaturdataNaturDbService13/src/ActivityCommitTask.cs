@@ -111,9 +111,9 @@ namespace Peltezo.Naturdata.NaturDbService13Proxy
             
 
             var receipts = result.ToReceipts().ToList();
-            var activityIdentifier = result.Data;
-            // The returned id is stored on the shared context and the activity even when the call
-            // failed, so later steps see the latest result.
+            var activityIdentifier = !result.Success && _activityStructure.Identifier > 0 ? _activityStructure.Identifier : result.Data;
+            // The returned id is stored on the shared context and the activity; a failed update keeps
+            // the existing id, so later steps see the latest result.
             CommitActivityContext.ActivityId = activityIdentifier;
 
             _activityStructure.Identifier = activityIdentifier;
