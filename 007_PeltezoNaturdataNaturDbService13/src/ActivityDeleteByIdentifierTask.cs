@@ -24,7 +24,7 @@ namespace Peltezo.Naturdata.NaturDbService13Proxy
             // made.
             if (activityIdentifier < 1)
             {
-                throw new ArgumentNullException("activityIdentifier");
+                throw new ArgumentOutOfRangeException("activityIdentifier");
             }
             if (deletionSuccess == null)
             {
