@@ -67,6 +67,8 @@ namespace Peltezo.Naturdata.NaturDbService13Proxy
 
             ServiceResult<ExportResponse> result;
             // The loop ends when Skip reaches the total or a page returns no tables.
+            try
+            {
             while (true)
             {
                 result = RetryCallingService(request);
@@ -102,6 +104,12 @@ namespace Peltezo.Naturdata.NaturDbService13Proxy
                 // Collection is forced between pages to keep memory low during large exports.
                 GC.Collect();
             }
+            }
+            catch
+            {
+                _exporter.Dispose();
+                throw;
+            }
 
             // The callback gets the file path before the exporter is disposed.
             _taskCompleted(_path);
@@ -132,11 +140,10 @@ namespace Peltezo.Naturdata.NaturDbService13Proxy
                 {
                     if (noOfTriesLeft > 0)
                     {
-                        noOfTriesLeft--;
                         Thread.Sleep(millisecondsToWait);
                     }
                 }
-            } while (!result.Success && noOfTriesLeft > 0);
+            } while (!result.Success && noOfTriesLeft-- > 0);
             return result;
         }
 
@@ -207,7 +214,7 @@ namespace Peltezo.Naturdata.NaturDbService13Proxy
                         {
                             // Dates are written day first without leading zeros, so the 5th of
                             // March 2021 becomes 5/3/2021.
-                            v = date.ToString("d/M/yyyy");
+                            v = date.ToString("d/M/yyyy", CultureInfo.InvariantCulture);
                         }
                     }
                     else
@@ -217,7 +224,7 @@ namespace Peltezo.Naturdata.NaturDbService13Proxy
                         // the machine's settings.
                         if (DateTime.TryParse(v, out date))
                         {
-                            v = date.ToString("d/M/yyyy");
+                            v = date.ToString("d/M/yyyy", CultureInfo.InvariantCulture);
                         }
                     }
                 }
