@@ -86,6 +86,8 @@ namespace Peltezo.Naturdata.NaturDbService13Proxy
             _log.Info(JsonConvert.SerializeObject(request, Formatting.Indented));
 
             ServiceResult<ExportResponse> result;
+            try
+            {
             while (true)
             {
                 // Each page is retried on its own; a page that still fails ends the whole export
@@ -132,6 +134,12 @@ namespace Peltezo.Naturdata.NaturDbService13Proxy
 
                 GC.Collect();
             }
+            }
+            catch
+            {
+                _exporter.Dispose();
+                throw;
+            }
             
             _taskCompleted(_path);
             _exporter.Dispose();
@@ -165,10 +173,9 @@ namespace Peltezo.Naturdata.NaturDbService13Proxy
 
                 if (!result.Success && retryNo > 0)
                 {
-                    retryNo--;
                     Thread.Sleep(SLEEP_MILLIS);
                 }
-            } while (!result.Success && retryNo > 0);
+            } while (!result.Success && retryNo-- > 0);
 
             return result;
 
@@ -285,7 +292,7 @@ namespace Peltezo.Naturdata.NaturDbService13Proxy
                         // culture.
                         if (DateTime.TryParseExact(value, columns[i].Format, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out dd))
                         {
-                            value = dd.ToString("d/M/yyyy");
+                            value = dd.ToString("d/M/yyyy", System.Globalization.CultureInfo.InvariantCulture);
                         }
                     }
                     else
@@ -295,7 +302,7 @@ namespace Peltezo.Naturdata.NaturDbService13Proxy
                         // read differently on machines with other settings.
                         if (DateTime.TryParse(value, out dd))
                         {
-                            value = dd.ToString("d/M/yyyy");
+                            value = dd.ToString("d/M/yyyy", System.Globalization.CultureInfo.InvariantCulture);
                         }
                     }
                 }
