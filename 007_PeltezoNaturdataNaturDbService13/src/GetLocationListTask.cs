@@ -120,6 +120,8 @@ namespace Peltezo.Naturdata.NaturDbService13Proxy
             // show fewer than the total.
             if (OnProgress != null) OnProgress("Henter sted " + total + " af " + itemsRetreived);
 
+            if (!locations.Success) return locations.ToReceipts();
+
             return Enumerable.Empty<ReceiptStructure>();
         }
 
