@@ -19,6 +19,7 @@ namespace Peltezo.Naturdata.NaturDbService13Proxy
     {
         private readonly IMainAreaRepository _repository;
         private readonly ICurrentUser _currentUser;
+        private bool _downloadFailed;
 
         public GetMainAreaListTask(IMainAreaRepository repository, ICurrentUser currentUser, IClientMetadataRepository metadataRepository, ILog log)
             : base(metadataRepository, log)
@@ -44,12 +45,13 @@ namespace Peltezo.Naturdata.NaturDbService13Proxy
         {
             // The download version is updated only when the receipts are OK, so a failed fetch is
             // tried again on the next run.
+            _downloadFailed = false;
             var receipts = IsGettingFromService
                 ? GetMetadataFromService()
                 : DownloadMetadata();
 
             // If the operation was succesfull, then update the download version
-            if (IsReceiptOK(receipts))
+            if (IsReceiptOK(receipts) && !_downloadFailed)
                 UpdateDownloadVerion();
 
             return receipts;
@@ -81,8 +83,8 @@ namespace Peltezo.Naturdata.NaturDbService13Proxy
 
         public override IEnumerable<ReceiptStructure> DownloadMetadata()
         {
-            // Errors are logged and swallowed; the empty receipt list that follows counts as
-            // success, so the download version is still updated.
+            // Errors are logged and swallowed; the failure is noted so that the download version
+            // is not updated.
             try
             {
                 _repository.FetchDataFromServer();
@@ -90,6 +92,7 @@ namespace Peltezo.Naturdata.NaturDbService13Proxy
             catch (Exception ex)
             {
                 _log.Error(ex);
+                _downloadFailed = true;
             }
 
             return Enumerable.Empty<ReceiptStructure>();
