@@ -27,16 +27,20 @@ namespace Peltezo.Naturdata.NaturDbService13Proxy.Helpers
         public void WriteActivityData(ActivityTextData data)
         {
             // Writing runs under en-US so numbers and dates use one format whatever the machine
-            // culture; the old culture is not restored if a write throws.
+            // culture; the old culture is restored even if a write throws.
             var oldCulture = Thread.CurrentThread.CurrentCulture;
             Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
-
+            try
+            {
             WriteActivityData(data.ActivityTypeId, data.ActivityTypeName, "Aktiviteter", data.ActivityColumns, data.Activities);
             WriteActivityData(data.ActivityTypeId, data.ActivityTypeName, "ArtReg", data.SpeciesColumns, data.Species);
             WriteActivityData(data.ActivityTypeId, data.ActivityTypeName, "Dokumenter", data.DocumentColumns, data.Documents);
             WriteActivityData(data.ActivityTypeId, data.ActivityTypeName, "Ændringshistorik", data.ChangeLogColumns, data.ChangeLogs);
-
+            }
+            finally
+            {
             Thread.CurrentThread.CurrentCulture = oldCulture;
+            }
         }
 
         public void WriteActivityData(int activityTypeId, string activityName, string sheetName, IEnumerable<ExportColumn> columns, IEnumerable<IEnumerable<string>> data)
