@@ -98,6 +98,7 @@ namespace Peltezo.Naturdata.NaturDbService13Proxy.Helpers
         {
             // Get the sheet.
             var workSheetPart = GetWorksheetPart(spreadsheet, sheetName);
+            if (workSheetPart.Worksheet == null) workSheetPart.Worksheet = new Worksheet(new SheetData());
 
             int idx = 0;
 
@@ -108,6 +109,7 @@ namespace Peltezo.Naturdata.NaturDbService13Proxy.Helpers
                 idx++;
                 string newSheetName = sheetName + idx;
                 workSheetPart = GetWorksheetPart(spreadsheet, newSheetName);
+                if (workSheetPart.Worksheet == null) workSheetPart.Worksheet = new Worksheet(new SheetData());
             }
 
             return workSheetPart;
