@@ -61,7 +61,8 @@ namespace Peltezo.Naturdata.NaturDbService13Proxy
                 url = ApiUrls.GetActivityById(_activity.Identifier);
                 var detailResult = GetApiData<ActivityDetailDto>(url);
 
-                _onCompletion.Invoke(_activity.Id, _actionRole.ToStatusID, detailResult.Data.IsAlternative);
+                bool? isAlternative = detailResult.Data != null ? detailResult.Data.IsAlternative : (bool?)null;
+                _onCompletion.Invoke(_activity.Id, _actionRole.ToStatusID, isAlternative);
             }
             else
             {
