@@ -228,5 +228,32 @@ namespace Peltezo.Naturdata.Tests.Client
                 ApplicationContext.Current.LoggedInUser.SetUserMetadata(session);
             }
         }
+
+        [Fact]
+        public void ChangeScriptManager_RecordsTheScriptsThatRanBeforeOneFailed()
+        {
+            var session = ClientSession.User;
+            var scripts = Path.Combine(ConfigurationHelper.ExecutionPath, "Resources", "Db", "ChangesScripts");
+            // both create the same table, so whichever runs first succeeds and the other fails
+            var first = Path.Combine(scripts, "9997_table.sql");
+            var second = Path.Combine(scripts, "9998_table.sql");
+            var user = ClientSession.NewUser("Afbrudt Bruger");
+            Directory.CreateDirectory(scripts);
+            File.WriteAllText(first, "CREATE TABLE T9997 (Id int);");
+            File.WriteAllText(second, "CREATE TABLE T9997 (Id int);");
+            try
+            {
+                ApplicationContext.Current.LoggedInUser.SetUserMetadata(user);
+                new ChangeScriptManager(ClientSession.Log).DetectAndRun();
+                using (var db = UserDb())
+                    Assert.Single(db.Query<string>("SELECT ExecutedScriptFile FROM DbChanges WHERE ExecutedScriptFile IN ('9997_table.sql', '9998_table.sql')"));
+            }
+            finally
+            {
+                File.Delete(first);
+                File.Delete(second);
+                ApplicationContext.Current.LoggedInUser.SetUserMetadata(session);
+            }
+        }
     }
 }

@@ -193,6 +193,24 @@ namespace Peltezo.Naturdata.Tests.Client
 
             var reg = sub.SpeciesRegStructures.Single();
             Assert.Equal(new int?[] { 242, 401, 312, 7 }, new int?[] { reg.RegDefinitionIdentifier, reg.SpeciesIdentifier, reg.FrequencyCode, reg.FrequencyOfMeasure });
+
+            // a reset leaves no registration type behind for the next species
+            species.SelectedRegtype = new CodeStructure { Id = 321, Name = "Fund" };
+            species.ResetValues();
+            Assert.Null(species.SelectedRegtype);
+
+            // a saved frequency code that the code list no longer holds opens with no name
+            var saved = new SubActivityStructure();
+            saved.SpeciesRegStructures.Add(new SpeciesRegStructure { RegDefinitionIdentifier = 242, SpeciesIdentifier = 401, FrequencyCode = 99999 });
+            Assert.Equal("", ((RegSingleOldSpeciesControlViewModel)SubActivityRegBuilder.Build(definition.RegDefinitionStructures.Single(r => r.Identifier == 242))
+                .WithSubActivity(definition.Name, definition.MultiIndicator, Guid.NewGuid()).WithData(saved)).SelectedOldSpecies.FrequencyName);
+        }
+
+        [Fact]
+        public void SixteenPointSpecies_TheMatrixRowKeepsTheTemporarilyIncompleteMark()
+        {
+            var pinpoint = new Reg16PointSpecies(new SpeciesStructure { Id = 401 }) { TemporaryIncompleted = true };
+            Assert.True(PinpointMatrixRowViewModel.FromPinpoint(pinpoint).ToPinpoint().TemporaryIncompleted);
         }
 
         [Fact]

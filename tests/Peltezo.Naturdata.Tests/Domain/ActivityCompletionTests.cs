@@ -71,6 +71,20 @@ namespace Peltezo.Naturdata.Tests.Domain
         }
 
         [Fact]
+        public void RequiredTextRegThatIsMissing_LeavesTheSubActivityOpen()
+        {
+            _world.Definition.SubActivityDefinitionStructures[0].RegDefinitionStructures.Single(r => r.Identifier == ActivityWorld.TextDef).OptionalIndicator = false;
+            var activity = _world.Save(ActivityWorld.NewActivity(7));
+
+            var result = new CompletionCalculationResult();
+            var sub = activity.SubActivities.Single();
+            new ActivityCompletionCalculator().CalculateSubActivityCompletion(activity, sub, sub.SubActivityDefinitionStructure, _world.Vbv, result);
+
+            Assert.False(result.Result);
+            Assert.Contains(result.Messages, m => m.Contains("RegDefId: " + ActivityWorld.TextDef));
+        }
+
+        [Fact]
         public void SubActivityRules_RejectOutOfRangeNumbersSecondSingleRegsAndUnknownDefinitions()
         {
             var tooBig = ActivityWorld.NewActivity(7);
