@@ -21,7 +21,7 @@ using Xunit;
 namespace Peltezo.Naturdata.Tests.Client
 {
     /// <summary>
-    /// C10 delete, C11 set status, C12 replace with the server's version: the view models as MainWindowViewModel resolves
+    /// Delete, set status, replace with the server's version: the view models as MainWindowViewModel resolves
     /// them, then the task chain their commands hand to a Worker (Worker, popups and message boxes need WPF, which Mono lacks).
     /// </summary>
     [Collection(NaturDbServerCollection.Name)]

@@ -21,7 +21,7 @@ using static Peltezo.Naturdata.Tests.Client.UserJobsTests;
 namespace Peltezo.Naturdata.Tests.Client
 {
     /// <summary>
-    /// Inventor administration (C17) and the user main areas (C18) below their screens, in the signed-in session of
+    /// Inventor administration and the user main areas below their screens, in the signed-in session of
     /// ClientSession (authority 101 "Testkommune"), against the replacement server.
     /// </summary>
     [Collection(NaturDbServerCollection.Name)]

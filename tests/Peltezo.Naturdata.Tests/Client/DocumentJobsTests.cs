@@ -19,7 +19,7 @@ using Xunit;
 namespace Peltezo.Naturdata.Tests.Client
 {
     /// <summary>
-    /// C8 an activity's documents: the create and edit dialogs as the documents tab and DocumentViewModel resolve them.
+    /// An activity's documents: the create and edit dialogs as the documents tab and DocumentViewModel resolve them.
     /// DocumentViewModel (and so the tab's list) needs IDialogService, whose DialogService has MessageBoxResult in its
     /// signatures and can't load under Mono; the file dialogs, Process.Start (open, save as) and the Worker need Windows/WPF.
     /// </summary>

@@ -17,7 +17,7 @@ using Xunit;
 namespace Peltezo.Naturdata.Tests.Client
 {
     /// <summary>
-    /// C3 messages: fetched at the start of the session (StartupRunner's task), listed by the message list of the main window;
+    /// Messages: fetched at the start of the session (StartupRunner's task), listed by the message list of the main window;
     /// reading one opens a WPF popup, so its marking is done here through the repository as ViewCommand does.
     /// </summary>
     [Collection(NaturDbServerCollection.Name)]

@@ -33,7 +33,7 @@ using Xunit;
 namespace Peltezo.Naturdata.Tests.Client
 {
     /// <summary>
-    /// C4 list and child activities, C5 create, C6 open/edit/save, C7 places and main areas, C13 .nat export/import, below the
+    /// List and child activities, create, open/edit/save, places and main areas, .nat export/import, below the
     /// screens in ClientSession's signed-in session (seed: program 10 with child 11 "Vandhuller", sub-activity 210 with code
     /// reg 220 (list 300), species 221, number 222, nature type 223, text 224; code 304 makes sub-activity 211 visible).
     /// ViewModelServiceInstaller and ActionActivityHandlerInstaller scan the client assembly, which Mono can't (WPF types),
@@ -125,7 +125,7 @@ namespace Peltezo.Naturdata.Tests.Client
         }
 
         [Fact]
-        public void C5_NewActivity_FormBuiltFromTheDefinition_IsSavedLocallyWithEveryRegistration()
+        public void NewActivity_FormBuiltFromTheDefinition_IsSavedLocallyWithEveryRegistration()
         {
             var saved = SaveNew("J-" + Guid.NewGuid(), FillAll);
 
@@ -145,7 +145,7 @@ namespace Peltezo.Naturdata.Tests.Client
         }
 
         [Fact]
-        public void C5_Form_VisibleByValueRule_ACodeShowsTheRuledRegistrations_AnotherHidesThem_HiddenOnesAreNotSaved()
+        public void Form_VisibleByValueRule_ACodeShowsTheRuledRegistrations_AnotherHidesThem_HiddenOnesAreNotSaved()
         {
             var shown = new List<RegVbvTriggerEventData>();
             var hidden = new List<RegVbvTriggerEventData>();
@@ -176,7 +176,7 @@ namespace Peltezo.Naturdata.Tests.Client
         }
 
         [Fact]
-        public void C5_SingleSpecies_OffersTheDefinitionsFrequencyCodesAndNumber_AndTheChosenOnesAreSaved()
+        public void SingleSpecies_OffersTheDefinitionsFrequencyCodesAndNumber_AndTheChosenOnesAreSaved()
         {
             var definition = Resolve<IActivityDefinitionRepository>().GetBy(14).SubActivityDefinitionStructures.Single(s => s.Id == 230);
             var species = (RegSingleOldSpeciesControlViewModel)SubActivityRegBuilder.Build(definition.RegDefinitionStructures.Single(r => r.Identifier == 242))
@@ -214,7 +214,7 @@ namespace Peltezo.Naturdata.Tests.Client
         }
 
         [Fact]
-        public void C6_OpenedActivity_ShowsItsSavedValues_EditsGoThroughTheCommandBus_AndAreReadBack()
+        public void OpenedActivity_ShowsItsSavedValues_EditsGoThroughTheCommandBus_AndAreReadBack()
         {
             var saved = SaveNew("J-" + Guid.NewGuid(), FillAll);
             var savedSub = saved.SubActivityStructures.Single();
@@ -260,7 +260,7 @@ namespace Peltezo.Naturdata.Tests.Client
         }
 
         [Fact]
-        public void C6_ACommittedActivityOpened_ItsUntouchedRegistrationsAreUnchanged_SoTheyKeepTheirServerIds()
+        public void ACommittedActivityOpened_ItsUntouchedRegistrationsAreUnchanged_SoTheyKeepTheirServerIds()
         {
             var saved = SaveNew("J-" + Guid.NewGuid(), FillAll);
             Assert.False(ClientJobTests.RunCommit(saved).HasFailedTask);
@@ -274,7 +274,7 @@ namespace Peltezo.Naturdata.Tests.Client
         }
 
         [Fact]
-        public void C4_MainWindow_RemembersProgramAndType_AndShowsTheChildActivitiesOfTheSelection()
+        public void MainWindow_RemembersProgramAndType_AndShowsTheChildActivitiesOfTheSelection()
         {
             // disposed: their list reload (a Worker, WPF) must not answer other tests' ReselectParentActivityEvent
             using (var first = Resolve<MainWindowViewModel>())
@@ -322,7 +322,7 @@ namespace Peltezo.Naturdata.Tests.Client
         }
 
         [Fact]
-        public void C4_States_ACompleteActivityIsClosed_AnIncompleteOneOpen_NeitherCommittedButChanged()
+        public void States_ACompleteActivityIsClosed_AnIncompleteOneOpen_NeitherCommittedButChanged()
         {
             var closed = SaveNew("C-" + Guid.NewGuid(), FillAll);
             var open = SaveNew("C-" + Guid.NewGuid(), r => { });
@@ -340,7 +340,7 @@ namespace Peltezo.Naturdata.Tests.Client
         }
 
         [Fact]
-        public void C7_DownloadPlaces_PickOne_AndAssignTheUsersMainArea_TheActivityKeepsBoth()
+        public void DownloadPlaces_PickOne_AndAssignTheUsersMainArea_TheActivityKeepsBoth()
         {
             var task = (GetLocationListTask)Resolve<IProxyTask<LocationDto, StedStructure>>();
             task.ClientMetadata = Resolve<IMetadata>().GetStedMetadata();
@@ -370,7 +370,7 @@ namespace Peltezo.Naturdata.Tests.Client
         }
 
         [Fact]
-        public void C13_ExportToNat_ThenImport_RestoresADeletedLocalActivity_AndACommittedOneReplacesItsLocalCopy()
+        public void ExportToNat_ThenImport_RestoresADeletedLocalActivity_AndACommittedOneReplacesItsLocalCopy()
         {
             var local = SaveNew("N-" + Guid.NewGuid(), FillAll);
             var committed = SaveNew("N-" + Guid.NewGuid(), FillAll, new Random().Next(100000, 900000));

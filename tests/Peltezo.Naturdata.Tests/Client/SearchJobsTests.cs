@@ -18,7 +18,7 @@ using Xunit;
 namespace Peltezo.Naturdata.Tests.Client
 {
     /// <summary>
-    /// C14 search on the server and download of hits (C15's export tasks are tested in ServiceTaskTests). SearchActivityViewModel
+    /// Search on the server and download of hits (the export tasks are tested in ServiceTaskTests). SearchActivityViewModel
     /// holds WPF types in its fields (map popup), so under Mono it can't load: the criteria come from the criteria view model it
     /// is given, and the tasks are those its commands build.
     /// </summary>

@@ -32,7 +32,7 @@ using Xunit;
 namespace Peltezo.Naturdata.Tests.Client
 {
     /// <summary>
-    /// The user's own jobs (C20–C25) below their screens, in the signed-in session of ClientSession. Where a view model
+    /// The user's own jobs below their screens, in the signed-in session of ClientSession. Where a view model
     /// hands its tasks to a Worker (a WPF popup that can't load under Mono), its own task list is run through ScenarioImpl.
     /// </summary>
     [Collection(NaturDbServerCollection.Name)]

@@ -12,7 +12,7 @@ using Xunit;
 namespace Peltezo.Naturdata.Tests.Metadata
 {
     /// <summary>
-    /// C2: MetadataIndex.json from the metadata store → MetadataTasksBuilder → one metadata task per list → repository →
+    /// MetadataIndex.json from the metadata store → MetadataTasksBuilder → one metadata task per list → repository →
     /// the user's SQLite file, with the version of each list recorded once it has downloaded.
     /// </summary>
     [Collection(NaturDbServerCollection.Name)]
