@@ -68,14 +68,14 @@ namespace Peltezo.Naturdata.Client {
         public IEnumerable<ClientMetadata> FindOutOfDateOrMissedMetadatas(IEnumerable<ClientMetadata> newMetadatas,
             bool forceDownload = false) {
             var missedMetadatas = CheckMissing();
-            List<ClientMetadata> requiredMetadats =
+            List<ClientMetadata> requiredMetadatas =
                 FindOutOfDateMetadatas(newMetadatas, forceDownload).ToList();
             foreach (ClientMetadata missedMetadata in missedMetadatas) {
-                if (!requiredMetadats.Any(t => t.ObjectName == missedMetadata.ObjectName)) {
-                    requiredMetadats.Add(missedMetadata);
+                if (!requiredMetadatas.Any(t => t.ObjectName == missedMetadata.ObjectName)) {
+                    requiredMetadatas.Add(missedMetadata);
                 }
             }
-            return requiredMetadats;
+            return requiredMetadatas;
         }
 
         public void CreateMetadataIfNotExists() {

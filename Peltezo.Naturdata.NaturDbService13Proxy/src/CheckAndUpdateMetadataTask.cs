@@ -69,7 +69,7 @@ namespace Peltezo.Naturdata.NaturDbService13Proxy
 
             return Enumerable.Empty<ReceiptStructure>();
         }
-        public string AppliedForRequiredParamter
+        public string AppliedForRequiredParameter
         {
             get
             {

@@ -113,10 +113,10 @@ namespace Peltezo.Naturdata.NaturDbService13Proxy
                     ExecutionResult.AddNewSubResult(string.Format("Dokumentet {0} blev succesfuldt indleveret", uploadStructure.DocumentTitle));
                     // Matched on the local id; documents with no local counterpart keep no server
                     // id.
-                    var orginal = OriginalDocuments.FirstOrDefault(x => x.Id == uploadStructure.LocalDocumentId);
-                    if(null != orginal)
+                    var original = OriginalDocuments.FirstOrDefault(x => x.Id == uploadStructure.LocalDocumentId);
+                    if(null != original)
                     {
-                        orginal.Identifier = identifier;
+                        original.Identifier = identifier;
                     }
                 }
                 else

@@ -46,7 +46,7 @@ namespace Peltezo.Naturdata.NaturDbService13Proxy
         /// <summary>
         /// Key naming the metadata area this task serves.
         /// </summary>
-        public string AppliedForRequiredParamter
+        public string AppliedForRequiredParameter
         {
             get
             {

@@ -44,7 +44,7 @@ namespace Peltezo.Naturdata.NaturDbService13Proxy
             // is tried again.
             if (IsReceiptOK(receipts))
             {
-                UpdateDownloadVerion();
+                UpdateDownloadVersion();
             }
 
             return receipts;
@@ -111,7 +111,7 @@ namespace Peltezo.Naturdata.NaturDbService13Proxy
         }
 
 
-        public string AppliedForRequiredParamter
+        public string AppliedForRequiredParameter
         {
             get
             {

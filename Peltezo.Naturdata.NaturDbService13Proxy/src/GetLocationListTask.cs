@@ -82,7 +82,7 @@ namespace Peltezo.Naturdata.NaturDbService13Proxy
             var total = 0;
             // The server's total for the whole query, not the size of this page; it drives both
             // the progress text and the stop condition.
-            var itemsRetreived = locations.Data.Total;
+            var totalCount = locations.Data.Total;
 
             #region Fetching locations in batches
 
@@ -93,11 +93,11 @@ namespace Peltezo.Naturdata.NaturDbService13Proxy
                 skip += take;
                 total += locations.Data.Items.Count;
                 _repository.InsertBulk(locations.Data.Items);
-                if (OnProgress != null) OnProgress("Henter sted " + total + " af " + itemsRetreived);
+                if (OnProgress != null) OnProgress("Henter sted " + total + " af " + totalCount);
 
                 // Stops once the count stored reaches the server total, so no further empty page
                 // is requested.
-                if (total >= itemsRetreived) break;
+                if (total >= totalCount) break;
 
                 url = ApiUrls.SearchLocations(skip, take, authorityId, fromAt, false);
                 // Up to 5 attempts with 120 passed as the delay; before each retry the page size
@@ -118,14 +118,14 @@ namespace Peltezo.Naturdata.NaturDbService13Proxy
 
             // Reached both after a normal finish and when a page fails, so the last message may
             // show fewer than the total.
-            if (OnProgress != null) OnProgress("Henter sted " + total + " af " + itemsRetreived);
+            if (OnProgress != null) OnProgress("Henter sted " + total + " af " + totalCount);
 
             if (!locations.Success) return locations.ToReceipts();
 
             return Enumerable.Empty<ReceiptStructure>();
         }
 
-        public string AppliedForRequiredParamter
+        public string AppliedForRequiredParameter
         {
             get { return "Locations"; }
         }

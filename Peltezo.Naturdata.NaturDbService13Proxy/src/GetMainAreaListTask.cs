@@ -13,7 +13,7 @@ namespace Peltezo.Naturdata.NaturDbService13Proxy
 {
     /// <summary>
     /// Downloads the main areas for the user's authority into local storage;
-    /// AppliedForRequiredParamter must match the "MainAreas" key used by MetadataTasksBuilder.
+    /// AppliedForRequiredParameter must match the "MainAreas" key used by MetadataTasksBuilder.
     /// </summary>
     public class GetMainAreaListTask : MetatadataTaskBase, IProxyTask<MainAreaDto, MainAreaStructure>
     {
@@ -52,7 +52,7 @@ namespace Peltezo.Naturdata.NaturDbService13Proxy
 
             // If the operation was succesfull, then update the download version
             if (IsReceiptOK(receipts) && !_downloadFailed)
-                UpdateDownloadVerion();
+                UpdateDownloadVersion();
 
             return receipts;
         }
@@ -98,7 +98,7 @@ namespace Peltezo.Naturdata.NaturDbService13Proxy
             return Enumerable.Empty<ReceiptStructure>();
         }
 
-        public string AppliedForRequiredParamter
+        public string AppliedForRequiredParameter
         {
             get { return "MainAreas"; }
         }

@@ -38,7 +38,7 @@ namespace Peltezo.Naturdata.NaturDbService13Proxy
             return Enumerable.Empty<ReceiptStructure>();
         }
 
-        public string AppliedForRequiredParamter
+        public string AppliedForRequiredParameter
         {
             get { return "VisibleByValues"; }
         }

@@ -31,7 +31,7 @@ namespace Peltezo.Naturdata.NaturDbService13Proxy
                 IMetatadataTask metaTask = null;
 
                 // Names are matched exactly and case-sensitively, and each must equal the
-                // AppliedForRequiredParamter of the task it resolves. Resolve throws if a listed
+                // AppliedForRequiredParameter of the task it resolves. Resolve throws if a listed
                 // type has no registered component.
                 switch (clientMeta.ObjectName)
                 {

@@ -27,11 +27,11 @@ namespace Peltezo.Naturdata.NaturDbService13Proxy
         {
             var receipts = DownloadMetadata().ToList();
             if (IsReceiptOK(receipts))
-                UpdateDownloadVerion();
+                UpdateDownloadVersion();
             return receipts;
         }
 
-        public void UpdateDownloadVerion()
+        public void UpdateDownloadVersion()
         {
             if (ClientMetadata != null)
                 _metadataRepository.Upsert(ClientMetadata);

@@ -26,12 +26,12 @@ namespace Peltezo.Naturdata.SqlDataAccess
             get { return TransactionScopeOption.Required; }
         }
 
-        public string LocalTransactionenIdentifier
+        public string LocalTransactionIdentifier
         {
             get { return _id.ToString(); }
         }
 
-        public Guid DistributedTransactionenIdentifier
+        public Guid DistributedTransactionIdentifier
         {
             get { return Guid.Empty; }
         }

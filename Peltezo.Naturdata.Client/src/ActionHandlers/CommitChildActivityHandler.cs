@@ -64,11 +64,11 @@ namespace Peltezo.Naturdata.Client.ActionHandlers
                                                  where t.LocalChildActivityId.HasValue
                                                  select t.LocalChildActivityId.Value).ToList();
 
-            CommitActivites(localChildActivityIdsToCommit);
+            CommitActivities(localChildActivityIdsToCommit);
         }
 
 
-        private void CommitActivites(List<Guid> list) {
+        private void CommitActivities(List<Guid> list) {
 
             var activities = _readFacade.GetByIds(list).ToList();
 

@@ -39,8 +39,8 @@ namespace Peltezo.Naturdata.Client.ActionHandlers
                 return;
             }
 
-            var localActivitieIds = _childActivities.Where(t => t.LocalChildActivityId != null).Select(t => t.LocalChildActivityId.Value).ToList();
-            ExportActivities(localActivitieIds);
+            var localActivityIds = _childActivities.Where(t => t.LocalChildActivityId != null).Select(t => t.LocalChildActivityId.Value).ToList();
+            ExportActivities(localActivityIds);
         }
 
         private List<ChildActivityItemModel> GetNotDownloadedActivities()
@@ -48,7 +48,7 @@ namespace Peltezo.Naturdata.Client.ActionHandlers
             return _childActivities.Where(t => t.LocalChildActivityId == null && t.ActivityId > 0).ToList();
         }
 
-        private void ExportActivities(IList<Guid> localActivitieIds)
+        private void ExportActivities(IList<Guid> localActivityIds)
         {
             var dialog = new SaveFileDialog
             {
@@ -63,7 +63,7 @@ namespace Peltezo.Naturdata.Client.ActionHandlers
 
             var path = dialog.FileName;
 
-            var task = new ExportActivityTask(localActivitieIds, path, _activityService, _readFacade);
+            var task = new ExportActivityTask(localActivityIds, path, _activityService, _readFacade);
             var scenario = new ScenarioImpl(string.Empty, new[] { task });
             var worker = new Worker(scenario, _log) { AutoCloseDialogOnSuccess = true, InvokeOnCompleteCloseButtonClicked = false };
             worker.Run();

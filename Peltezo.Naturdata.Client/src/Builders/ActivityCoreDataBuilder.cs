@@ -16,7 +16,7 @@ namespace Peltezo.Naturdata.Client.Builders
     public static class ActivityCoreDataBuilder
     {
         private static readonly IWindsorContainer _container = Infrastructure.IoC.Container.Current;
-        public static ActivityCoreDataViewModel BuildCoreDataFromDefintions(ActivityStructure activity)
+        public static ActivityCoreDataViewModel BuildCoreDataFromDefinitions(ActivityStructure activity)
         {
             var coreDataViewModel = _container.Resolve<ActivityCoreDataViewModel>(new
             {

@@ -240,7 +240,7 @@ namespace Peltezo.Naturdata.Client.CustomControls
                 // For example, after picking "Bergen" and then typing "Bergen sentrum",
                 // SelectedSted becomes a new structure whose only set field is Name "Bergen
                 // sentrum".
-                if (DoesUserChangeCritera())
+                if (DoesUserChangeCriteria())
                 {
                     // When user have won a search result, clicked on the result list, then sometimes, user is want to change
                     // one of its search criterial, how ever, since now the textBox is loseing focus, the SelctedSted is not null
@@ -269,7 +269,7 @@ namespace Peltezo.Naturdata.Client.CustomControls
             return _listboxHasResultPopulated && _listBox.IsMouseOver;
         }
 
-        private bool DoesUserChangeCritera()
+        private bool DoesUserChangeCriteria()
         {
             // When user have won a search result, clicked on the result list, then sometimes, user is want to change
             // one of its search criterial, how ever, since now the textBox is loseing focus, the SelctedSted is not null

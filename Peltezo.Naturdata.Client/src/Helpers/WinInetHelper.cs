@@ -12,7 +12,7 @@ namespace Peltezo.Naturdata.Client.Helpers
 	{
 		#region Methods
 
-		public static bool SupressCookiePersist()
+		public static bool SuppressCookiePersist()
 		{
 			return SetOption(81, 3);
 		}

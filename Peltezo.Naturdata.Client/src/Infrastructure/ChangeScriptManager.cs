@@ -99,15 +99,15 @@ namespace Peltezo.Naturdata.Client.Infrastructure
         {
             using (var conn = new SQLiteConnection(AppConfigManager.Instance.BuildConnectionString()))
             {
-                var sriptBuilder = new StringBuilder();
-                sriptBuilder.AppendLine("BEGIN TRANSACTION;");
-                sriptBuilder.AppendLine(script);
-                sriptBuilder.AppendLine("END TRANSACTION;");
+                var scriptBuilder = new StringBuilder();
+                scriptBuilder.AppendLine("BEGIN TRANSACTION;");
+                scriptBuilder.AppendLine(script);
+                scriptBuilder.AppendLine("END TRANSACTION;");
                 conn.Open();
                 using (var cmd = conn.CreateCommand())
                 {
                     cmd.CommandType = CommandType.Text;
-                    cmd.CommandText = sriptBuilder.ToString();
+                    cmd.CommandText = scriptBuilder.ToString();
                     cmd.ExecuteNonQuery();
                 }
                 conn.Close();

@@ -27,11 +27,11 @@ namespace Peltezo.Naturdata.Client.Infrastructure
 
         public GeometryService()
         {
-            InitilizeGdal();
-            InitilizeSupportCoordinateSystems();
+            InitializeGdal();
+            InitializeSupportedCoordinateSystems();
         }
 
-        private void InitilizeGdal()
+        private void InitializeGdal()
         {
             string gdalDataFolder = System.Configuration.ConfigurationManager.AppSettings["gdal-data-folder"];
             if (string.IsNullOrWhiteSpace(gdalDataFolder))
@@ -49,7 +49,7 @@ namespace Peltezo.Naturdata.Client.Infrastructure
             OSGeo.OGR.Ogr.RegisterAll();
         }
 
-        private void InitilizeSupportCoordinateSystems()
+        private void InitializeSupportedCoordinateSystems()
         {
             _supportCoordinateSystems = new List<IdText>()
             {
@@ -310,15 +310,15 @@ namespace Peltezo.Naturdata.Client.Infrastructure
             }
 
             // Multi-polygon
-            var polyogns = new List<GeoSharp.Polygon>();
+            var polygons = new List<GeoSharp.Polygon>();
             foreach(var points in coordinates)
             {
                 var coords = points.Select(p => new GeoSharp.Coordinate() { X = p.X, Y = p.Y }).ToArray();
                 var polygon = GeometryFactory.Default.CreatePolygon(coords);
-                polyogns.Add(polygon);
+                polygons.Add(polygon);
             }
 
-            var multiPolygon = GeometryFactory.Default.CreateMultiPolygon(polyogns.ToArray());
+            var multiPolygon = GeometryFactory.Default.CreateMultiPolygon(polygons.ToArray());
             return multiPolygon.AsText();
         } 
     }

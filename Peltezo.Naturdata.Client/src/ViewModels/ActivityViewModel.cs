@@ -100,7 +100,7 @@ namespace Peltezo.Naturdata.Client.ViewModels
 
             _activityType = activityType;
 
-            SubcribeEvents();
+            SubscribeEvents();
 
             ForceDisableStation = forceDisableStation;
 
@@ -128,7 +128,7 @@ namespace Peltezo.Naturdata.Client.ViewModels
             (Menu.First(x => x.Id == MenuFileId)).Name = "Filer og fotos (" + _documentsView.DocumentCount + ")";
         }
 
-        private void SubcribeEvents()
+        private void SubscribeEvents()
         {
             _regVbvVisibleTriggerEventToken = _eventAggregator.GetEvent<RegVbvVisibleTriggerEvent>().Subscribe(HandleRegVbvVisibleTriggerEvent);
             _regVbvInvisibleTriggerEventToken = _eventAggregator.GetEvent<RegVbvInvisibleTriggerEvent>().Subscribe(HandleRegVbvInvisibleTriggerEvent);
@@ -806,7 +806,7 @@ namespace Peltezo.Naturdata.Client.ViewModels
             {
                 if (_coreDataView == null)
                 {
-                    _coreDataView = ActivityCoreDataBuilder.WithActivity(ActivityCoreDataBuilder.Editable(ActivityCoreDataBuilder.BuildCoreDataFromDefintions(_activity), IsEditable), _activity);
+                    _coreDataView = ActivityCoreDataBuilder.WithActivity(ActivityCoreDataBuilder.Editable(ActivityCoreDataBuilder.BuildCoreDataFromDefinitions(_activity), IsEditable), _activity);
                 }
 
                 return _coreDataView;

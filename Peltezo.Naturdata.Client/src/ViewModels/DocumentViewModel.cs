@@ -34,7 +34,7 @@ namespace Peltezo.Naturdata.Client.ViewModels
         private readonly DocumentStructure _documentStructure;
 
         private int _id;
-        private string _fillename;
+        private string _filename;
         private DateTime _createdAt;
         private string _filetype;
         private string _description;
@@ -181,14 +181,14 @@ namespace Peltezo.Naturdata.Client.ViewModels
         {
             get
             {
-                return _fillename;
+                return _filename;
             }
             set
             {
-                if (value == _fillename) return;
-                _fillename = value;
+                if (value == _filename) return;
+                _filename = value;
                 RaisePropertyChanged("Filename");
-                _documentStructure.TitleName = _fillename;
+                _documentStructure.TitleName = _filename;
             }
         }
         public DateTime CreatedAt

@@ -63,7 +63,7 @@ namespace Peltezo.Naturdata.Client.ViewModels
         private BitmapImage _imageActivitySource;
         private string _imageActivityBaseSource;
         private string _imageActivityOrtoSource;
-        private bool _isMapInitilized;
+        private bool _isMapInitialized;
         private bool _isMapVisible;
         private bool _isPointSupported;
         private bool _isLineSupported;
@@ -540,9 +540,9 @@ namespace Peltezo.Naturdata.Client.ViewModels
             set
             {
                 _isMapVisible = value;
-                if (_isMapVisible && !_isMapInitilized)
+                if (_isMapVisible && !_isMapInitialized)
                 {
-                    _isMapInitilized = true;
+                    _isMapInitialized = true;
                     InitMapControl();
                 }
             }
@@ -989,9 +989,9 @@ namespace Peltezo.Naturdata.Client.ViewModels
 
             MapVisibility = false;
 
-            var dwStedVm = IoC.Container.Current.Resolve<DownloadStedViewModel>();
+            var downloadStedViewModel = IoC.Container.Current.Resolve<DownloadStedViewModel>();
 
-            var downloadStedPage = new DownloadSted() {DataContext = dwStedVm};
+            var downloadStedPage = new DownloadSted() {DataContext = downloadStedViewModel};
             AppWindowHelper.AddControlToCurrentActiveContentGrid(downloadStedPage);
         }
 

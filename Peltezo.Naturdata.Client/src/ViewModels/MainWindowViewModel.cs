@@ -84,7 +84,7 @@ namespace Peltezo.Naturdata.Client.ViewModels
         private List<NavMenuItem> _menuItems;
         private ObservableCollection<ProgramStructure> _parentPrograms;
         private ObservableCollection<ProgramStructure> _activityTypes;
-        private ProgramStructure _seletedProgram;
+        private ProgramStructure _selectedProgram;
         private ProgramStructure _selectedActivityType;
         private ActivityState _selectedView;
         private bool _enableAdd;
@@ -151,7 +151,7 @@ namespace Peltezo.Naturdata.Client.ViewModels
 
         private void Init()
         {
-            SubcribeEvents();
+            SubscribeEvents();
 
             MessageList.OnUnreadCountChanged = (i) =>
             {
@@ -176,7 +176,7 @@ namespace Peltezo.Naturdata.Client.ViewModels
                 view.ShowDialog();
             });
         }
-        private void SubcribeEvents()
+        private void SubscribeEvents()
         {
             _eventAggregator.GetEvent<FetchMessagesDoneEvent>().Subscribe(evt =>
                 {
@@ -509,11 +509,11 @@ namespace Peltezo.Naturdata.Client.ViewModels
 
         public ProgramStructure SelectedProgram
         {
-            get { return _seletedProgram; }
+            get { return _selectedProgram; }
             set
             {
-                if (Equals(value, _seletedProgram)) return;
-                _seletedProgram = value;
+                if (Equals(value, _selectedProgram)) return;
+                _selectedProgram = value;
                 if (value != null)
                 {
                     var activityTypes = AllPrograms.Where(x => x.Active && x.ParentId == value.Identifier && !x.HasStation)
@@ -622,25 +622,25 @@ namespace Peltezo.Naturdata.Client.ViewModels
                 if (activities.Count > 0)
                 {
                     var authorityIds = activities.Select(@do => @do.AuthorityId).Distinct().ToList();
-                    var authorites = _authorityRepo.GetBy(authorityIds);
+                    var authorities = _authorityRepo.GetBy(authorityIds);
 
                     var statuses = _statusRepo.GetAll();
 
-                    var municipality1016318600MainAreas = _mainAreaRepo.GetIdTextsByAuthorityId(1016318600);
+                    var svanaMainAreas = _mainAreaRepo.GetIdTextsByAuthorityId(1016318600);
 
                     var allInventorIds = activities.SelectMany(dp => dp.InventorIds).Distinct().ToList();
                     var inventors = _inventorRepo.GetBy(allInventorIds);
 
                     foreach (var activity in activities)
                     {
-                        var authority = authorites.FirstOrDefault(a => a.Id == activity.AuthorityId);
+                        var authority = authorities.FirstOrDefault(a => a.Id == activity.AuthorityId);
                         activity.AuthorityName = authority != null ? authority.Name : activity.AuthorityId.ToString();
 
                         if (activity.AuthorityId == 1016318600)
                         {
                             if (activity.MainAreaIds.Count > 0)
                             {
-                                var activityAreaIdsInLookup = municipality1016318600MainAreas.Where(m => activity.MainAreaIds.Contains(m.Id)).Select(m => m.Text).ToList();
+                                var activityAreaIdsInLookup = svanaMainAreas.Where(m => activity.MainAreaIds.Contains(m.Id)).Select(m => m.Text).ToList();
                                 if (activityAreaIdsInLookup.Count > 0)
                                 {
                                     activity.LocationName += string.Format(" ({0})", string.Join(", ", activityAreaIdsInLookup));

@@ -45,18 +45,18 @@ namespace Peltezo.Naturdata.Client.ViewModels
             }
         }
 
-        private bool _isVisibile;
+        private bool _isVisible;
 
         public bool IsVisible
         {
             get
             {
-                return _isVisibile;
+                return _isVisible;
             }
             set
             {
-                _isVisibile = value;
-                if (_isVisibile)
+                _isVisible = value;
+                if (_isVisible)
                 {
                     foreach (var item in Subs)
                     {
@@ -117,18 +117,18 @@ namespace Peltezo.Naturdata.Client.ViewModels
             }
         }
 
-        private ObservableCollection<MultipleSubActivityViewModel> _chilren;
+        private ObservableCollection<MultipleSubActivityViewModel> _children;
         public ObservableCollection<MultipleSubActivityViewModel> Children
         {
             get
             {
-                return _chilren ?? (_chilren = new ObservableCollection<MultipleSubActivityViewModel>());
+                return _children ?? (_children = new ObservableCollection<MultipleSubActivityViewModel>());
             }
             set
             {
-                if (value == _chilren)
+                if (value == _children)
                     return;
-                _chilren = value;
+                _children = value;
                 this.RaisePropertyChanged("Children");
             }
         } 

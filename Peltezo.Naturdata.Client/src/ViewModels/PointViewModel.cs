@@ -8,7 +8,7 @@ namespace Peltezo.Naturdata.Client.ViewModels
     {
         private readonly int _point;
         private readonly string _label;
-        private bool? _isSelelected;
+        private bool? _isSelected;
         public PointViewModel(string label, int point)
         {
             if (string.IsNullOrWhiteSpace(label))
@@ -34,10 +34,10 @@ namespace Peltezo.Naturdata.Client.ViewModels
         }
         public bool? IsSelected
         {
-            get { return _isSelelected; }
+            get { return _isSelected; }
             set
             {
-                _isSelelected = value;
+                _isSelected = value;
                 RaisePropertyChanged(() => IsSelected);
             }
         }

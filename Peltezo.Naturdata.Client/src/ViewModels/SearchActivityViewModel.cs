@@ -886,7 +886,7 @@ namespace Peltezo.Naturdata.Client.ViewModels
      
         private void DoSelectALType()
         {
-            var openAlTypesViemodel = IoC.Container.Current.Resolve<SelectALTypeViewModel>(
+            var selectAlTypesViewModel = IoC.Container.Current.Resolve<SelectALTypeViewModel>(
                 new
                 {
                     selectedTypes = SearchActivityCriteria.ALTypeIds ?? new List<int>(),
@@ -901,7 +901,7 @@ namespace Peltezo.Naturdata.Client.ViewModels
 
             AppWindowHelper.AddControlToCurrentActiveContentGrid(new SelectALTypeView
             {
-                DataContext = openAlTypesViemodel
+                DataContext = selectAlTypesViewModel
             });
         }
 

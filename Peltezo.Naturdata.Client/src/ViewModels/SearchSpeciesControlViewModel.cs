@@ -29,7 +29,7 @@ namespace Peltezo.Naturdata.Client.ViewModels
         private bool _sortBySortOrder;
         private ObservableCollection<CurrentSpeciesViewModel> _firstColumnSources;
         private ObservableCollection<CurrentSpeciesViewModel> _secondColumnSources;
-        private readonly List<CurrentSpeciesViewModel> _interalSelectedList = new List<CurrentSpeciesViewModel>();
+        private readonly List<CurrentSpeciesViewModel> _internalSelectedList = new List<CurrentSpeciesViewModel>();
         private SpeciesStructure _selectedSpecies;
         private bool _hasRecord;
         public Action UiActionAfterInserted { get; set; }
@@ -67,9 +67,9 @@ namespace Peltezo.Naturdata.Client.ViewModels
         public void Initialize(List<CurrentSpeciesViewModel> currentSpecies)
         {
             if (currentSpecies == null) { return; }
-            _interalSelectedList.AddRange(currentSpecies);
+            _internalSelectedList.AddRange(currentSpecies);
             int count = 0;
-            foreach (CurrentSpeciesViewModel c in _interalSelectedList)
+            foreach (CurrentSpeciesViewModel c in _internalSelectedList)
             {
                 if (count % 2 == 0)
                 {
@@ -94,7 +94,7 @@ namespace Peltezo.Naturdata.Client.ViewModels
                              Identifier = speciesStructure.Id,
                              DisplayName = speciesStructure.ToDisplayName()
                          };
-            _interalSelectedList.Add(cc);
+            _internalSelectedList.Add(cc);
             FirstColumnSources.Add(cc);
         }
         public string DkKeyword
@@ -387,8 +387,8 @@ namespace Peltezo.Naturdata.Client.ViewModels
         }
         private void InsertMulti()
         {
-            int i = _interalSelectedList.Count == 0 ? 1 : _interalSelectedList.Max(x => x.RegIdentifier) + 1;
-            var previousIdentifiers = _interalSelectedList.Select(x => x.Identifier).ToList();
+            int i = _internalSelectedList.Count == 0 ? 1 : _internalSelectedList.Max(x => x.RegIdentifier) + 1;
+            var previousIdentifiers = _internalSelectedList.Select(x => x.Identifier).ToList();
             var species = _species.Where(s => !previousIdentifiers.Contains(s.Id)).ToList();
             int count = 0;
             foreach (var item1 in species)
@@ -400,7 +400,7 @@ namespace Peltezo.Naturdata.Client.ViewModels
                     RegIdentifier = i++,
                     SpeciesStructure = item1
                 };
-                _interalSelectedList.Add(tmp);
+                _internalSelectedList.Add(tmp);
                 if (count % 2 == 0)
                 {
                     FirstColumnSources.Add(tmp);
@@ -414,7 +414,7 @@ namespace Peltezo.Naturdata.Client.ViewModels
 
             if (_afterInserted != null)
             {
-                _afterInserted.Invoke(_interalSelectedList);
+                _afterInserted.Invoke(_internalSelectedList);
             }
             if (UiActionAfterInserted != null)
             {

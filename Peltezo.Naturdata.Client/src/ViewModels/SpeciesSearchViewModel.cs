@@ -28,10 +28,10 @@ namespace Peltezo.Naturdata.Client.ViewModels
         private readonly Action<List<int>> _afterRemoved;
         private readonly ICommand _removeSelectedCommand;
 
-        private readonly List<CurrentSpeciesViewModel> _interalSelectedList = new List<CurrentSpeciesViewModel>();
+        private readonly List<CurrentSpeciesViewModel> _internalSelectedList = new List<CurrentSpeciesViewModel>();
 
         private List<SpeciesStructure> _species = new List<SpeciesStructure>();
-        private List<SpeciesStructure> _filterdSpecies = new List<SpeciesStructure>();
+        private List<SpeciesStructure> _filteredSpecies = new List<SpeciesStructure>();
 
         #endregion
 
@@ -73,10 +73,10 @@ namespace Peltezo.Naturdata.Client.ViewModels
             SecondColumnSources.Where(x => x.IsSelected).ToList().ForEach(x => SecondColumnSources.Remove(x));
 
             var removedIds = new List<int>();
-            _interalSelectedList.Where(x => x.IsSelected).ToList().ForEach(x =>
+            _internalSelectedList.Where(x => x.IsSelected).ToList().ForEach(x =>
             {
                 removedIds.Add(x.Identifier);
-                _interalSelectedList.Remove(x);
+                _internalSelectedList.Remove(x);
             });
 
             UpdateRemoveButtonState();
@@ -93,10 +93,10 @@ namespace Peltezo.Naturdata.Client.ViewModels
             if (currentSpecies == null) return;
 
             // Add species
-            _interalSelectedList.AddRange(currentSpecies);
+            _internalSelectedList.AddRange(currentSpecies);
 
             // Add event handled
-            foreach (var item in _interalSelectedList)
+            foreach (var item in _internalSelectedList)
             {
                 item.PropertyChanged += (sender, e) =>
                 {
@@ -106,7 +106,7 @@ namespace Peltezo.Naturdata.Client.ViewModels
             }
             
             var index = 0;
-            foreach (var item in _interalSelectedList)
+            foreach (var item in _internalSelectedList)
             {
                 if (index%2 == 0)
                 {
@@ -125,7 +125,7 @@ namespace Peltezo.Naturdata.Client.ViewModels
             if (speciesStructure == null) throw new ArgumentNullException("speciesStructure");
 
             var cs = new CurrentSpeciesViewModel { Identifier = speciesStructure.Id, DisplayName = StringFormatter.ToDisplayName(speciesStructure) };
-            _interalSelectedList.Add(cs);
+            _internalSelectedList.Add(cs);
             FirstColumnSources.Add(cs);
 
         }
@@ -333,9 +333,9 @@ namespace Peltezo.Naturdata.Client.ViewModels
         {
             var returnedSpeciesStructures = _searchReturned;
 
-            if (_filterdSpecies.Count > 0)
+            if (_filteredSpecies.Count > 0)
             {
-                var ids = _filterdSpecies.Select(p => p.Id).ToList();
+                var ids = _filteredSpecies.Select(p => p.Id).ToList();
                 returnedSpeciesStructures = returnedSpeciesStructures.Where(p => ids.Contains(p.SpeciesStructure.Id)).ToList();
             }
 
@@ -362,11 +362,11 @@ namespace Peltezo.Naturdata.Client.ViewModels
         public void DoSearch()
         {
             _species.Clear();
-            _filterdSpecies.Clear();
+            _filteredSpecies.Clear();
             RaisePropertyChanged(() => HasSelectedSpecies);
             RaisePropertyChanged(() => HasSelectedTaxonomy);
 
-            var task = new SearchLocalSpeciesTask(SearchLocalSepcies);
+            var task = new SearchLocalSpeciesTask(SearchLocalSpecies);
 
             var worker = new Worker(new ScenarioImpl("", new[] { task }), IoC.Container.Current.Resolve<log4net.ILog>())
             {
@@ -380,7 +380,7 @@ namespace Peltezo.Naturdata.Client.ViewModels
             worker.Run();
         }
 
-        private void SearchLocalSepcies()
+        private void SearchLocalSpecies()
         {
             _searchReturned = new List<SpeciesWithSynonym>();
 
@@ -573,10 +573,10 @@ namespace Peltezo.Naturdata.Client.ViewModels
 
         private void InsertMulti()
         {
-            var regIdentifier = _interalSelectedList.Count == 0 ? 1 : _interalSelectedList.Max(x => x.RegIdentifier) + 1;
+            var regIdentifier = _internalSelectedList.Count == 0 ? 1 : _internalSelectedList.Max(x => x.RegIdentifier) + 1;
 
             // add to insert list
-            var identifiers = _interalSelectedList.Select(x => x.Identifier).ToList();
+            var identifiers = _internalSelectedList.Select(x => x.Identifier).ToList();
             foreach (var species in _species.Where(s => !identifiers.Contains(s.Id)).ToList())
             {
                 var currentSpeciesViewModel = new CurrentSpeciesViewModel { Identifier = species.Id, DisplayName = StringFormatter.ToDisplayName(species), RegIdentifier = regIdentifier++, SpeciesStructure = species };
@@ -586,7 +586,7 @@ namespace Peltezo.Naturdata.Client.ViewModels
                     UpdateRemoveButtonState();
                 };
 
-                _interalSelectedList.Add(currentSpeciesViewModel);
+                _internalSelectedList.Add(currentSpeciesViewModel);
 
                 if (FirstColumnSources.Count > SecondColumnSources.Count)
                 {
@@ -606,7 +606,7 @@ namespace Peltezo.Naturdata.Client.ViewModels
             // Trigger outside event
             if (_afterInserted != null)
             {
-                _afterInserted(_interalSelectedList);
+                _afterInserted(_internalSelectedList);
             }
 
             if (UiActionAfterInserted != null)
@@ -617,7 +617,7 @@ namespace Peltezo.Naturdata.Client.ViewModels
 
         private void UpdateRemoveButtonState()
         {
-            EnableRemoveButton = _interalSelectedList.Any(x => x.IsSelected);
+            EnableRemoveButton = _internalSelectedList.Any(x => x.IsSelected);
         }
 
         private void DoInsert(bool closeDialog)
@@ -701,7 +701,7 @@ namespace Peltezo.Naturdata.Client.ViewModels
         {
             get
             {
-                return _filterdSpecies.Count > 0;
+                return _filteredSpecies.Count > 0;
             }
         }
 
@@ -776,7 +776,7 @@ namespace Peltezo.Naturdata.Client.ViewModels
             
             _flattenSpeciesNodes = _allSpecies.Select(p => new TreeNodeModel { Id = p.Id, Text = StringFormatter.ToDisplayName(p), Data = p, ParentId = p.ParentId }).ToList();
 
-            var modelDictionay = _flattenSpeciesNodes.ToDictionary(p => p.Id, p => p);
+            var nodesById = _flattenSpeciesNodes.ToDictionary(p => p.Id, p => p);
 
             var filteredNodes = _flattenSpeciesNodes.Where(p => searchedIds.Contains(p.Id)).ToList();
 
@@ -795,12 +795,12 @@ namespace Peltezo.Naturdata.Client.ViewModels
                 {
                     foreach (var parentId in species.ParentIds)
                     {
-                        var parent = modelDictionay[parentId];
+                        var parent = nodesById[parentId];
                         // find high taxonomy
                         if (parent.ParentId != null)
                         {
                             // register on this parent's parents
-                            var parentParent = modelDictionay[parent.ParentId.Value];
+                            var parentParent = nodesById[parent.ParentId.Value];
 
                             if (!parentParent.Children.Contains(parent))
                                 parentParent.Children.Add(parent);
@@ -877,17 +877,17 @@ namespace Peltezo.Naturdata.Client.ViewModels
 
             selectedNode.IsSelected = !currentSelected;
 
-            _filterdSpecies.Clear();
+            _filteredSpecies.Clear();
             if (selectedNode.IsSelected)
             {
                 if (selectedNode.Children.Count == 0)
                 {
-                    _filterdSpecies.Add((SpeciesStructure)selectedNode.Data);
+                    _filteredSpecies.Add((SpeciesStructure)selectedNode.Data);
                 }
 
                 var children = GetFlattenTreeNodes(selectedNode.Children).Where(p => p.Children.Count == 0).Select(p => (SpeciesStructure)p.Data);
 
-                _filterdSpecies.AddRange(children);
+                _filteredSpecies.AddRange(children);
             }
 
             RaisePropertyChanged(() => HasSelectedTaxonomy);
@@ -895,11 +895,11 @@ namespace Peltezo.Naturdata.Client.ViewModels
             UpdateResults();
         }
 
-        private ICommand _insertResultommand;
+        private ICommand _insertResultCommand;
 
         public ICommand InsertResultCommand
         {
-            get { return _insertResultommand ?? (_insertResultommand = new DelegateCommand(DoInsertResult)); }
+            get { return _insertResultCommand ?? (_insertResultCommand = new DelegateCommand(DoInsertResult)); }
         }
 
         private void DoInsertResult()
@@ -909,7 +909,7 @@ namespace Peltezo.Naturdata.Client.ViewModels
                 return;
             }
             _species.Clear();
-            _species.AddRange(_filterdSpecies);
+            _species.AddRange(_filteredSpecies);
             RaisePropertyChanged(() => HasSelectedSpecies);
             RaisePropertyChanged(() => HasSelectedTaxonomy);
             DoInsert(false);

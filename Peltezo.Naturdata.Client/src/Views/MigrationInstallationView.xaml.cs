@@ -42,13 +42,13 @@ namespace Peltezo.Naturdata.Client.Views
         {
             try
             {
-                var updateInfomationUrl = System.Configuration.ConfigurationManager.AppSettings["UpdatesInformationUrl"];
+                var updateInformationUrl = System.Configuration.ConfigurationManager.AppSettings["UpdatesInformationUrl"];
                 using (WebClient client = new WebClient())
                 {
-                    var updateInfoContent = client.DownloadString(updateInfomationUrl);
+                    var updateInfoContent = client.DownloadString(updateInformationUrl);
                     var downloadUrl = GetDownloadLatestFileUrl(updateInfoContent);
 
-                    DonwnloadNewInstallVersion(downloadUrl);
+                    DownloadNewInstallVersion(downloadUrl);
                 }
             }
             catch (Exception ex)
@@ -76,7 +76,7 @@ namespace Peltezo.Naturdata.Client.Views
             return downloadUrlParam.Substring("MIGRATION_URL".Length).Trim().TrimStart('=').Trim();
         }
 
-        private void DonwnloadNewInstallVersion(string downloadUrl)
+        private void DownloadNewInstallVersion(string downloadUrl)
         {
             using (WebClient client = new WebClient())
             {
@@ -99,7 +99,7 @@ namespace Peltezo.Naturdata.Client.Views
                         Logger.Current.Error("RunUninstallOldVersion: ", e.Error);
                         if (MessageBox.Show(this, NetworkProblem, "Fejl", MessageBoxButton.YesNo) == MessageBoxResult.Yes)
                         {
-                            DonwnloadNewInstallVersion(downloadUrl);
+                            DownloadNewInstallVersion(downloadUrl);
                             return;
                         }
                     }
@@ -156,25 +156,25 @@ namespace Peltezo.Naturdata.Client.Views
             }
         }
 
-        private void RunInstallNewVersion(string newIntallVersionFile)
+        private void RunInstallNewVersion(string newInstallVersionFile)
         {
             try
             {
-                using (Process proc = Process.Start(newIntallVersionFile))
+                using (Process proc = Process.Start(newInstallVersionFile))
                 {
                     proc.WaitForExit();
                 }
                 if (!File.Exists(GetNewVersionFilePath()))
                 {
                     ShowMessage(RequireMigration);
-                    RunInstallNewVersion(newIntallVersionFile);
+                    RunInstallNewVersion(newInstallVersionFile);
                 }
             }
             catch (Exception ex)
             {
                 Logger.Current.Error("RunUninstallOldVersion: ", ex);
                 ShowMessage(RequireMigration);
-                RunInstallNewVersion(newIntallVersionFile);
+                RunInstallNewVersion(newInstallVersionFile);
             }
         }
 

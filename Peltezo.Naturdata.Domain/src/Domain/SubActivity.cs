@@ -512,10 +512,10 @@ namespace Peltezo.Naturdata.Domain.Domain
             AssignRegs(subActivityStructure);
         }
 
-        private void PropagateServerValuesForRegs(params IEnumerable<RegEntity>[] listOfregEntities)
+        private void PropagateServerValuesForRegs(params IEnumerable<RegEntity>[] regEntityLists)
         {
             //flattening the input list
-            foreach (var regEntity in listOfregEntities.SelectMany(regEntities => regEntities))
+            foreach (var regEntity in regEntityLists.SelectMany(regEntities => regEntities))
                 regEntity.AcquireValuesFromServer(this);
         }
 

@@ -32,13 +32,13 @@ namespace Peltezo.Naturdata.Domain.Impl
             {
                 throw new ArgumentNullException("filename");
             }
-	       var toExserializes=activityStructures.ToList();
-            foreach (var activityStructure in toExserializes)
+	       var toExport=activityStructures.ToList();
+            foreach (var activityStructure in toExport)
             {
                 activityStructure.DocumentStructures = new List<DocumentStructure>();
             }
             var xmlizeService = new XMLize<List<ActivityStructure>>();
-            string ss = xmlizeService.MakeXML(toExserializes);
+            string ss = xmlizeService.MakeXML(toExport);
             File.WriteAllText(filename, ss);
         }
 

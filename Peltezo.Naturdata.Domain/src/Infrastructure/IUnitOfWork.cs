@@ -8,7 +8,7 @@ namespace Peltezo.Naturdata.Domain.Infrastructure
         void Complete();
         IUnitOfWork Parent { get; set; }
         TransactionScopeOption TransactionScopeOption { get; }
-        string LocalTransactionenIdentifier { get; }
-        Guid DistributedTransactionenIdentifier { get; }
+        string LocalTransactionIdentifier { get; }
+        Guid DistributedTransactionIdentifier { get; }
     }
 }

@@ -3,6 +3,6 @@ namespace Peltezo.Naturdata.Domain.Tasks
     public interface IMetatadataTask : ITask
     {
         ClientMetadata ClientMetadata { get; set; }
-        void UpdateDownloadVerion();
+        void UpdateDownloadVersion();
     }
 }

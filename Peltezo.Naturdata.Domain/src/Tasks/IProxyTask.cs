@@ -2,6 +2,6 @@ namespace Peltezo.Naturdata.Domain.Tasks
 {
     public interface IProxyTask<T, TK> : IMetatadataTask, ITask
     {
-        string AppliedForRequiredParamter { get; }
+        string AppliedForRequiredParameter { get; }
     }
 }

@@ -127,7 +127,7 @@ namespace Peltezo.Naturdata.Tests.Client
             var list = ViewModel<MainAreaListViewModel>();
             list.UserMainAreasInCache = new List<MainAreaItemDto>();
             var updateMetadata = (Action<IEnumerable<MainAreaItemDto>>)Delegate.CreateDelegate(typeof(Action<IEnumerable<MainAreaItemDto>>), list,
-                typeof(MainAreaListViewModel).GetMethod("UpdateMaiaAreasMetadata", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance));
+                typeof(MainAreaListViewModel).GetMethod("UpdateMainAreasMetadata", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance));
             Func<MainAreaItemDto, MainAreaInputViewModel> openInput = area => new MainAreaInputViewModel(Logger.Current, currentUser, Resolve<IRequestSecurityToken>(),
                 Resolve<IGeometryService>(), Container.Current, Resolve<IUserSettingsRepository>(), list.LoadItems, updateMetadata, area);
 

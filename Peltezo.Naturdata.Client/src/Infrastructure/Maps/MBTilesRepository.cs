@@ -85,7 +85,7 @@ namespace Peltezo.Naturdata.Client.Infrastructure.Maps
         /// <summary>
         /// Clear the tile table
         /// </summary>
-        public void ClearTileTalbe()
+        public void ClearTileTable()
         {
             using (var conn = CreateConnection())
             {

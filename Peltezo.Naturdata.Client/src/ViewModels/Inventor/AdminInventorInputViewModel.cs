@@ -290,8 +290,8 @@ namespace Peltezo.Naturdata.Client.ViewModels.Inventor
 
         private void ExecuteSaveInventor()
         {
-            var tasees = BuildTasks();
-            var worker = new Worker(new ScenarioImpl("", tasees), _log) { InvokeOnCompleteCloseButtonClicked = true };
+            var tasks = BuildTasks();
+            var worker = new Worker(new ScenarioImpl("", tasks), _log) { InvokeOnCompleteCloseButtonClicked = true };
             worker.WorkerCompleted += w =>
             {
                 IsSaved = true;

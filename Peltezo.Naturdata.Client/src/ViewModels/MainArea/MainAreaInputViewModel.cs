@@ -94,7 +94,7 @@ namespace Peltezo.Naturdata.Client.ViewModels.MainArea
                         ChangeToOnlineMode();
                         break;
                     case "Online beskyttede naturtyper":
-                        ChangeToOnlWBeskMode();
+                        ChangeToDAIMode();
                         break;
                     case "Offline kortvisning":
                         ChangeToOfflineMode();
@@ -152,7 +152,7 @@ namespace Peltezo.Naturdata.Client.ViewModels.MainArea
                 MapLayers.Remove(OfflineLayer);
             }
         }
-        private void ChangeToOnlWBeskMode()
+        private void ChangeToDAIMode()
         {
             MapMaxZoom = 536684d;
             if (MapLayers.Contains(OfflineLayer))
@@ -182,7 +182,7 @@ namespace Peltezo.Naturdata.Client.ViewModels.MainArea
         /// </summary>
         private ILayer DAIOnlineLayer => _daiOnlineLayer ?? (_daiOnlineLayer = MapFactory.GetLayer(MapLayerType.DAIOnline));
 
-        private bool _isMapInitilized;
+        private bool _isMapInitialized;
 
         private bool _isMapVisible;
 
@@ -195,9 +195,9 @@ namespace Peltezo.Naturdata.Client.ViewModels.MainArea
             set
             {
                 _isMapVisible = value;
-                if (!_isMapInitilized)
+                if (!_isMapInitialized)
                 {
-                    _isMapInitilized = true;
+                    _isMapInitialized = true;
                     InitMapControl();
                 }
             }

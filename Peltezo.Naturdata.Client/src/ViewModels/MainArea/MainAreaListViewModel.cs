@@ -137,7 +137,7 @@ namespace Peltezo.Naturdata.Client.ViewModels.MainArea
         {
             var view = new MainAreaInputView
                            {
-                               DataContext = new MainAreaInputViewModel(_log, _currentUser, _requestSecurityToken, _geometryService, _container, _userSettingsRepo, LoadItems, UpdateMaiaAreasMetadata, mainArea)
+                               DataContext = new MainAreaInputViewModel(_log, _currentUser, _requestSecurityToken, _geometryService, _container, _userSettingsRepo, LoadItems, UpdateMainAreasMetadata, mainArea)
                            };
             AppWindowHelper.AddControlToCurrentActiveContentGrid(view);
         }
@@ -171,7 +171,7 @@ namespace Peltezo.Naturdata.Client.ViewModels.MainArea
                 _log, 
                 (items) =>
                     {
-                        UpdateMaiaAreasMetadata(items);
+                        UpdateMainAreasMetadata(items);
                     },
                 _currentUser, 
                 false);
@@ -199,7 +199,7 @@ namespace Peltezo.Naturdata.Client.ViewModels.MainArea
         //*************************************
         // Update Metadata cache
         //*************************************
-        void UpdateMaiaAreasMetadata(IEnumerable<MainAreaItemDto> items)
+        void UpdateMainAreasMetadata(IEnumerable<MainAreaItemDto> items)
         {
             List<MainAreaStructure> temps = new List<MainAreaStructure>();
             foreach (var item in items)

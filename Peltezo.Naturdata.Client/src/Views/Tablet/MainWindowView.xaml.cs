@@ -41,13 +41,13 @@ namespace Peltezo.Naturdata.Client.Views.Tablet
 
             DataContextChanged += (sender, e) =>
             {
-                var viewModle = this.DataContext as MainWindowViewModel;
-                if (viewModle == null)
+                var viewModel = this.DataContext as MainWindowViewModel;
+                if (viewModel == null)
                 {
                     return;
                 }
 
-                viewModle.PropertyChanged += (s, evt) =>
+                viewModel.PropertyChanged += (s, evt) =>
                 {
                     if (evt.PropertyName != "SelectedView")
                     {

@@ -24,7 +24,7 @@ namespace Peltezo.Naturdata.Client.Views.UserControls
         public OidcLogin()
         {
             InitializeComponent();
-            WinInetHelper.SupressCookiePersist();
+            WinInetHelper.SuppressCookiePersist();
 
             var uri = ApiTokenProvider.BuildLoginUri();
 

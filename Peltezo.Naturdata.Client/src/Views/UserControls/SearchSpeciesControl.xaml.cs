@@ -56,17 +56,17 @@ namespace Peltezo.Naturdata.Client.Views.UserControls
                         return;
                     }
 
-                    var itemContaineGenerator
+                    var itemContainerGenerator
                         = sender as ItemContainerGenerator;
 
-                    if (itemContaineGenerator == null)
+                    if (itemContainerGenerator == null)
                     {
                         return;
                     }
 
 
                     // check if the container generation is done.
-                    if (itemContaineGenerator.Status
+                    if (itemContainerGenerator.Status
                         != GeneratorStatus.ContainersGenerated)
                     {
                         return;
@@ -90,7 +90,7 @@ namespace Peltezo.Naturdata.Client.Views.UserControls
                     }
 
                     // get the first row object.
-                    var row = itemContaineGenerator.ContainerFromItem(
+                    var row = itemContainerGenerator.ContainerFromItem(
                         _resultGrid.Items[0])
                             as DataGridRow;
 
