@@ -186,7 +186,7 @@ namespace Peltezo.Naturdata.NaturDbService13Proxy.Helpers
         {
             // The index is zero-based, so 0 gives "A" and 25 gives "Z".
             if (columnIndex < 26)
-                return ((char)((int)'A' + columnIndex)).ToString();
+                return ((char)('A' + columnIndex)).ToString();
 
             char firstChar;
             char secondChar;
@@ -196,8 +196,8 @@ namespace Peltezo.Naturdata.NaturDbService13Proxy.Helpers
             // 701 gives "ZZ".
             if (columnIndex < 702)
             {
-                firstChar = (char)((int)'A' + (columnIndex / 26 - 1));
-                secondChar = (char)((int)'A' + (columnIndex % 26));
+                firstChar = (char)('A' + (columnIndex / 26 - 1));
+                secondChar = (char)('A' + (columnIndex % 26));
 
                 return string.Format("{0}{1}", firstChar, secondChar);
             }
@@ -215,9 +215,9 @@ namespace Peltezo.Naturdata.NaturDbService13Proxy.Helpers
 
                 int thirdInt = columnIndex % 26;
 
-                firstChar = (char)((int)'A' + (firstInt - 1));
-                secondChar = (char)((int)'A' + (secondInt - 1));
-                thirdChar = (char)((int)'A' + thirdInt);
+                firstChar = (char)('A' + (firstInt - 1));
+                secondChar = (char)('A' + (secondInt - 1));
+                thirdChar = (char)('A' + thirdInt);
 
                 return string.Format("{0}{1}{2}", firstChar, secondChar, thirdChar);
             }
