@@ -37,8 +37,8 @@ namespace Peltezo.Naturdata.Client.Builders
 
                 case RegType.CodeList:
                     {
-                        if (regDef.CodeList == 101 ||
-                            regDef.CodeList == 40780)
+                        if (regDef.CodeList == SpecialValues.YesNoCodeList1 ||
+                            regDef.CodeList == SpecialValues.YesNoCodeList2)
                         {
                             if (regDef.ShowAsCheckbox)
                             {

@@ -128,7 +128,7 @@ namespace Peltezo.Naturdata.Client.Helpers
             {
                 DataSource = dataSource
             };
-            layer.SRID = 25832;
+            layer.SRID = SRID;
 
             // Set styles
             layer.Style = new VectorStyle

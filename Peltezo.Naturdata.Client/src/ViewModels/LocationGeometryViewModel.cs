@@ -158,13 +158,13 @@ namespace Peltezo.Naturdata.Client.ViewModels
             _geometryLayer = new VectorLayer(
                 "geometry layer", new GeometryProvider(new List<Polygon>()))
                 {
-                    SRID = 25832,                  
+                    SRID = GeometryService.DefaultCoordinateSystemId,                  
                 };
 
             _userMainAreasLayer = new VectorLayer(
                 "user main areas layer", new GeometryProvider(new List<Polygon>()))
                 {
-                    SRID = 25832,
+                    SRID = GeometryService.DefaultCoordinateSystemId,
                     Style =
                     {
                         Outline = new Pen(Color.Black, 2),
@@ -185,7 +185,7 @@ namespace Peltezo.Naturdata.Client.ViewModels
                 "UserLayer",
                 new GeometryProvider(userMainAreaGeometry))
                 {
-                    SRID = 25832,
+                    SRID = GeometryService.DefaultCoordinateSystemId,
                     Style =
                     {
                         Outline = new Pen(Color.Black, 2),
@@ -204,7 +204,7 @@ namespace Peltezo.Naturdata.Client.ViewModels
                 "GPSLayer",
                 new GeometryProvider(gpsIconGeometry))
                 {
-                    SRID = 25832,
+                    SRID = GeometryService.DefaultCoordinateSystemId,
                     Style = new VectorStyle()
                     {
                     }
@@ -881,7 +881,7 @@ namespace Peltezo.Naturdata.Client.ViewModels
             get
             {
                 return _baseOfflineLayer
-                       ?? (_baseOfflineLayer = MapFactory.GetOfflineTileLayer(MapLayerType.BaseOffline, 25832));
+                       ?? (_baseOfflineLayer = MapFactory.GetOfflineTileLayer(MapLayerType.BaseOffline, GeometryService.DefaultCoordinateSystemId));
             }
         }
 
@@ -899,7 +899,7 @@ namespace Peltezo.Naturdata.Client.ViewModels
             get
             {
                 return _ortoOfflineLayer
-                       ?? (_ortoOfflineLayer = MapFactory.GetOfflineTileLayer(MapLayerType.OrtoOffline, 25832));
+                       ?? (_ortoOfflineLayer = MapFactory.GetOfflineTileLayer(MapLayerType.OrtoOffline, GeometryService.DefaultCoordinateSystemId));
             }
         }
 

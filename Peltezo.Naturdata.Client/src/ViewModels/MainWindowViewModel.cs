@@ -626,7 +626,7 @@ namespace Peltezo.Naturdata.Client.ViewModels
 
                     var statuses = _statusRepo.GetAll();
 
-                    var svanaMainAreas = _mainAreaRepo.GetIdTextsByAuthorityId(1016318600);
+                    var svanaMainAreas = _mainAreaRepo.GetIdTextsByAuthorityId(LocationService.SVANA);
 
                     var allInventorIds = activities.SelectMany(dp => dp.InventorIds).Distinct().ToList();
                     var inventors = _inventorRepo.GetBy(allInventorIds);
@@ -636,7 +636,7 @@ namespace Peltezo.Naturdata.Client.ViewModels
                         var authority = authorities.FirstOrDefault(a => a.Id == activity.AuthorityId);
                         activity.AuthorityName = authority != null ? authority.Name : activity.AuthorityId.ToString();
 
-                        if (activity.AuthorityId == 1016318600)
+                        if (activity.AuthorityId == LocationService.SVANA)
                         {
                             if (activity.MainAreaIds.Count > 0)
                             {

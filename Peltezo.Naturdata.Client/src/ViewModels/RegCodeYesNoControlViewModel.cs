@@ -63,8 +63,8 @@ namespace Peltezo.Naturdata.Client.ViewModels
                 _isChecked = value;
                 SelectedCode = value
                                    ? Codes.First(d =>
-                                                 d.Id == 1001 || d.Id == 4078001)
-                                   : Codes.First(d => d.Id == 1002 || d.Id == 4078002);
+                                                 d.Id == SpecialValues.TrueCode1 || d.Id == SpecialValues.TrueCode2)
+                                   : Codes.First(d => d.Id == SpecialValues.FalseCode1 || d.Id == SpecialValues.FalseCode2);
 
                 _triggerManager.TriggerIfHasRule(Identifier, SelectedCode.Id, true);
                 RaisePropertyChanged(() => IsChecked);
@@ -76,7 +76,7 @@ namespace Peltezo.Naturdata.Client.ViewModels
         public void SetSelectedCode(int codeIdentifier)
         {
             _codeIdentifier = codeIdentifier;
-            IsChecked = codeIdentifier == 1001 || codeIdentifier == 4078001;
+            IsChecked = codeIdentifier == SpecialValues.TrueCode1 || codeIdentifier == SpecialValues.TrueCode2;
         }
 
         public override RegControlViewModelBase CreateCopyWithoutValue()
@@ -94,8 +94,8 @@ namespace Peltezo.Naturdata.Client.ViewModels
             {
                 SelectedCode = IsChecked
                                    ? Codes.First(d =>
-                                                 d.Id == 1001 || d.Id == 4078001)
-                                   : Codes.First(d => d.Id == 1002 || d.Id == 4078002);
+                                                 d.Id == SpecialValues.TrueCode1 || d.Id == SpecialValues.TrueCode2)
+                                   : Codes.First(d => d.Id == SpecialValues.FalseCode1 || d.Id == SpecialValues.FalseCode2);
                 return new CodeRegStructure()
                            {
                                RegDefinitionIdentifier = Identifier,
@@ -110,7 +110,7 @@ namespace Peltezo.Naturdata.Client.ViewModels
                 return;
 
             _codeIdentifier = 0;
-            IsChecked = DefaultSelectedCode == 1001 || DefaultSelectedCode == 4078001;
+            IsChecked = DefaultSelectedCode == SpecialValues.TrueCode1 || DefaultSelectedCode == SpecialValues.TrueCode2;
         }
 
         public override void ApplyDefaultValues()

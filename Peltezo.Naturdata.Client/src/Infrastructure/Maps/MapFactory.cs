@@ -66,7 +66,7 @@ namespace Peltezo.Naturdata.Client.Infrastructure.Maps
             }
         }
 
-        public static ILayer GetLayer(MapLayerType layerType, int srid = 25832)
+        public static ILayer GetLayer(MapLayerType layerType, int srid = GeometryService.DefaultCoordinateSystemId)
         {
             return layerType == MapLayerType.BaseOffline || layerType == MapLayerType.OrtoOffline
                 ? GetOfflineTileLayer(layerType, srid)
@@ -112,7 +112,7 @@ namespace Peltezo.Naturdata.Client.Infrastructure.Maps
             var unitsPerPixel = Math.Max(box.Width, box.Height) / 256;
             schema.Extent = new Extent(box.MinX, box.MinY, box.MinX + unitsPerPixel * 256, box.MaxY);
             schema.Resolutions = new Dictionary<string, Resolution> { { "0", new Resolution("0", unitsPerPixel, 256, 256, box.MinX, box.MaxY, 1, 1) } };
-            return new TileLayer(new ImageTileSource(schema, AppConfigManager.Instance.BgImageMapFilePath), "OfflineBackground") { SRID = 25832 };
+            return new TileLayer(new ImageTileSource(schema, AppConfigManager.Instance.BgImageMapFilePath), "OfflineBackground") { SRID = GeometryService.DefaultCoordinateSystemId };
         }
 
         public static Geometry ConvertExtentToGeometry(Extent extent)

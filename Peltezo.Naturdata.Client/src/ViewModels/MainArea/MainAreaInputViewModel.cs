@@ -400,9 +400,9 @@ namespace Peltezo.Naturdata.Client.ViewModels.MainArea
             set { _onlineLayer = value; }
         }
 
-        private ILayer BaseOfflineLayer => _baseOfflineLayer ?? (_baseOfflineLayer = MapFactory.GetOfflineTileLayer(MapLayerType.BaseOffline, 25832));
+        private ILayer BaseOfflineLayer => _baseOfflineLayer ?? (_baseOfflineLayer = MapFactory.GetOfflineTileLayer(MapLayerType.BaseOffline, GeometryService.DefaultCoordinateSystemId));
 
-        private ILayer OrtoOfflineLayer => _ortoOfflineLayer ?? (_ortoOfflineLayer = MapFactory.GetOfflineTileLayer(MapLayerType.OrtoOffline, 25832));
+        private ILayer OrtoOfflineLayer => _ortoOfflineLayer ?? (_ortoOfflineLayer = MapFactory.GetOfflineTileLayer(MapLayerType.OrtoOffline, GeometryService.DefaultCoordinateSystemId));
 
         private ILayer _offlineLayer;
         private ILayer OfflineLayer
@@ -531,7 +531,7 @@ namespace Peltezo.Naturdata.Client.ViewModels.MainArea
             {
                 gpsGeometries.Add(new Point(GPSLocationUpdatedEvent.Current));
             }
-            _currentGPSLocationLayer = new VectorLayer("GPS layer", new GeometryProvider(gpsGeometries)) { SRID = 25832, Style = new VectorStyle() };
+            _currentGPSLocationLayer = new VectorLayer("GPS layer", new GeometryProvider(gpsGeometries)) { SRID = GeometryService.DefaultCoordinateSystemId, Style = new VectorStyle() };
 
             MapLayers.Add(_currentGPSLocationLayer);
 
