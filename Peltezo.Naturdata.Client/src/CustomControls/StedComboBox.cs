@@ -217,49 +217,49 @@ namespace Peltezo.Naturdata.Client.CustomControls
 
         private void TextBoxLoaded(object sender, RoutedEventArgs e)
         {
-                _suspendTextChanged = true;
-                _textBox.Text = Text;
-                _suspendTextChanged = false;
+            _suspendTextChanged = true;
+            _textBox.Text = Text;
+            _suspendTextChanged = false;
         }
 
         private void TextBoxLostFocus(object sender, RoutedEventArgs e)
         {
-                // Down already moved focus to the list on purpose, so the popup stays open and the
-                // flag is cleared for the next loss of focus.
-                if (_selectionUsingKeydown)
-                {
-                    _selectionUsingKeydown = false;
-                    return;
-                }
+            // Down already moved focus to the list on purpose, so the popup stays open and the
+            // flag is cleared for the next loss of focus.
+            if (_selectionUsingKeydown)
+            {
+                _selectionUsingKeydown = false;
+                return;
+            }
 
-                // The mouse is over real results, so the popup stays open long enough for the
-                // list's MouseUp handler to take the click.
-                if (IsSearchResultPopulatedAndUserClickedOnTheResult())
-                    return;
+            // The mouse is over real results, so the popup stays open long enough for the
+            // list's MouseUp handler to take the click.
+            if (IsSearchResultPopulatedAndUserClickedOnTheResult())
+                return;
 
-                // For example, after picking "Bergen" and then typing "Bergen sentrum",
-                // SelectedSted becomes a new structure whose only set field is Name "Bergen
-                // sentrum".
-                if (DoesUserChangeCriteria())
+            // For example, after picking "Bergen" and then typing "Bergen sentrum",
+            // SelectedSted becomes a new structure whose only set field is Name "Bergen
+            // sentrum".
+            if (DoesUserChangeCriteria())
+            {
+                // When user have won a search result, clicked on the result list, then sometimes, user is want to change
+                // one of its search criterial, how ever, since now the textBox is loseing focus, the SelctedSted is not null
+                // so that we can make use of this result. because of that reasion, the SelectedSted need to be cleaned up and 
+                // reset.
+                var currentSted = new StedStructure
                 {
-                    // When user have won a search result, clicked on the result list, then sometimes, user is want to change
-                    // one of its search criterial, how ever, since now the textBox is loseing focus, the SelctedSted is not null
-                    // so that we can make use of this result. because of that reasion, the SelectedSted need to be cleaned up and 
-                    // reset.
-                    var currentSted = new StedStructure
-                    {
-                        Name = _textBox.Text
-                    };
-                    SelectedSted = currentSted;
-                }
-                // Even if we are not replace SelectedSted, we need to make sure the popup is closed...
-                _popup.IsOpen = false;
+                    Name = _textBox.Text
+                };
+                SelectedSted = currentSted;
+            }
+            // Even if we are not replace SelectedSted, we need to make sure the popup is closed...
+            _popup.IsOpen = false;
         }
 
         private void ListBoxMouseUp(object sender, MouseButtonEventArgs e)
         {
-                HandleItemSelected();
-                e.Handled = true;
+            HandleItemSelected();
+            e.Handled = true;
         }
 
         private bool IsSearchResultPopulatedAndUserClickedOnTheResult()
