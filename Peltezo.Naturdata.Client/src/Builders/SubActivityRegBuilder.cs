@@ -349,10 +349,10 @@ namespace Peltezo.Naturdata.Client.Builders
             }
 
             var frequencyCode = d.FrequencyCode == null ? 0 : d.FrequencyCode.Value;
-            var frequencyName = (frequencyCode != 0 && CodeRepository.GetBy(frequencyCode) != null) ? CodeRepository.GetBy(frequencyCode).Name : "";
+            var frequencyName = (frequencyCode != 0) ? CodeRepository.GetBy(frequencyCode)?.Name ?? "" : "";
             
             var arealCode = d.AreaCodeIdentifier == null ? 0 : d.AreaCodeIdentifier.Value;
-            var arealName = (arealCode != 0 && CodeRepository.GetBy(arealCode) != null) ? CodeRepository.GetBy(arealCode).Name : "";
+            var arealName = (arealCode != 0) ? CodeRepository.GetBy(arealCode)?.Name ?? "" : "";
 
             return new OldSpeciesView
             {
