@@ -167,11 +167,7 @@ namespace Peltezo.Naturdata.Client.ViewModels
                                 response.Dispose();
                                 var responseText = s.Result;
                                 Logger.Current.Error("SendMail - REST service: " + responseText);
-                                MessageBox.Show(
-                                    "Afsendelse af email fejlede. Forsøg venligst igen senere eller kontakt QUABETRO's support hvis problemet vedbliver.", 
-                                    "NaturAppl",
-                                    MessageBoxButton.OK,
-                                    MessageBoxImage.Error);
+                                ShowSendMailFailed();
                             });
                         }
                     });
