@@ -141,13 +141,11 @@ namespace Peltezo.Naturdata.Client.ViewModels
 
         public override RegControlViewModelBase CreateCopyWithoutValue()
         {
-            var codes = MultiCodeList.Select(x => x.CopyWithoutSelected());
-
             var copy = new RegCodeControlViewModel(_repository, _triggerManager)
             {
                 SelectedCode = null,
                 Codes = new ObservableCollection<CodeStructure>(InnerCodes),
-                MultiCodeList = new ObservableCollection<CustomSelectionView>(codes),
+                CodeList = CodeList,
                 DefaultSelectedCode = DefaultSelectedCode,
                 ShowAsCheckbox = ShowAsCheckbox
             };
@@ -156,25 +154,6 @@ namespace Peltezo.Naturdata.Client.ViewModels
                 copy._selectedCode = copy.Codes.FirstOrDefault(x => x.Id == DefaultSelectedCode);
 
             ApplyCommonValues(copy); 
-
-            if (IsSingle)
-                foreach (var item in copy._codeTuples)
-                    item.PropertyChanged += (sender, e) =>
-                    {
-                        if (e.PropertyName != "IsSelected") return;
-
-                        var s = sender as CustomSelectionView;
-                        if (s != null && s.IsSelected)
-                        {
-                            foreach (var cst in copy._codeTuples)
-                            {
-                                if (cst.Identifier != s.Identifier)
-                                {
-                                    cst.IsSelected = false;
-                                }
-                            }
-                        }
-                    };
 
             return copy;
         }
