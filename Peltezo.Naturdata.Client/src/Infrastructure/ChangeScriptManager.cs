@@ -169,15 +169,9 @@ namespace Peltezo.Naturdata.Client.Infrastructure
                                 RunScript(script);
                                 applied.Add(filename);
                             }
-                            catch (SQLiteException ex)
+                            catch (SQLiteException ex) when (ex.Message.Contains("duplicate column name:"))
                             {
-                                if (ex.Message.Contains("duplicate column name:"))
-                                {
-                                    applied.Add(filename);
-                                    continue;
-                                }
-                                UpdateExecutedChangesScripts(applied);
-                                throw;
+                                applied.Add(filename);
                             }
                             catch (Exception)
                             {
