@@ -49,7 +49,6 @@ namespace Peltezo.Naturdata.Bootstrapper
 				try
 				{
 					System.Diagnostics.Process.Start(ProductHelper.GetAppExecutableFilePath());
-					this.Shutdown();
 				}
 				catch (Exception ex)
 				{
@@ -60,8 +59,8 @@ namespace Peltezo.Naturdata.Bootstrapper
 					catch (Exception)
 					{
 					}
-					this.Shutdown();
 				}
+				this.Shutdown();
 			}
 		}
 		[STAThread]
