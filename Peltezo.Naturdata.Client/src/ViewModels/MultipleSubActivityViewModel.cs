@@ -163,10 +163,9 @@ namespace Peltezo.Naturdata.Client.ViewModels
                            select new KeyValuePair<int, int>(triggerElement.Identifier, triggerElement.SelectedValue);
 
             var vbvIds = _triggerManager.GetVBVRuleControlledByTheseDefRegWithSelectedValue(checkFor);
+            this.IsVisible = false;
             if (vbvIds.Count != 0)
                 _eventAggregator.GetEvent<RegVbvInvisibleTriggerEvent>().Publish(new RegVbvTriggerEventData { VBVID = vbvIds });
-
-            this.IsVisible = false;
         }
 
         public void RaiseRegTriggersCrossMultiSubs()

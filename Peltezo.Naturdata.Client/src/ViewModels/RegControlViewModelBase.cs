@@ -86,6 +86,7 @@ namespace Peltezo.Naturdata.Client.ViewModels
             var sourceRegViewModel = this as ITriggerable;
             if (sourceRegViewModel != null)
             {
+                IsVisible = false;
                 _triggerManager.TriggerInvisible(sourceRegViewModel.Identifier, sourceRegViewModel.SelectedValue);
             }
             else
