@@ -62,8 +62,8 @@ namespace Peltezo.Naturdata.Client.ViewModels
                             obj.Index = index++;
                             return obj;
                         }).ToList();
-                UpdateSourceView();
             }
+            UpdateSourceView();
 
             IsOpen = true;
         }
