@@ -113,7 +113,8 @@ namespace Peltezo.Naturdata.Client.ViewModels
 			{
 				throw new ArgumentException("Cannot find activity definition for selected version");
 			}
-			_parentActivity.Location.ID = Guid.Empty;
+			var location = _parentActivity.Location.Clone();
+			location.ID = Guid.Empty;
 			var vm = _container.Resolve<ActivityViewModel>(new
 			{
 				activityDefinition,
@@ -123,7 +124,7 @@ namespace Peltezo.Naturdata.Client.ViewModels
 					{
 						ActivityId = _parentActivity.Identifier,
 						LocalActivityId = _parentActivity.Id,
-						Location = _parentActivity.Location,
+						Location = location,
 						ProgramId = _parentActivity.ProgramId,
 						ProgramName = _parentActivity.ProgramName
 					}
