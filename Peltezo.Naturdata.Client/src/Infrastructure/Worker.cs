@@ -81,6 +81,7 @@ namespace Peltezo.Naturdata.Client.Infrastructure
             if (_worker != null && _worker.WorkerSupportsCancellation && _worker.IsBusy)
             {
                 RemovePopup();
+                _waitModel.IsStopping = true;
                 _worker.CancelAsync();
             }
         }
@@ -125,6 +126,7 @@ namespace Peltezo.Naturdata.Client.Infrastructure
             try
             {
                 _processStatus = ProcessStatus.Running;
+                _exception = null;
                 _worker.RunWorkerAsync();
             }
             catch (Exception exception)
@@ -216,6 +218,7 @@ namespace Peltezo.Naturdata.Client.Infrastructure
             }
             catch (Exception exception)
             {
+                _processStatus = ProcessStatus.Failed;
                 OnWorkerException(exception);
             }
 
@@ -228,6 +231,10 @@ namespace Peltezo.Naturdata.Client.Infrastructure
                 if (_exception == null)
                 {
                     CompleteWorker(e);
+                }
+                else if (_waitBox != null)
+                {
+                    _waitBox.TurnCloseButton(true);
                 }
             }
             catch (Exception exception)
