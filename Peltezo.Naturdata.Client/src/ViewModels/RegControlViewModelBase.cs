@@ -95,8 +95,8 @@ namespace Peltezo.Naturdata.Client.ViewModels
                 {
                     return;
                 }
+                IsVisible = false;
             }
-            IsVisible = false;
         }
 
         protected virtual void HandleRegVbvVisibleTriggerEvent(RegVbvTriggerEventData evtData)
